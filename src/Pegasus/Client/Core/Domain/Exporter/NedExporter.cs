@@ -1,0 +1,34 @@
+using Pegasus.Common.Contracts.DataEngine;
+using Pegasus.Common.Utilities;
+using System;
+
+namespace Pegasus.Client.Core.Domain.Exporter
+{
+    public class NedExporter : BaseExporterImpl
+    {
+        private string _filename;
+        public override string Filename
+        {
+            protected get { return _filename; }
+            set { _filename = $"{FilePathSanitizer.RemoveIllegalCharFromFileName(value)}_{DateTime.Now.ToString("yyMMddHHmmss")}.ned"; }
+        }
+
+        public override string ExportType
+        {
+            get { return "ExportAsNed"; }
+        }
+
+        protected override void HandleIExportedEventProcess(IExportedEvent exportedEvent)
+        {
+            if (exportedEvent == null || !exportedEvent.IsExported || !exportedEvent.ExportedData.ContainsKey("ExportAsNed"))
+            {
+                return;
+            }
+
+            InitializeFile();
+            WriteResultsToFile(exportedEvent.ExportedData["ExportAsNed"]);
+
+            Logger.LogDebug($"[ExportMeasurement] ExportedEvent with correlation ID {exportedEvent.CorrelationId} was handled by {nameof(NedExporter)}.");
+        }
+    }
+}
