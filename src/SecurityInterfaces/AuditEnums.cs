@@ -1,0 +1,21 @@
+namespace SecurityInterfaces
+{
+    public enum AuditEventId
+    {
+        ExperimentImportAudited,
+        DataAdded,
+        ExpSaved
+    }
+
+    public enum AuditEventCategory
+    {
+        Experiment,
+        Data,
+        Application
+    }
+
+    public enum AuditEventSeverity
+    {
+        Info
+    }
+}
