@@ -156,7 +156,7 @@ namespace Pegasus.Client.Core.Domain
             var proteinUnits = _proteinUnits;
             if (proteinUnits == null)
             {
-                proteinUnits = new List<ProteinUnit>();
+                _proteinUnits = proteinUnits = new List<ProteinUnit>();
                 proteinUnits.Add(new ProteinUnit { UnitName = "mg/mL", UnitId = ProteinUnitsEnum.Mg });
                 proteinUnits.Add(new ProteinUnit { UnitName = "µg/mL", UnitId = ProteinUnitsEnum.Ug });
             }
@@ -562,13 +562,6 @@ namespace Pegasus.Client.Core.Domain
                     new DynamicColumn() {HeaderText = Strings.Contaminant, Order = -1, IsChecked = false, ColumnName = "Contaminants"},
                    new DynamicColumn {HeaderText = Strings.Corrected, Order = -1, IsChecked = false, ColumnName = "Corrected"}
                 });
-            }
-
-            // Index 6 is the "dye2" column of the base list, so the inserted column lands just
-            // before it.
-            if (application == "oDNA" || application == "oRNA")
-            {
-                columns.Insert(6, new DynamicColumn {HeaderText = Strings.OligoSequence, Order = -1, IsChecked = false, ColumnName = "OligoSequence"});
             }
 
             return columns;
