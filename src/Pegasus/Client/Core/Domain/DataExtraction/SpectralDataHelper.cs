@@ -70,7 +70,7 @@ namespace Pegasus.Client.Core.Domain.DataExtraction
         /// Removes every double quote that is not preceded by a backslash, keeping escaped quotes.
         /// Example: a"b\"c" becomes ab\"c. Null or empty input is returned unchanged.
         /// </summary>
-        public static string RemoveUnescapedQuotes(string strInput)
+        public static string RemoveUnescapedQuotes(this string strInput)
         {
             if (string.IsNullOrEmpty(strInput))
                 return strInput;

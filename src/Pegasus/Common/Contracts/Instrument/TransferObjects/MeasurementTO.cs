@@ -1,0 +1,34 @@
+using System;
+
+namespace Pegasus.Common.Contracts.Instrument.TransferObjects
+{
+    /// <summary>
+    /// A stored measurement as the data engine hands it over. Its data is the blob: a serialized
+    /// dictionary of named entries (workflow arguments, data vector, quant results, alerts, dyes).
+    /// </summary>
+    public class MeasurementTO
+    {
+        public Guid Id { get; set; }
+
+        /// <summary>
+        /// The blank the measurement was taken against; Guid.Empty for a blank itself.
+        /// </summary>
+        public Guid BlankId { get; set; }
+
+        /// <summary>
+        /// The measurement time in local time, as ticks.
+        /// </summary>
+        public long DateTime { get; set; }
+
+        public string SampleName { get; set; }
+
+        /// <summary>
+        /// "Blank", "Sample" or another measurement role.
+        /// </summary>
+        public string MeasurementType { get; set; }
+
+        public string AppTypeSearchable { get; set; }
+
+        public byte[] Blob { get; set; }
+    }
+}
