@@ -1,5 +1,6 @@
 using Pegasus.Common.Contracts.DataEngine;
 using Pegasus.Common.Utilities;
+using Microsoft.Extensions.Logging;
 
 namespace Pegasus.Client.Core.Domain.Exporter
 {

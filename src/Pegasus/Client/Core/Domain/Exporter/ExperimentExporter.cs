@@ -40,6 +40,7 @@ namespace Pegasus.Client.Core.Domain.Exporter
                 exporter.WaiteForResponse(cancellationToken);
                 EventAggregator.GetEvent<PubSubEvent<IFileExportedEvent>>().Publish(new FileExportedEvent());
             }
+            _exporters.Clear();
         }
 #endregion
 

@@ -2,6 +2,7 @@ using System.Linq;
 using Pegasus.Common.Contracts.DataEngine;
 using Pegasus.Common.Utilities;
 using System;
+using Microsoft.Extensions.Logging;
 
 namespace Pegasus.Client.Core.Domain.Exporter
 {

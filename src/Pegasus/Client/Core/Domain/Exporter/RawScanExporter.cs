@@ -1,6 +1,7 @@
 using Pegasus.Common.Contracts.DataEngine;
 using Pegasus.Common.Utilities;
 using System;
+using Microsoft.Extensions.Logging;
 
 namespace Pegasus.Client.Core.Domain.Exporter
 {

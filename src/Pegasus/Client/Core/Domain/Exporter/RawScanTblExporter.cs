@@ -1,6 +1,7 @@
 using Pegasus.Common.Contracts.DataEngine;
 using Pegasus.Common.Utilities;
 using System;
+using Microsoft.Extensions.Logging;
 
 namespace Pegasus.Client.Core.Domain.Exporter
 {
@@ -28,7 +29,7 @@ namespace Pegasus.Client.Core.Domain.Exporter
             InitializeFile();
             WriteResultsToFile(exportedEvent.ExportedData["ExportAsRawScanTbl"]);
 
-            Logger.LogDebug($"[ExportMeasurement] ExportedEvent with correlation ID {exportedEvent.CorrelationId} was handled by {nameof(RawScanExporter)}.");
+            Logger.LogDebug($"[ExportMeasurement] ExportedEvent with correlation ID {exportedEvent.CorrelationId} was handled by {nameof(RawScanTblExporter)}.");
         }
     }
 }

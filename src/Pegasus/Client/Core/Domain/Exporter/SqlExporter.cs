@@ -6,6 +6,7 @@ using System.Linq;
 using System.Text;
 using NServiceKit.Text;
 using DataStorage.SharedObjects_S;
+using Microsoft.Extensions.Logging;
 
 namespace Pegasus.Client.Core.Domain.Exporter
 {

@@ -1,0 +1,6 @@
+namespace Pegasus.Client.Core.Infrastructure
+{
+    public class FileExportedEvent : IFileExportedEvent
+    {
+    }
+}

@@ -1,0 +1,15 @@
+using Pegasus.Common.Contracts.DataEngine;
+
+namespace Pegasus.Client.Core.Messaging
+{
+    /// <summary>
+    /// The client's line to the data engine, which holds the experiments.
+    /// </summary>
+    public interface IDataEngineClient
+    {
+        /// <summary>
+        /// Asks the engine for an experiment's data; the engine answers with an IExportedEvent carrying the parameter's CorrelationId.
+        /// </summary>
+        void Export(ExportDataParameter parameter);
+    }
+}
