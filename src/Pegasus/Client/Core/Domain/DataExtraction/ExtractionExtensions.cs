@@ -11,8 +11,6 @@ using Pegasus.Client.Core.ViewObjects;
 using DataStorage.SharedObjects;
 using NServiceKit.Text;
 using System.Globalization;
-using DataStorage.SharedObjects_S;
-using DataStorage.Schema_PCL;
 using DataVectorOperations;
 using ParamProperties;
 using Pegasus.Common;
@@ -818,7 +816,7 @@ namespace Pegasus.Client.Core.Domain.DataExtraction
                 }
 
                 // A205 concentration is always labelled mg/ml, whatever unit the results hold.
-                proteinA205SpectralData.ConcUnit = DomainHelper.GetProteinUnitByName("mg/ml").UnitId;
+                proteinA205SpectralData.ConcUnit = DomainHelper.GetProteinUnitByName("mg/mL").UnitId;
 
                 key = DomainHelper.Analysis.ProteinA205AvgA205Abs;
                 if (quantResult.ContainsKey(key))

@@ -1,6 +1,5 @@
 using DataStorage.SharedObjects;
 using Pegasus.Backend.Core.DataObjects;
-using Pegasus.Client.Core.Infrastructure;
 using Pegasus.Client.Core.Resources.Localization;
 using Pegasus.Client.Core.ViewObjects;
 using Pegasus.Common.Contracts.Instrument.TransferObjects;

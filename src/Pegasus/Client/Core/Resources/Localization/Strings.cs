@@ -61,6 +61,7 @@ namespace Pegasus.Client.Core.Resources.Localization
         public static string strA650 => "A650";
         public static string strA660 => "A660";
         public static string strAnalysisCorrection => "Analysis Correction";
+        public static string strBlank => "Blank";
         public static string strDate => "Date";
         public static string strDescriptionAbs => "Protein of unknown extinction coefficient, 1 Abs = 1 mg/mL";
         public static string strDescriptionBSA => "Bovine serum albumin";
