@@ -31,7 +31,8 @@ namespace Pegasus.Client.Core.Domain.Tests
         private static MeasurementTO Measurement(string workflowArgs, string quant = null, Dictionary<string, object> more = null, string type = "Sample")
         {
             var blob = more ?? new Dictionary<string, object>();
-            blob["IDataVector"] = Vector;
+            if (!blob.ContainsKey("IDataVector"))
+                blob["IDataVector"] = Vector;
             blob["WorkflowArgs"] = workflowArgs;
             if (quant != null)
                 blob["quant"] = quant;
@@ -211,6 +212,34 @@ namespace Pegasus.Client.Core.Domain.Tests
             ExtractionExtensions.GetColorimetricsAnalysisResult(quant, 3, concentrations, absorbances);
             Assert.Equal(new[] { 0.5, 2 }, concentrations);
             Assert.Equal(new[] { 2, 4.5 }, absorbances);
+        }
+
+        [Fact]
+        public void WibResultsRaiseTheStatusAndCuvetteSettingsChooseThePathlength()
+        {
+            var wib = "{{ComponentName:x,HelpStatus:{0},WibResults:{{Purity:1.2}},WibSpectra:{{}},HelpLevels:[],MeasurementId:3f2504e0-4f89-11d3-9a0c-0305e82c3301}}";
+            var more = new Dictionary<string, object>
+            {
+                { "WibAnalysisResults_BadBlank", string.Format(wib, "WarningAboveLimit") },
+                { "WibAnalysisResults_Bubbles", string.Format(wib, "CantCalculate") },
+                { "heateron", "True" },
+                { "stirspeed", "3" },
+                { "IDataVector", Vector.Replace("7:False", "7:True") }
+            };
+            var measurement = Measurement("{MethodParams:{CustomMethod_Params:{WibAnalysisResults_BadBlank:1,WibAnalysisResults_Bubbles:1}}}", null, more);
+            var data = new CustomSpectralData();
+            SpectralDataHelper.ExtractSampleSpectralData(measurement, data);
+
+            Assert.Equal(new[] { "Blank", "Bubbles" }, data.WibResultList.ConvertAll(r => r.ComponentName));
+            Assert.Equal(1.2, double.Parse((string)data.WibResultList[0].WibResults["Purity"]));
+            Assert.Equal("WarningAboveLimit", data.WibAnalysisStatus);
+            Assert.Equal("Cuvette", data.Location);
+            Assert.Equal(10000, data.PedestalPathLength);
+            Assert.Equal("10 mm", data.PedestalPathLengthString);
+            Assert.True(data.HeaterOn);
+            Assert.Equal(3, data.StirSpeed);
+            Assert.Equal(Strings.strBlank, SpectralDataHelper.GetBlankSpectralData(measurement).SampleName);
+            Assert.Equal("ab\\\"c", "a\"b\\\"c\"".RemoveUnescapedQuotes());
         }
 
         [Fact]

@@ -15,9 +15,13 @@ namespace Pegasus.Common.Utilities
     /// </summary>
     public static class SerializationExtension
     {
+        /// <summary>
+        /// A null dictionary gives null bytes.
+        /// </summary>
         public static byte[] SerializeToBytes(this Dictionary<string, object> dictionary)
         {
-            return Encoding.UTF8.GetBytes(dictionary.SerializeToString());
+            var text = dictionary.SerializeToString();
+            return text == null ? null : Encoding.UTF8.GetBytes(text);
         }
 
         /// <summary>

@@ -9,7 +9,6 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Globalization;
 using ParamObj;
-using ParamProperties;
 using NServiceKit.Text;
 
 namespace Pegasus.Client.Core.Domain.DataExtraction
