@@ -30,5 +30,21 @@ namespace Pegasus.Common.Contracts.Instrument.TransferObjects
         public string AppTypeSearchable { get; set; }
 
         public byte[] Blob { get; set; }
+
+        public string AppType { get; set; }
+
+        public float Concentration { get; set; }
+
+        public Guid ExperimentId { get; set; }
+
+        public Guid ExperimentSetupId { get; set; }
+
+        public string WibStatus { get; set; }
+
+        public long WibTypes { get; set; }
+
+        public string ExperimentName { get; set; }
+
+        public string BenchSerialNumber { get; set; }
     }
 }
