@@ -5,12 +5,11 @@ using System.Security.Cryptography;
 using System.Text;
 using Pegasus.Backend.Core.DataObjects;
 using Pegasus.Client.Core.Domain.DataExtraction;
-using Pegasus.Client.Core.Domain.DataShuffle.EncryptionDecryptionWithAes;
+using Pegasus.Client.Core.Domain.DataShuffle;
 using Pegasus.Client.Core.Infrastructure;
 using Pegasus.Common.Contracts.Instrument.TransferObjects;
 using Pegasus.Common.Utilities;
 using NServiceKit.Text;
-using DataStorage.DataObjects;
 
 namespace CalraLio.Client.Core.Domain.Importer
 {
@@ -327,7 +326,7 @@ namespace CalraLio.Client.Core.Domain.Importer
                             || blob.ContainsKey("WibAnalysisResults_Deconvolution")
                             || blob.ContainsKey("WibAnalysisResults_Bubbles")
                             || blob.ContainsKey("WibAnalysisResults_BadBlank")
-                            || blob.ContainsKey("WibAnalysisResults_Deconvolution"))
+                            || blob.ContainsKey("WibAnalysisResults_Purity_260_280"))
                         {
                             if (blob.ContainsKey("AlertMetaDataList") == false)
                             {
@@ -490,23 +489,23 @@ namespace CalraLio.Client.Core.Domain.Importer
                         {
                             return true;
                         }
-                        if (blob.ContainsKey("WibAnalysisResults_Purity_260_230") && blob.ContainsKey("AlertMetaDataList") == false && isComplected == false)
+                        if (blob.ContainsKey("WibAnalysisResults_Purity_260_230") && blob.ContainsKey("AlertMetaDataList") == false)
                         {
                             isComplected = false;
                         }
-                        if (blob.ContainsKey("WibAnalysisResults_Bubbles") && blob.ContainsKey("AlertMetaDataList") == false && isComplected == false)
+                        if (blob.ContainsKey("WibAnalysisResults_Bubbles") && blob.ContainsKey("AlertMetaDataList") == false)
                         {
                             isComplected = false;
                         }
-                        if (blob.ContainsKey("WibAnalysisResults_Purity_260_280") && blob.ContainsKey("AlertMetaDataList") == false && isComplected == false)
+                        if (blob.ContainsKey("WibAnalysisResults_Purity_260_280") && blob.ContainsKey("AlertMetaDataList") == false)
                         {
                             isComplected = false;
                         }
-                        if (blob.ContainsKey("WibAnalysisResults_BadBlank") && blob.ContainsKey("AlertMetaDataList") == false && isComplected == false)
+                        if (blob.ContainsKey("WibAnalysisResults_BadBlank") && blob.ContainsKey("AlertMetaDataList") == false)
                         {
                             isComplected = false;
                         }
-                        if (blob.ContainsKey("WibAnalysisResults_Deconvolution") && blob.ContainsKey("AlertMetaDataList") == false && isComplected == false)
+                        if (blob.ContainsKey("WibAnalysisResults_Deconvolution") && blob.ContainsKey("AlertMetaDataList") == false)
                         {
                             isComplected = false;
                         }
@@ -534,28 +533,28 @@ namespace CalraLio.Client.Core.Domain.Importer
                         {
                             return true;
                         }
-                        if (blob.ContainsKey("WibAnalysisResults_Purity_260_230") && blob.ContainsKey("AlertMetaDataList") == false && isComplected2 == false)
+                        if (blob.ContainsKey("WibAnalysisResults_Purity_260_230") && blob.ContainsKey("AlertMetaDataList") == false)
                         {
                             isComplected2 = false;
                         }
-                        if (blob.ContainsKey("WibAnalysisResults_Bubbles") && blob.ContainsKey("AlertMetaDataList") == false && isComplected2 == false)
+                        if (blob.ContainsKey("WibAnalysisResults_Bubbles") && blob.ContainsKey("AlertMetaDataList") == false)
                         {
                             isComplected2 = false;
                         }
-                        if (blob.ContainsKey("WibAnalysisResults_Purity_260_280") && blob.ContainsKey("AlertMetaDataList") == false && isComplected2 == false)
+                        if (blob.ContainsKey("WibAnalysisResults_Purity_260_280") && blob.ContainsKey("AlertMetaDataList") == false)
                         {
                             isComplected2 = false;
                         }
-                        if (blob.ContainsKey("WibAnalysisResults_BadBlank") && blob.ContainsKey("AlertMetaDataList") == false && isComplected2 == false)
+                        if (blob.ContainsKey("WibAnalysisResults_BadBlank") && blob.ContainsKey("AlertMetaDataList") == false)
                         {
                             isComplected2 = false;
                         }
-                        if (blob.ContainsKey("WibAnalysisResults_Deconvolution") && blob.ContainsKey("AlertMetaDataList") == false && isComplected2 == false)
+                        if (blob.ContainsKey("WibAnalysisResults_Deconvolution") && blob.ContainsKey("AlertMetaDataList") == false)
                         {
                             isComplected2 = false;
                         }
 
-                        if (blob.ContainsKey("WibAnalysisResults_Bubbles") && blob.ContainsKey("AlertMetaDataList") == false && isComplected2 == false)
+                        if (blob.ContainsKey("WibAnalysisResults_Bubbles") && blob.ContainsKey("AlertMetaDataList") == false)
                         {
                             isComplected2 = false;
                         }

@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Pegasus.Client.Core.Domain.DataExtraction;
-using NServiceKit.Text;
 using SQLite;
 
 namespace CalraLio.Client.Core.Domain.Importer.Model
@@ -128,12 +126,12 @@ namespace CalraLio.Client.Core.Domain.Importer.Model
 
         public static List<Guid> GetExpIdList(SQLiteConnection conn)
         {
-            // Maps single ExperimentId values straight onto Guid; GetExperimentIdList reads the
-            // same column into a wrapper type instead.
+            // Reads the column through the SqlExperimentId wrapper, as GetExperimentIdList does,
+            // and hands back the bare ids.
             string sql = "SELECT DISTINCT ExperimentId FROM Measurement";
             var cmd = new SQLiteCommand(conn);
             cmd.CommandText = sql;
-            return cmd.ExecuteQuery<Guid>();
+            return cmd.ExecuteQuery<SqlExperimentId>().Select(x => x.ExperimentId).ToList();
         }
 
         public static List<SqlExperimentId> GetExperimentIdList(SQLiteConnection conn)
@@ -144,7 +142,7 @@ namespace CalraLio.Client.Core.Domain.Importer.Model
             return cmd.ExecuteQuery<SqlExperimentId>();
         }
 
-        public static List<SqlExperiment> GetSqlExperimentList(SQLiteConnection conn)
+        public static List<Pegasus.Backend.Core.DataObjects.Experiment> GetSqlExperimentList(SQLiteConnection conn)
         {
             // DISTINCT applies to the whole projected row, so one experiment appears more than
             // once if its measurements differ in app type, name or serial number.
@@ -156,7 +154,7 @@ namespace CalraLio.Client.Core.Domain.Importer.Model
 							FROM Measurement";
             var cmd = new SQLiteCommand(conn);
             cmd.CommandText = sql;
-            return cmd.ExecuteQuery<SqlExperiment>();
+            return cmd.ExecuteQuery<Pegasus.Backend.Core.DataObjects.Experiment>();
         }
 
         public static List<SqlGroups> GetSqliteGroups(SQLiteConnection conn)
@@ -206,7 +204,7 @@ namespace CalraLio.Client.Core.Domain.Importer.Model
             List<int> count = new List<int>();
             var cmd = new SQLiteCommand(conn);
             cmd.CommandText = sql;
-            count = cmd.ExecuteQuery<int>();
+            count.Add(cmd.ExecuteScalar<int>());
             // count(1) always yields one row, so indexing the first element does not fail on an
             // empty table.
             return count[0];
@@ -223,7 +221,7 @@ namespace CalraLio.Client.Core.Domain.Importer.Model
             // DateTime is read as .NET ticks, for example 630822816000000000 is 1 Jan 2000; with
             // no matching rows MAX returns NULL, which reaches this constructor as the reader's
             // value for a null column.
-            return new DateTime(cmd.ExecuteQuery<long>()[0]);
+            return new DateTime(cmd.ExecuteScalar<long>());
         }
 
         public static DateTime GetSqlMeasurementEndTime(SQLiteConnection conn, Guid experimentId)
@@ -232,7 +230,7 @@ namespace CalraLio.Client.Core.Domain.Importer.Model
             var cmd = new SQLiteCommand(conn);
             cmd.CommandText = sql;
             cmd.Bind(experimentId.ToString());
-            return new DateTime(cmd.ExecuteQuery<long>()[0]);
+            return new DateTime(cmd.ExecuteScalar<long>());
         }
 
         public static DateTime GetSqlMeasurementsStartTime(SQLiteConnection conn, Guid experimentId)
@@ -243,7 +241,7 @@ namespace CalraLio.Client.Core.Domain.Importer.Model
             var cmd = new SQLiteCommand(conn);
             cmd.CommandText = sql;
             cmd.Bind(experimentId.ToString());
-            return new DateTime(cmd.ExecuteQuery<long>()[0]);
+            return new DateTime(cmd.ExecuteScalar<long>());
         }
 
         public static DateTime GetSqlMeasurementsFirstMeasurementTime(SQLiteConnection conn, Guid experimentId)
@@ -252,7 +250,7 @@ namespace CalraLio.Client.Core.Domain.Importer.Model
             var cmd = new SQLiteCommand(conn);
             cmd.CommandText = sql;
             cmd.Bind(experimentId.ToString());
-            return new DateTime(cmd.ExecuteQuery<long>()[0]);
+            return new DateTime(cmd.ExecuteScalar<long>());
         }
         public static List<SqlExperimentImport> GetSqliteExperimentImport(SQLiteConnection conn)
         {

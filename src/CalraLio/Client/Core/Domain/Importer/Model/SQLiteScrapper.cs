@@ -1,4 +1,3 @@
-using Pegasus.Common.Contracts.Instrument.TransferObjects;
 using System;
 using System.Collections.Generic;
 using System.Linq;
