@@ -12,8 +12,6 @@ using System.Text.RegularExpressions;
 using System.Threading;
 using Pegasus.Backend.Core.DataObjects;
 using SecurityInterfaces;
-using NServiceKit.Text;
-using DataStorage.Schema;
 using CalraLio.Client.Core.Domain.Importer.Model;
 
 namespace CalraLio.Client.Core.Domain.Importer
@@ -543,7 +541,7 @@ namespace CalraLio.Client.Core.Domain.Importer
                             if (!string.IsNullOrEmpty(quantStr) && quantStr.IndexOf("PARAM") > 0)
                             {
                                 var customResults = quantStr.DeSerializeSpectrumResults();
-                                var tempCustomDict = customResults.GetQuantResultDictionary();
+                                var tempCustomDict = SpectralDataHelper.GetQuantResultDictionary(customResults);
                                 // The first quantitation result seeds the shared dictionary. Later
                                 // quantitation results only mark their record as a standard and
                                 // flag QuantMethodState.
@@ -723,7 +721,7 @@ namespace CalraLio.Client.Core.Domain.Importer
 
                         // The shared results are copied into each record without replacing the
                         // record's own keys. The record's own values take priority.
-                        foreach (var key in customResultsDict)
+                        foreach (var key in customResultsDict ?? new Dictionary<string, object>())
                         {
                             if (!measurementSample.BlobDictionary.ContainsKey(key.Key))
                             {
@@ -1562,7 +1560,7 @@ namespace CalraLio.Client.Core.Domain.Importer
                 result = ImportData(exp, lstMeasurements.Where(x => x.ExperimentId == exp.Id).ToList());
             }
 
-            return !result ? Guid.Empty : lstMeasurements.First().ExperimentId;
+            return !result ? Guid.Empty : exp.Id;
         }
 
         public bool ImportData(Experiment exp, List<MeasurementTO> lstMeasurements, List<DigitalSignature> lstSignatureEntries = null)
@@ -1612,7 +1610,7 @@ namespace CalraLio.Client.Core.Domain.Importer
                 guid: Guid.NewGuid(),
                 objectName: "Experiment",
                 category: AuditEventCategory.Application,
-                severity: AuditEventSeverity.Informational,
+                severity: AuditEventSeverity.Info,
                 id: AuditEventId.ExpSaved,
                 tags: tags);
 
