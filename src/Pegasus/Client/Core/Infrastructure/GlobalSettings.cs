@@ -23,5 +23,39 @@ namespace Pegasus.Client.Core.Infrastructure
         public static bool ExportNed { get; set; } = true;
         public static bool ExportDnaRnaDecon { get; set; } = true;
         public static bool ExportSql { get; set; } = true;
+
+        #region Application types
+        public const string ApplicationType_ProteinsAndLabels = "ProteinsAndLabels";
+        public const string ApplicationType_MicroArray = "MicroArray";
+        public const string ApplicationType_Microarray = "Microarray";
+        public const string ApplicationType_DiagnosticsIntensityCheck = "DiagnosticsIntensityCheck";
+        public const string ApplicationType_Customs = "Customs";
+        public const string ApplicationType_ChemometricMethod = "ChemometricMethod";
+        public const string ApplicationType_CustomMethodWithStandards = "CustomMethodWithStandards";
+        public const string ApplicationType_CustomMethodWithFormula = "CustomMethodWithFormula";
+        public const string ApplicationType_OtherProteinE1 = "OtherProteinE1";
+        public const string ApplicationType_OtherProteinEmw = "OtherProteinEmw";
+        #endregion
+
+        #region Curve types
+        public const string ApplicationType_Linear = "Linear";
+        public const string ApplicationType_SecondOrderPoly = "SecondOrderPoly";
+        public const string ApplicationType_ThirdOrderPoly = "ThirdOrderPoly";
+        public const string ApplicationType_SecondOrderPolyThruZero = "SecondOrderPolyThruZero";
+        public const string ApplicationType_LinearThruZero = "LinearThruZero";
+        public const string ApplicationType_ThirdOrderPolyThruZero = "ThirdOrderPolyThruZero";
+        #endregion
+
+        #region Blob keys and measurement types
+        public const string ApplicationType_AnalysisResult = "AnalysisResult";
+        public const string IDataVector = "IDataVector";
+        public const string QuantMethodState = "QuantMethodState";
+        public const string StandardCurve = "StandardCurve";
+        public const string StandardsCurveStatus = "StandardsCurveStatus";
+        public const string IsStandardSample = "IsStandardSample";
+        public const string MethodParams = "MethodParams";
+        public const string CustomMethod_Params = "CustomMethod_Params";
+        public const string Standard = "Standard";
+        #endregion
     }
 }
