@@ -757,7 +757,7 @@ namespace CalraLio.Client.Core.Domain.Importer
 
                         // Every measurement gets a copy of each shared result key it does not
                         // already have, so standards and samples carry the same curve data.
-                        foreach (var value in sampleSpectrumAnalysisResultDict)
+                        foreach (var value in sampleSpectrumAnalysisResultDict ?? new Dictionary<string, object>())
                         {
                             if (!sqlMeasurement.BlobDictionary.ContainsKey(value.Key))
                             {

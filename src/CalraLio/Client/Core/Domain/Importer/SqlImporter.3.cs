@@ -149,16 +149,12 @@ namespace CalraLio.Client.Core.Domain.Importer
             // still what gets imported below.
             foreach (var measurement in lstSqlMeasurements.Distinct())
             {
-                // A group belongs to a measurement only when experiment id, serial number and
-                // measurement id all match; matching on the id alone could attach groups from
-                // another instrument or experiment.
-                foreach (var g in lstSqlGroups.Where(g => g.ExperimentId == measurement.ExperimentId &&
-                                                          g.SerialNumber == measurement.SerialNumber &&
-                                                          g.MeasurementId == measurement.Id).ToList())
+                // A group belongs to the measurement whose id it carries.
+                foreach (var g in lstSqlGroups.Where(g => g.MeasurementId == measurement.ID).ToList())
                 {
                     // Group data is attached before the group is linked to its measurement, so the
                     // measurement sees a complete group.
-                    foreach (var groupData in lstSqlGroupData.Where(gd => gd.GroupId == g.Id).ToList())
+                    foreach (var groupData in lstSqlGroupData.Where(gd => gd._id == g.GroupDataId).ToList())
                     {
                         g.AddGroupData(groupData);
                     }
@@ -167,7 +163,7 @@ namespace CalraLio.Client.Core.Domain.Importer
                     measurement.AddGroups(g);
                 }
 
-                foreach (var tag in lstSqlTags.Where(t => t.MeasurementId == measurement.Id).ToList())
+                foreach (var tag in lstSqlTags.Where(t => t.MeasurementId == measurement.ID).ToList())
                 {
                     measurement.AddTags(tag);
                 }

@@ -73,12 +73,12 @@ namespace CalraLio.Client.Core.Domain.Importer
                                     string currentHeaterTemp = null;
                                     string nameGuid = null;
 
-                                    // Keeps one row per sample Name, the newest by SampleDateTime,
+                                    // Keeps one row per sample name, the newest by Datetime,
                                     // because the list is sorted descending before grouping. Each
                                     // survivor becomes the combined record that heater rows are
                                     // merged into. For example, three rows named "A" at t1<t2<t3
                                     // yield only the row at t3.
-                                    foreach (var measurementSample in measurementInExpInDb.OrderByDescending(m => m.SampleDateTime.Ticks).GroupBy(m => m.Name).Select(x => x.FirstOrDefault()).ToList())
+                                    foreach (var measurementSample in measurementInExpInDb.OrderByDescending(m => m.Datetime).GroupBy(m => m.SampleName).Select(x => x.FirstOrDefault()).ToList())
                                     {
                                         combinedDiagnosticsPvSQLMeasurement = measurementSample;
 
@@ -95,7 +95,7 @@ namespace CalraLio.Client.Core.Domain.Importer
                                         // "add only if absent" checks below, this means the
                                         // earliest heater temperature and target win for each
                                         // combined record.
-                                        foreach (var sqlMeasurement in measurementInExpInDb.Where(m => m.MeasurementType == MeasurementType.Heater).OrderBy(m => m.SampleDateTime.Ticks))
+                                        foreach (var sqlMeasurement in measurementInExpInDb.Where(m => m.MeasurementType == MeasurementType.Heater).OrderBy(m => m.Datetime))
                                         {
                                             if (sqlMeasurement.BlobDictionary.ContainsKey("heatertemp"))
                                             {
@@ -129,23 +129,23 @@ namespace CalraLio.Client.Core.Domain.Importer
                                                     //in beta version spectra is saved after each microwave level
                                                     if (dataVector.Contains(",5:1 mm,"))
                                                     {
-                                                        combinedDiagnosticsPvSQLMeasurement.BlobDictionary.Add("PcMeasureDiagnosticsPV.MeasurePV.1000d", dataVector);
+                                                        if (!combinedDiagnosticsPvSQLMeasurement.BlobDictionary.ContainsKey("PcMeasureDiagnosticsPV.MeasurePV.1000d")) combinedDiagnosticsPvSQLMeasurement.BlobDictionary.Add("PcMeasureDiagnosticsPV.MeasurePV.1000d", dataVector);
                                                     }
                                                     else if (dataVector.Contains(",5:.2 mm,"))
                                                     {
-                                                        combinedDiagnosticsPvSQLMeasurement.BlobDictionary.Add("PcMeasureDiagnosticsPV.MeasurePV.200d", dataVector);
+                                                        if (!combinedDiagnosticsPvSQLMeasurement.BlobDictionary.ContainsKey("PcMeasureDiagnosticsPV.MeasurePV.200d")) combinedDiagnosticsPvSQLMeasurement.BlobDictionary.Add("PcMeasureDiagnosticsPV.MeasurePV.200d", dataVector);
                                                     }
                                                     else if (dataVector.Contains(",5:.1 mm,"))
                                                     {
-                                                        combinedDiagnosticsPvSQLMeasurement.BlobDictionary.Add("PcMeasureDiagnosticsPV.MeasurePV.100d", dataVector);
+                                                        if (!combinedDiagnosticsPvSQLMeasurement.BlobDictionary.ContainsKey("PcMeasureDiagnosticsPV.MeasurePV.100d")) combinedDiagnosticsPvSQLMeasurement.BlobDictionary.Add("PcMeasureDiagnosticsPV.MeasurePV.100d", dataVector);
                                                     }
                                                     else if (dataVector.Contains(",5:.05 mm,"))
                                                     {
-                                                        combinedDiagnosticsPvSQLMeasurement.BlobDictionary.Add("PcMeasureDiagnosticsPV.MeasurePV.50d", dataVector);
+                                                        if (!combinedDiagnosticsPvSQLMeasurement.BlobDictionary.ContainsKey("PcMeasureDiagnosticsPV.MeasurePV.50d")) combinedDiagnosticsPvSQLMeasurement.BlobDictionary.Add("PcMeasureDiagnosticsPV.MeasurePV.50d", dataVector);
                                                     }
                                                     else if (dataVector.Contains(",5:.03 mm,"))
                                                     {
-                                                        combinedDiagnosticsPvSQLMeasurement.BlobDictionary.Add("PcMeasureDiagnosticsPV.MeasurePV.30d", dataVector);
+                                                        if (!combinedDiagnosticsPvSQLMeasurement.BlobDictionary.ContainsKey("PcMeasureDiagnosticsPV.MeasurePV.30d")) combinedDiagnosticsPvSQLMeasurement.BlobDictionary.Add("PcMeasureDiagnosticsPV.MeasurePV.30d", dataVector);
                                                     }
                                                     //in newer version spectra is saved after all microwave level just before heater is off 
                                                     else if (dataVector.Contains(",5:1000d,6"))
@@ -228,7 +228,7 @@ namespace CalraLio.Client.Core.Domain.Importer
                                                             var groupId = new Guid(guid);
                                                             foreach (var g in lstSqlGroups.Where(x => x.GroupId == groupId))
                                                             {
-                                                                foreach (SqlGroupData sqlGroupData in lstSqlGroupData.Where(x => x.GroupId == g.GroupId))
+                                                                foreach (SqlGroupData sqlGroupData in lstSqlGroupData.Where(x => x._id == g.GroupDataId))
                                                                 {
                                                                     // Here group data is added without a duplicate
                                                                     // check, unlike the loop after the heater rows. A
@@ -275,9 +275,9 @@ namespace CalraLio.Client.Core.Domain.Importer
                                         // Groups that belong to the combined record are attached
                                         // here with duplicate checks on every side. Calling this
                                         // again for the same record adds nothing twice.
-                                        foreach (var g in lstSqlGroups.Where(x => x.Measurement.SQLMeasurementId == combinedDiagnosticsPvSQLMeasurement.SQLMeasurementId))
+                                        foreach (var g in lstSqlGroups.Where(x => x.MeasurementId == combinedDiagnosticsPvSQLMeasurement.ID))
                                         {
-                                            foreach (SqlGroupData sqlGroupData in lstSqlGroupData.Where(x => x.GroupId == g.GroupId))
+                                            foreach (SqlGroupData sqlGroupData in lstSqlGroupData.Where(x => x._id == g.GroupDataId))
                                             {
                                                 if (!g.SqlGroupDataList.Contains(sqlGroupData))
                                                 {
@@ -370,9 +370,9 @@ namespace CalraLio.Client.Core.Domain.Importer
                                         // Camera records keep their own groups with duplicate
                                         // checks, as in the PV branch, but there is no merging and
                                         // one transfer object is produced per row.
-                                        foreach (SqlGroups sqlgroup in lstSqlGroups.Where(x => x.Measurement.SQLMeasurementId == sqlMeasurement.SQLMeasurementId))
+                                        foreach (SqlGroups sqlgroup in lstSqlGroups.Where(x => x.MeasurementId == sqlMeasurement.ID))
                                         {
-                                            foreach (SqlGroupData sqlGroupData in lstSqlGroupData.Where(x => x.GroupId == sqlgroup.GroupId))
+                                            foreach (SqlGroupData sqlGroupData in lstSqlGroupData.Where(x => x._id == sqlgroup.GroupDataId))
                                             {
                                                 if (!sqlgroup.SqlGroupDataList.Contains(sqlGroupData))
                                                 {
@@ -404,7 +404,7 @@ namespace CalraLio.Client.Core.Domain.Importer
 
                                     // As in the PV branch, the newest row per sample Name becomes
                                     // the combined record.
-                                    foreach (var measurementSample in measurementInExpInDb.OrderByDescending(m => m.SampleDateTime.Ticks).GroupBy(m => m.Name).Select(x => x.FirstOrDefault()).ToList())
+                                    foreach (var measurementSample in measurementInExpInDb.OrderByDescending(m => m.Datetime).GroupBy(m => m.SampleName).Select(x => x.FirstOrDefault()).ToList())
                                     {
                                         combinedDiagnosticsIntensityCheckSQLMeasurement = measurementSample;
 
@@ -414,7 +414,7 @@ namespace CalraLio.Client.Core.Domain.Importer
                                              combinedDiagnosticsIntensityCheckSQLMeasurement.MeasurementType);
                                         }
 
-                                        foreach (var sqlMeasurement in measurementInExpInDb.Where(m => m.MeasurementType == MeasurementType.Heater).OrderBy(m => m.SampleDateTime.Ticks))
+                                        foreach (var sqlMeasurement in measurementInExpInDb.Where(m => m.MeasurementType == MeasurementType.Heater).OrderBy(m => m.Datetime))
                                         {
                                             if (sqlMeasurement.BlobDictionary.ContainsKey("heatertemp"))
                                             {
@@ -477,9 +477,9 @@ namespace CalraLio.Client.Core.Domain.Importer
                                             }
                                         }
 
-                                        foreach (var g in lstSqlGroups.Where(x => x.Measurement.SQLMeasurementId == combinedDiagnosticsIntensityCheckSQLMeasurement.SQLMeasurementId))
+                                        foreach (var g in lstSqlGroups.Where(x => x.MeasurementId == combinedDiagnosticsIntensityCheckSQLMeasurement.ID))
                                         {
-                                            foreach (SqlGroupData sqlGroupData in lstSqlGroupData.Where(x => x.GroupId == g.GroupId))
+                                            foreach (SqlGroupData sqlGroupData in lstSqlGroupData.Where(x => x._id == g.GroupDataId))
                                             {
                                                 // Group data and links are added here without
                                                 // duplicate checks, so each pass adds them again.
@@ -524,7 +524,7 @@ namespace CalraLio.Client.Core.Domain.Importer
                                         // group data is appended again on each pass.
                                         foreach (var g in lstSqlGroups)
                                         {
-                                            foreach (SqlGroupData sqlGroupData in lstSqlGroupData.Where(x => x.GroupId == g.GroupId))
+                                            foreach (SqlGroupData sqlGroupData in lstSqlGroupData.Where(x => x._id == g.GroupDataId))
                                             {
                                                 g.AddGroupData(sqlGroupData);
                                             }
@@ -1465,9 +1465,9 @@ namespace CalraLio.Client.Core.Domain.Importer
                                             }
 
                                             //add data on Groups
-                                            foreach (var g in lstSqlGroups.Where(x => x.Measurement.SQLMeasurementId == measurement.SQLMeasurementId))
+                                            foreach (var g in lstSqlGroups.Where(x => x.MeasurementId == measurement.ID))
                                             {
-                                                foreach (SqlGroupData sqlGroupData in lstSqlGroupData.Where(x => x.GroupId == g.GroupId))
+                                                foreach (SqlGroupData sqlGroupData in lstSqlGroupData.Where(x => x._id == g.GroupDataId))
                                                 {
                                                     g.AddGroupData(sqlGroupData);
                                                 }
@@ -1616,9 +1616,9 @@ namespace CalraLio.Client.Core.Domain.Importer
                                                 }
                                             }
 
-                                            foreach (var g in lstSqlGroups.Where(x => x.Measurement.SQLMeasurementId == measurement.SQLMeasurementId))
+                                            foreach (var g in lstSqlGroups.Where(x => x.MeasurementId == measurement.ID))
                                             {
-                                                foreach (SqlGroupData sqlGroupData in lstSqlGroupData.Where(x => x.GroupId == g.GroupId))
+                                                foreach (SqlGroupData sqlGroupData in lstSqlGroupData.Where(x => x._id == g.GroupDataId))
                                                 {
                                                     g.AddGroupData(sqlGroupData);
                                                 }
@@ -2183,9 +2183,9 @@ namespace CalraLio.Client.Core.Domain.Importer
                                                 alertMetaData.Add(alertMsg);
                                             }
 
-                                            foreach (var g in lstSqlGroups.Where(x => x.Measurement.SQLMeasurementId == measurement.SQLMeasurementId))
+                                            foreach (var g in lstSqlGroups.Where(x => x.MeasurementId == measurement.ID))
                                             {
-                                                foreach (SqlGroupData sqlGroupData in lstSqlGroupData.Where(x => x.GroupId == g.GroupId))
+                                                foreach (SqlGroupData sqlGroupData in lstSqlGroupData.Where(x => x._id == g.GroupDataId))
                                                 {
                                                     g.AddGroupData(sqlGroupData);
                                                 }
@@ -2478,9 +2478,9 @@ namespace CalraLio.Client.Core.Domain.Importer
                                                 alertMetaData.Add(alertMsg);
                                             }
 
-                                            foreach (var g in lstSqlGroups.Where(x => x.Measurement.SQLMeasurementId == measurement.SQLMeasurementId))
+                                            foreach (var g in lstSqlGroups.Where(x => x.MeasurementId == measurement.ID))
                                             {
-                                                foreach (SqlGroupData sqlGroupData in lstSqlGroupData.Where(x => x.GroupId == g.GroupId))
+                                                foreach (SqlGroupData sqlGroupData in lstSqlGroupData.Where(x => x._id == g.GroupDataId))
                                                 {
                                                     g.AddGroupData(sqlGroupData);
                                                 }
@@ -2543,7 +2543,7 @@ namespace CalraLio.Client.Core.Domain.Importer
                                     {
                                         foreach (var g in lstSqlGroups)
                                         {
-                                            foreach (SqlGroupData sqlGroupData in lstSqlGroupData.Where(x => x.GroupId == g.GroupId))
+                                            foreach (SqlGroupData sqlGroupData in lstSqlGroupData.Where(x => x._id == g.GroupDataId))
                                             {
                                                 g.AddGroupData(sqlGroupData);
                                             }
@@ -2652,7 +2652,7 @@ namespace CalraLio.Client.Core.Domain.Importer
 
                                                 if (sqlMeasurement.MeasurementType == "Standard")
                                                 {
-                                                    dicWorkflowArgs.Add("IsStandardSample", true);
+                                                    if (!dicWorkflowArgs.ContainsKey("IsStandardSample")) dicWorkflowArgs.Add("IsStandardSample", true);
                                                     // Standards are re-typed as Sample, keeping the
                                                     // standard flag and IsStandardSample, because the
                                                     // type itself no longer marks them.
@@ -2746,9 +2746,9 @@ namespace CalraLio.Client.Core.Domain.Importer
                                     {
                                         // Other sample types only link their own groups and group
                                         // data. No blob fields are converted.
-                                        foreach (var g in lstSqlGroups.Where(x => x.Measurement.SQLMeasurementId == sqlMeasurement.SQLMeasurementId))
+                                        foreach (var g in lstSqlGroups.Where(x => x.MeasurementId == sqlMeasurement.ID))
                                         {
-                                            foreach (SqlGroupData sqlGroupData in lstSqlGroupData.Where(x => x.GroupId == g.GroupId))
+                                            foreach (SqlGroupData sqlGroupData in lstSqlGroupData.Where(x => x._id == g.GroupDataId))
                                             {
                                                 g.AddGroupData(sqlGroupData);
                                             }
@@ -2763,12 +2763,12 @@ namespace CalraLio.Client.Core.Domain.Importer
                                 break;
                         }
 
-                    }
                     // Chemometric experiments were nulled above and are not imported. importResult
                     // takes the result of each ImportData call in turn.
                     if (experiment != null)
                     {
                         importResult = ImportData(experiment, measurementList, null);
+                    }
                     }
                 }
             }

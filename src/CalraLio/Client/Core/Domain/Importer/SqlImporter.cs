@@ -1,18 +1,9 @@
-using Common.Constants;
-using Common.Contracts.Instrument;
-using Common.Utilities.Helpers;
-using DataObjects;
-using Pegasus.Backend.Control.Interfaces.DataObjects;
 using Pegasus.Client.Core.Messaging;
-using Pegasus.Common.Contracts.BaseDefinitions;
-using ServiceContracts.DataEngine;
-using Table;
 
 namespace CalraLio.Client.Core.Domain.Importer
 {
     public partial class SqlImporter : IImporter
     {
-        IDataEngineClient _dataEngineClient;
         /// <summary>
         /// Name recorded as the owner of every imported record, so imports show as coming from the
         /// instrument's built-in account rather than a signed-in user.
