@@ -1,6 +1,5 @@
 using DataStorage.SharedObjects;
 using Pegasus.Backend.Core.DataObjects;
-using Pegasus.Client.Core.Infrastructure;
 using Pegasus.Client.Core.Resources.Localization;
 using Pegasus.Client.Core.ViewObjects;
 using Pegasus.Common.Contracts.Instrument.TransferObjects;
@@ -10,7 +9,6 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Globalization;
 using ParamObj;
-using ParamProperties;
 using NServiceKit.Text;
 
 namespace Pegasus.Client.Core.Domain.DataExtraction
