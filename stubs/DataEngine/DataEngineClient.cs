@@ -1,6 +1,7 @@
 // Stand-in for the data engine (a server of this product that holds the experiments, reached through
 // IDataEngineClient): it keeps what it is sent, so that a caller can read back what was imported.
 using System;
+using System.Collections.Generic;
 using Pegasus.Client.Core.Messaging;
 using Pegasus.Common.Contracts.DataEngine;
 
@@ -8,6 +9,38 @@ namespace DataEngine
 {
     public class DataEngineClient : IDataEngineClient
     {
+        /// <summary>
+        /// The imported experiments by id, each as its import command: header, measurements, name and tags, signatures.
+        /// A new import of an experiment replaces the old one.
+        /// </summary>
+        public Dictionary<Guid, ExperimentImportCommand> Experiments { get; } = new Dictionary<Guid, ExperimentImportCommand>();
+
+        public List<CustomMethodData> CustomMethods { get; } = new List<CustomMethodData>();
+
+        public Dictionary<Guid, ProteinMethodData> ProteinMethods { get; } = new Dictionary<Guid, ProteinMethodData>();
+
+        public Dictionary<Guid, DyeData> Dyes { get; } = new Dictionary<Guid, DyeData>();
+
+        public void ImportExperiment(ExperimentImportCommand command)
+        {
+            Experiments[Guid.Parse(command.experiment.ExperimentId)] = command;
+        }
+
+        public void AddOrUpdateCustomMethod(CustomMethodData method)
+        {
+            CustomMethods.Add(method);
+        }
+
+        public void AddOrUpdateProteinMethod(ProteinMethodData method)
+        {
+            ProteinMethods[method.MethodId] = method;
+        }
+
+        public void AddOrUpdateDye(DyeData dye)
+        {
+            Dyes[dye.Id] = dye;
+        }
+
         /// <summary>
         /// Not served yet: the export issue (issue 10) fills it.
         /// </summary>

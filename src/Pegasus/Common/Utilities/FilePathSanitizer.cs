@@ -1,6 +1,4 @@
-using System.IO;
-using System.Linq;
-using System.Text.RegularExpressions;
+using CalraLio.Client.Core.Domain.Importer;
 
 namespace Pegasus.Common.Utilities
 {
@@ -11,12 +9,7 @@ namespace Pegasus.Common.Utilities
         /// </summary>
         public static string RemoveIllegalCharFromFileName(string fileName)
         {
-            foreach (char c in Path.GetInvalidFileNameChars().Union(Path.GetInvalidPathChars()))
-            {
-                fileName = fileName.Replace(c, '_');
-            }
-
-            return Regex.Replace(fileName, @"\p{Cs}", "");
+            return Transformer.RemoveIllegalCharFromFileName(fileName);
         }
     }
 }

@@ -9,6 +9,15 @@ namespace Pegasus.Backend.Core.DataObjects
     /// </summary>
     public class WibAnalysisResult
     {
+        /// <summary>
+        /// The blob keys the WIB results are stored under.
+        /// </summary>
+        public const string WibAnalysisResults_Purity_260_230 = "WibAnalysisResults_Purity_260_230";
+        public const string WibAnalysisResults_Purity_260_280 = "WibAnalysisResults_Purity_260_280";
+        public const string WibAnalysisResults_Bubbles = "WibAnalysisResults_Bubbles";
+
+        public string AnalysisType { get; set; }
+
         public Guid MeasurementId { get; set; }
 
         public string ComponentName { get; set; }

@@ -1,3 +1,5 @@
+using SecurityInterfaces;
+
 namespace Pegasus.Client.Core.Infrastructure
 {
     /// <summary>
@@ -14,6 +16,11 @@ namespace Pegasus.Client.Core.Infrastructure
         /// When set, experiments are exported as .ned files only.
         /// </summary>
         public static bool IsAutoExport { get; set; } = false;
+
+        /// <summary>
+        /// The sign-in and audit service; the importers record an audit event through it.
+        /// </summary>
+        public static ISecurityService SecurityService { get; set; }
 
         public static bool ExportExcel { get; set; } = true;
         public static bool ExportTsv { get; set; } = true;

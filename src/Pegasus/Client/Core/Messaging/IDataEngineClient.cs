@@ -11,5 +11,16 @@ namespace Pegasus.Client.Core.Messaging
         /// Asks the engine for an experiment's data; the engine answers with an IExportedEvent carrying the parameter's CorrelationId.
         /// </summary>
         void Export(ExportDataParameter parameter);
+
+        /// <summary>
+        /// Stores an experiment with its measurements, name and tags, and signatures.
+        /// </summary>
+        void ImportExperiment(ExperimentImportCommand command);
+
+        void AddOrUpdateCustomMethod(CustomMethodData method);
+
+        void AddOrUpdateProteinMethod(ProteinMethodData method);
+
+        void AddOrUpdateDye(DyeData dye);
     }
 }

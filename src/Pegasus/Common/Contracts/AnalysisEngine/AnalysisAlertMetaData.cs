@@ -14,5 +14,9 @@ namespace Pegasus.Common.Contracts.AnalysisEngine
         public WibMetaData WibMetaData { get; set; } = new WibMetaData();
 
         public Dictionary<string, object> AdditionalResults { get; set; }
+
+        public AnalysisMetaDataType MetaDataType { get; set; }
+
+        public List<DeconvolutionResult> DeconvolutionResults { get; set; }
     }
 }

@@ -1,9 +1,7 @@
 using Pegasus.Backend.Core.DataObjects;
 using Pegasus.Client.Core.Domain.DataExtraction;
-using Pegasus.Client.Core.Domain.Operations;
 using Pegasus.Client.Core.Infrastructure;
 using Pegasus.Client.Core.Messaging;
-using Pegasus.Common.Constants;
 using Pegasus.Common.Contracts.DataEngine;
 using Pegasus.Common.Contracts.Instrument.TransferObjects;
 using CalraLio.Client.Core.Domain.Importer.Model;
@@ -13,7 +11,6 @@ using System.IO;
 using System.Linq;
 using System.Text;
 using System.Text.RegularExpressions;
-using CalraLio.Client.Core.Domain.FSM;
 using SecurityInterfaces;
 
 namespace CalraLio.Client.Core.Domain.Importer

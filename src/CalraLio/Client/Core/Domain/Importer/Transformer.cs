@@ -1,4 +1,3 @@
-using DataStorage.Schema;
 using CalraLio.Client.Core.Domain.Importer.Model;
 using NServiceKit.Text;
 using Pegasus.Backend.Core.DataObjects;
@@ -13,7 +12,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Text;
 using System.Text.RegularExpressions;
 
 namespace CalraLio.Client.Core.Domain.Importer

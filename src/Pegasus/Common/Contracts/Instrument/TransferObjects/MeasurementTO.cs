@@ -46,5 +46,10 @@ namespace Pegasus.Common.Contracts.Instrument.TransferObjects
         public string ExperimentName { get; set; }
 
         public string BenchSerialNumber { get; set; }
+
+        /// <summary>
+        /// The longest pedestal pathlength used, or -1 when unknown.
+        /// </summary>
+        public int LongestPedestalPathlength { get; set; }
     }
 }

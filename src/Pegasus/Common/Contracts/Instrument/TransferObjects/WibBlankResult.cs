@@ -1,4 +1,6 @@
-namespace Pegasus.Backend.Core.DataObjects
+using Pegasus.Backend.Core.DataObjects;
+
+namespace Pegasus.Common.Contracts.Instrument.TransferObjects
 {
     /// <summary>
     /// The WIB result of the blank check.
