@@ -2,19 +2,14 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text.RegularExpressions;
-using DataStorage.Schema;
 using DataStorage.SharedObjects;
 using CalraLio.Client.Core.Domain.Importer.Model;
-using Pegasus.Backend.Core.DataObjects;
 using Pegasus.Client.Core.Domain.DataExtraction;
-using Pegasus.Common.Constants;
 using Pegasus.Common.Contracts.AnalysisEngine;
 using Pegasus.Common.Contracts.DataEngine;
 using Pegasus.Common.Utilities;
 using NServiceKit.Text;
 using Pegasus.Common.Contracts.Instrument.TransferObjects;
-using Pegasus.Common.Contracts.Instrument;
-using Pegasus.Backend.Engines.AnalysisEngine;
 using System.Threading;
 
 namespace CalraLio.Client.Core.Domain.Importer
@@ -757,7 +752,7 @@ namespace CalraLio.Client.Core.Domain.Importer
 
                         // Every measurement gets a copy of each shared result key it does not
                         // already have, so standards and samples carry the same curve data.
-                        foreach (var value in sampleSpectrumAnalysisResultDict)
+                        foreach (var value in sampleSpectrumAnalysisResultDict ?? new Dictionary<string, object>())
                         {
                             if (!sqlMeasurement.BlobDictionary.ContainsKey(value.Key))
                             {
