@@ -4,27 +4,17 @@ using System.IO;
 using System.Linq;
 using CalraLio.Client.Core.Domain.Importer;
 using CalraLio.Client.Core.Domain.Importer.Model;
-using DataEngine;
-using Pegasus.Client.Core.Infrastructure;
 using Pegasus.Common.Contracts.Instrument.TransferObjects;
 using Pegasus.Common.Utilities;
 using SecurityInterfaces;
-using SecurityService;
 using SQLite;
 using Xunit;
 
 namespace Pegasus.Client.Core.Domain.Tests
 {
-    public class SqlImporterTests
+    public class SqlImporterTests : ImporterTests
     {
         private static readonly Guid ExpId = new Guid("22222222-2222-2222-2222-222222222222");
-        private readonly DataEngineClient _engine = new DataEngineClient();
-        private readonly AuditTrailSecurityService _audit = new AuditTrailSecurityService();
-
-        public SqlImporterTests()
-        {
-            GlobalSettings.SecurityService = _audit;
-        }
 
         private static string DataFile(string name)
         {

@@ -11,6 +11,8 @@ namespace Pegasus.Common.Contracts.AnalysisEngine
         DeconvolutionData,
         SpectraData,
         WibTypes,
-        WorkflowTypes
+        WorkflowTypes,
+        Alert,
+        SpectralOverride
     }
 }

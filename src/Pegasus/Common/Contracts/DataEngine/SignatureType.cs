@@ -5,6 +5,7 @@ namespace Pegasus.Common.Contracts.DataEngine
     /// </summary>
     public enum SignatureType
     {
-        Export
+        Export,
+        Experiment
     }
 }
