@@ -15,6 +15,11 @@ namespace DataEngine
         /// </summary>
         public Dictionary<Guid, ExperimentImportCommand> Experiments { get; } = new Dictionary<Guid, ExperimentImportCommand>();
 
+        /// <summary>
+        /// The measurements imported one at a time, in the order they came.
+        /// </summary>
+        public List<MeasurementImportCommand> Measurements { get; } = new List<MeasurementImportCommand>();
+
         public List<CustomMethodData> CustomMethods { get; } = new List<CustomMethodData>();
 
         public Dictionary<Guid, ProteinMethodData> ProteinMethods { get; } = new Dictionary<Guid, ProteinMethodData>();
@@ -24,6 +29,11 @@ namespace DataEngine
         public void ImportExperiment(ExperimentImportCommand command)
         {
             Experiments[Guid.Parse(command.experiment.ExperimentId)] = command;
+        }
+
+        public void ImportMeasurement(MeasurementImportCommand command)
+        {
+            Measurements.Add(command);
         }
 
         public void AddOrUpdateCustomMethod(CustomMethodData method)

@@ -17,6 +17,11 @@ namespace Pegasus.Client.Core.Messaging
         /// </summary>
         void ImportExperiment(ExperimentImportCommand command);
 
+        /// <summary>
+        /// Stores one measurement of an experiment.
+        /// </summary>
+        void ImportMeasurement(MeasurementImportCommand command);
+
         void AddOrUpdateCustomMethod(CustomMethodData method);
 
         void AddOrUpdateProteinMethod(ProteinMethodData method);

@@ -13,6 +13,11 @@ namespace Pegasus.Common.Contracts.AnalysisEngine
         WibTypes,
         WorkflowTypes,
         Alert,
-        SpectralOverride
+        SpectralOverride,
+        Simple,
+        Deconvolution,
+        Complex,
+        Contaminant,
+        Spectral
     }
 }

@@ -1,17 +1,12 @@
 using CalraLio.Client.Core.Domain.Importer.Model;
 using Pegasus.Backend.Core.DataObjects;
 using Pegasus.Client.Core.Infrastructure;
-using Pegasus.Client.Core.Messaging;
 using Pegasus.Common.Contracts.DataEngine;
-using Pegasus.Common.Contracts.Instrument.Constants;
 using Pegasus.Common.Contracts.Instrument.TransferObjects;
 using System;
 using System.Collections.Generic;
 using System.Threading;
-using CommonServiceLocator;
-using DataStorage.SharedObjects;
 using NDO.DataStorage;
-using NServiceKit.Text;
 using System.Linq;
 using Pegasus.Common.Utilities;
 
@@ -58,12 +53,12 @@ namespace CalraLio.Client.Core.Domain.Importer
                 { }
             }
 
-            ExperimentImportCommand experimentImportCommand = exp.ExperimentImportCommand(lstMeasurements);
+            ExperimentImportCommand experimentImportCommand = SqlExperiment.ExperimentImportCommand(exp, lstMeasurements);
 			// The tag command is attached only when tags exist; otherwise tagCmd stays as
 			// ExperimentImportCommand set it.
 			if (exp.Tags != null && exp.Tags.Count > 0)
 			{
-				experimentImportCommand.tagCmd = exp.GetExperimentNameTagsUpdateCommand();
+				experimentImportCommand.tagCmd = SqlExperiment.GetExperimentNameTagsUpdateCommand(exp);
 			}
             List<MeasurementImportCommand> measurementImportCommands = Transformer.GetMeasurementImportCommands(lstMeasurements);
             experimentImportCommand.MeasurementCmds = new List<MeasurementImportCommand>();
@@ -85,7 +80,7 @@ namespace CalraLio.Client.Core.Domain.Importer
             GlobalSettings.SecurityService.AddAuditEvent(
                     SecurityInterfaces.AuditEventId.DataAdded,
                     SecurityInterfaces.AuditEventCategory.Data,
-                    SecurityInterfaces.AuditEventSeverity.info,
+                    SecurityInterfaces.AuditEventSeverity.Info,
                     exLogEntries,
                     exCommentPlainString,
                     Guid.NewGuid(),
@@ -119,7 +114,7 @@ namespace CalraLio.Client.Core.Domain.Importer
 			        GlobalSettings.SecurityService.AddAuditEvent(
 				        SecurityInterfaces.AuditEventId.DataAdded,
 				        SecurityInterfaces.AuditEventCategory.Data,
-				        SecurityInterfaces.AuditEventSeverity.info,
+				        SecurityInterfaces.AuditEventSeverity.Info,
 				        measLogEntries,
 				        measCommentPlainString,
 				        Guid.NewGuid(),

@@ -3,12 +3,10 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using DataStorage.SharedObjects;
-using DataStorage.Schema;
 using NServiceKit.Text;
 using Pegasus.Client.Core.Domain.DataExtraction;
 using Pegasus.Common.Contracts.AnalysisEngine;
 using Pegasus.Common.Contracts.DataEngine;
-using Pegasus.Common.Contracts.DataEngine.TransferObjects;
 using Pegasus.Common.Contracts.Instrument;
 using Pegasus.Common.Contracts.Instrument.TransferObjects;
 using Pegasus.Common.Utilities;
@@ -46,7 +44,7 @@ namespace CalraLio.Client.Core.Domain.Importer
                 case "DiagnosticsPV":
                     {
                         // Each record in turn becomes the merge target. Readings from every record
-                        // that shares its MeasurementId are folded into its blob.
+                        // that shares its Id are folded into its blob.
                         MeasurementTO combinedDiagnosticsPvSQLMeasurement = null;
 
                         // Heater readings are re-keyed under this prefix so they match the key
@@ -72,7 +70,7 @@ namespace CalraLio.Client.Core.Domain.Importer
                             // keys that already exist, the earliest record carrying a key supplies
                             // its value. The record itself is in this set too, so its own readings
                             // are merged as well.
-                            foreach (var item in measurementTOs.Where(x => x.MeasurementId == combinedDiagnosticsPvSQLMeasurement.MeasurementId).OrderBy(x => x.DateTime))
+                            foreach (var item in measurementTOs.Where(x => x.Id == combinedDiagnosticsPvSQLMeasurement.Id).OrderBy(x => x.DateTime))
                             {
                                 fromBlob = item.Blob.DeserializeDictionaryFromBytes();
 
@@ -236,7 +234,7 @@ namespace CalraLio.Client.Core.Domain.Importer
                             }
                             // Every record is re-serialized and kept, including the siblings that
                             // were merged into another record. Records are not dropped here for
-                            // sharing a MeasurementId.
+                            // sharing an Id.
                             combinedDiagnosticsPvSQLMeasurement.Blob = newBlob.SerializeToBytes();
                             storedValue.Add(combinedDiagnosticsPvSQLMeasurement);
                             importUV = true;
@@ -961,6 +959,7 @@ namespace CalraLio.Client.Core.Domain.Importer
                                         var custom_name = full["customproteinname"].ToString();
                                         proteinMethodData = new ProteinMethodData()
                                         {
+                                            MethodId = Guid.NewGuid(),
                                             Name = custom_name,
                                             Author = _importedUser
                                         };
