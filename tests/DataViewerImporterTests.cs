@@ -1,0 +1,102 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using CalraLio.Client.Core.Domain.Importer;
+using CalraLio.Client.Core.Domain.Importer.Model;
+using NServiceKit.Text;
+using Pegasus.Backend.Core.DataObjects;
+using Pegasus.Common.Contracts.AnalysisEngine;
+using Pegasus.Common.Contracts.Instrument.TransferObjects;
+using Pegasus.Common.Utilities;
+using SecurityInterfaces;
+using Xunit;
+
+namespace Pegasus.Client.Core.Domain.Tests
+{
+    public class DataViewerImporterTests : ImporterTests
+    {
+        private static readonly Guid ExpId = new Guid("5a5a5a5a-0000-4000-8000-000000000009");
+
+        private const string Purity = "{MeasurementId:5a5a5a5a-0000-4000-8000-000000000009,HelpStatus:WarningBelowLimit,Ratio:1.5}";
+
+        private static List<AnalysisAlertMetaData> Alerts(Dictionary<string, object> blob)
+        {
+            return TypeSerializer.DeserializeFromString<List<AnalysisAlertMetaData>>((string)blob["AlertMetaDataList"]);
+        }
+
+        private static MeasurementTO OldMeasurement(string appType, string blob)
+        {
+            return new MeasurementTO { Id = Guid.NewGuid(), ExperimentId = ExpId, AppTypeSearchable = appType, MeasurementType = "Sample", ExperimentName = "Run 9", Blob = blob.DeserializeFromString<Dictionary<string, object>>().SerializeToBytes() };
+        }
+
+        [Fact]
+        public void DsDnaRowsAreImportedAsOneExperiment()
+        {
+            SqlExperimentDetails Row(string type, long minutes, Dictionary<string, object> blob) =>
+                new SqlExperimentDetails { MeasurementId = Guid.NewGuid(), ExperimentId = ExpId, AppType = "NucleicAcid^dsDNA", MeasurementType = type, ExperimentName = "Run 9", Datetime = 638000000000000000 + minutes * 600000000, BlobDictionary = blob };
+            // S1's quant gives the factor 0.5 that scales the deconvolution's average concentration of 50.
+            var s1 = new Dictionary<string, object>
+            {
+                ["WorkflowArgs"] = "{samplename:S1,softwareversion:2.1}",
+                ["quant"] = "<PARAM><GROUP Title=\"Factor\"><RESULT Title=\"Factor\" ResultType=\"Nucleic AcidFactor\" Value=\"0.5\" /></GROUP></PARAM>",
+                ["WibAnalysisResults_Deconvolution"] = "{MeasurementId:" + ExpId + ",HelpStatus:Good,WibSpectra:{PureSpectrum:p,DnaOrRnaSpectrum:c},WibResults:{PureAvrConc:50}}"
+            };
+            var rows = new List<SqlExperimentDetails> { Row("Blank", 0, new Dictionary<string, object> { ["WorkflowArgs"] = "{samplename:Blank}" }), Row("Sample", 1, s1), Row("Sample", 2, new Dictionary<string, object> { ["WorkflowArgs"] = "{samplename:S2}" }) };
+
+            Assert.True(new DataViewerImporter(_engine).Import(rows));
+
+            var cmd = Assert.Single(_engine.Experiments).Value;
+            Assert.Equal("Run 9", cmd.experiment.ExperimentName);
+            Assert.Equal(new[] { "Blank", "S1", "S2" }, cmd.MeasurementCmds.Select(c => c.MeasurementTO.SampleName));
+            var alert = Assert.Single(Alerts(cmd.MeasurementCmds[1].MeasurementTO.Blob.DeserializeDictionaryFromBytes()));
+            Assert.Equal(AnalysisMetaDataType.Complex, alert.MetaDataType);
+            Assert.Equal("25", alert.DeconvolutionResults[0].Results["DnaCorrectedCon"]);
+            var audit = Assert.Single(_audit.AuditEvents);
+            Assert.Equal(AuditEventId.DataAdded, audit.Id);
+            Assert.Equal("Experiment", audit.ObjectName);
+        }
+
+        [Fact]
+        public void OldExperimentIsConvertedAndImportedAgain()
+        {
+            Measurement Stored(string type, string blob) =>
+                new Measurement { Id = Guid.NewGuid(), ExperimentId = ExpId, MeasurementType = type, SampleName = type, BlobDictionary = blob.DeserializeFromString<Dictionary<string, object>>() };
+            var exp = new Experiment { Id = ExpId, ExperimentName = "Run 9", ApplicationType = "NucleicAcid", ApplicationSubType = "dsDNA", Measurements = new List<Measurement> { Stored("Blank", "{}"), Stored("Sample", "{WibAnalysisResults_Purity_260_230:" + Purity + "}") } };
+            Assert.False(Validater.IsConvertedExperiment(exp));
+
+            Assert.Same(exp, new DataViewerImporter(_engine).ConvertMeasurement(exp));
+
+            Assert.True(Validater.IsConvertedExperiment(exp));
+            var sample = _engine.Experiments[ExpId].MeasurementCmds.Single(c => c.MeasurementTO.MeasurementType == "Sample").MeasurementTO;
+            Assert.Equal("A260A230", Assert.Single(Alerts(sample.Blob.DeserializeDictionaryFromBytes())).WibMetaData.ComponentName);
+        }
+
+        [Fact]
+        public void OldMeasurementComesOutInTheConvertedLayout()
+        {
+            var old = new List<MeasurementTO> { OldMeasurement("dsDNA", "{WorkflowArgs:{samplename:S1},WibAnalysisResults_Purity_260_280:" + Purity + "}") };
+            Assert.False(Validater.IsConvertedMeasurement(old));
+
+            var converted = new DataViewerImporter(_engine).ConvertMeasurements(old);
+
+            Assert.True(Validater.IsConvertedMeasurement(converted));
+            Assert.Equal(AnalysisMetaDataType.Alert, Assert.Single(Alerts(converted[0].Blob.DeserializeDictionaryFromBytes())).MetaDataType);
+            Assert.Same(converted[0], Assert.Single(_engine.Measurements).MeasurementTO);
+            Assert.Equal("Measurement", Assert.Single(_audit.AuditEvents).ObjectName);
+        }
+
+        [Fact]
+        public void CustomProteinsOfABatchAreRegisteredEachUnderItsOwnMethod()
+        {
+            var batch = new List<MeasurementTO>
+            {
+                OldMeasurement("OtherProteinE1", "{WorkflowArgs:{samplename:P1,customproteinname:Prot A,sampletype:OtherProteinE1,extcoef:6.7}}"),
+                OldMeasurement("OtherProteinE1", "{WorkflowArgs:{samplename:P2,customproteinname:Prot B,sampletype:OtherProteinEmw,e1000:43.8,mw:66.4}}")
+            };
+
+            new DataViewerImporter(_engine).ConvertMeasurements(batch);
+
+            Assert.Equal(new[] { "Mass", "Molar" }, _engine.ProteinMethods.Values.OrderBy(p => p.Name).Select(p => p.ProteinSubType));
+        }
+    }
+}
