@@ -15,6 +15,7 @@ using Xunit;
 
 namespace Pegasus.Client.Core.Domain.Tests
 {
+    [Collection("GlobalSettings")]
     public class SqlImporterTests
     {
         private static readonly Guid ExpId = new Guid("22222222-2222-2222-2222-222222222222");

@@ -1,9 +1,12 @@
 // Stand-in for the data engine (a server of this product that holds the experiments, reached through
-// IDataEngineClient): it keeps what it is sent, so that a caller can read back what was imported.
+// IDataEngineClient): it keeps what it is sent, so that a caller can read back what was imported, and answers
+// export requests with lines computed from what it holds.
 using System;
 using System.Collections.Generic;
+using CommonServiceLocator;
 using Pegasus.Client.Core.Messaging;
 using Pegasus.Common.Contracts.DataEngine;
+using Prism.Events;
 
 namespace DataEngine
 {
@@ -42,11 +45,28 @@ namespace DataEngine
         }
 
         /// <summary>
-        /// Not served yet: the export issue (issue 10) fills it.
+        /// Answers on the event aggregator of the service locator with the lines of each requested export type,
+        /// computed from the held experiment; an experiment it does not hold gets a "failed -" line instead.
         /// </summary>
         public void Export(ExportDataParameter parameter)
         {
-            throw new NotImplementedException();
+            ExperimentImportCommand experiment;
+            Experiments.TryGetValue(Guid.Parse(parameter.ExperimentId), out experiment);
+            var exported = new ExportedEvent
+            {
+                CorrelationId = parameter.CorrelationId,
+                IsExported = true,
+                ExportedData = new Dictionary<string, List<string>>(),
+                IndividualFilenames = new List<string>()
+            };
+            foreach (var exportType in parameter.ExportTypes)
+            {
+                exported.ExportedData[exportType] = experiment == null
+                    ? new List<string> { $"Export of experiment {parameter.ExperimentId} failed - the data engine does not hold it." }
+                    : ExportLines.Compute(exportType, experiment, exported.IndividualFilenames);
+            }
+
+            ServiceLocator.Current.TryResolve<IEventAggregator>().GetEvent<PubSubEvent<IExportedEvent>>().Publish(exported);
         }
     }
 }
