@@ -14,17 +14,14 @@ using Pegasus.Client.Core.Messaging;
 using Pegasus.Common.Contracts.DataEngine;
 using Pegasus.Common.Utilities;
 using Prism.Events;
-using SecurityService;
 using Xunit;
 
 namespace Pegasus.Client.Core.Domain.Tests
 {
-    [Collection("GlobalSettings")]
-    public class ExporterTests
+    public class ExporterTests : ImporterTests
     {
         private static readonly Guid ExpId = new Guid("aaaaaaaa-0000-0000-0000-000000000002");
         private readonly IEventAggregator _eventAggregator = new EventAggregator();
-        private readonly DataEngineClient _engine = new DataEngineClient();
         private readonly string _folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
 
         private class Locator : ServiceLocatorImplBase
@@ -44,7 +41,6 @@ namespace Pegasus.Client.Core.Domain.Tests
 
         public ExporterTests()
         {
-            GlobalSettings.SecurityService = new AuditTrailSecurityService();
             var locator = new Locator();
             locator.Services[typeof(IEventAggregator)] = _eventAggregator;
             locator.Services[typeof(IDataEngineClient)] = _engine;
@@ -101,6 +97,12 @@ namespace Pegasus.Client.Core.Domain.Tests
             Assert.True(Validater.IsSQLChecksumValid(sql));
             var engine = new DataEngineClient();
             Assert.Equal(ExpId, new SqlImporter(engine).Import(sql));
+            Assert.Equal(Held(_engine), Held(engine));
+
+            var ned = files.Single(f => f.EndsWith(".ned"));
+            Assert.True(Validater.ValidateDataHash(ned));
+            engine = new DataEngineClient();
+            Assert.Equal(ExpId, new NedImporter(engine).Import(ned));
             Assert.Equal(Held(_engine), Held(engine));
         }
 
