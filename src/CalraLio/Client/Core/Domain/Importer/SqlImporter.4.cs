@@ -814,8 +814,8 @@ namespace CalraLio.Client.Core.Domain.Importer
                                                     {
                                                         var species = dicWorkflowArgs["SelectedSpecies"].ToString();
                                                         // Mirrors SelectedSpecies under the current key
-                                                        // Species. Add throws if Species is already present.
-                                                        dicWorkflowArgs.Add("Species", species);
+                                                        // Species, also when a re-imported export already has it.
+                                                        dicWorkflowArgs["Species"] = species;
                                                     }
 
                                                     // Stored back as a re-serialized string, so the
