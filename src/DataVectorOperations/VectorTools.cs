@@ -6,9 +6,9 @@ namespace DataVectorOperations
     {
         /// <summary>
         /// Gives the vector's value at the wavelength, interpolated linearly between the two nearest
-        /// points. Returns false, with NaN, when the wavelength lies outside the vector.
+        /// points; NaN when the wavelength lies outside the vector.
         /// </summary>
-        public static bool ExtractElement(IDataVector vector, double wavelength, out double value)
+        public static void ExtractElement(IDataVector vector, double wavelength, out double value)
         {
             var x = vector.Wavelengths;
             var y = vector.Values;
@@ -17,18 +17,17 @@ namespace DataVectorOperations
                 if (x[i] == wavelength)
                 {
                     value = y[i];
-                    return true;
+                    return;
                 }
 
                 if (i > 0 && (x[i - 1] - wavelength) * (x[i] - wavelength) < 0)
                 {
                     value = y[i - 1] + (y[i] - y[i - 1]) * (wavelength - x[i - 1]) / (x[i] - x[i - 1]);
-                    return true;
+                    return;
                 }
             }
 
             value = double.NaN;
-            return false;
         }
     }
 }

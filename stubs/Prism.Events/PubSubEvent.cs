@@ -8,7 +8,6 @@ namespace Prism.Events
     public enum ThreadOption
     {
         PublisherThread,
-        UIThread,
         BackgroundThread
     }
 

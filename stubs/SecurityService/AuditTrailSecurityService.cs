@@ -1,5 +1,5 @@
 // Stand-in for the client's security service (sign-in and audit trail, a service of this product that is not rebuilt here):
-// it records the audit events it is given, so that a caller can read them back.
+// it records the id, tags and object name of each audit event it is given, so that a caller can read them back.
 using System;
 using System.Collections.Generic;
 using SecurityInterfaces;
@@ -11,11 +11,7 @@ namespace SecurityService
         public class AuditEvent
         {
             public AuditEventId Id { get; set; }
-            public AuditEventCategory Category { get; set; }
-            public AuditEventSeverity Severity { get; set; }
             public List<string> Tags { get; set; }
-            public string NewValue { get; set; }
-            public Guid Guid { get; set; }
             public string ObjectName { get; set; }
         }
 
@@ -25,7 +21,7 @@ namespace SecurityService
         {
             lock (AuditEvents)
             {
-                AuditEvents.Add(new AuditEvent { Id = id, Category = category, Severity = severity, Tags = tags, NewValue = newValue, Guid = guid, ObjectName = objectName });
+                AuditEvents.Add(new AuditEvent { Id = id, Tags = tags, ObjectName = objectName });
             }
         }
     }

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using DataStorage.SharedObjects;
 
@@ -5,12 +6,12 @@ namespace Pegasus.Client.Core.ViewObjects
 {
     public class ChemometricSpectralData : SpectralDataInfo
     {
-        public ChemometricMethodParametersInfo MethodParametersInfo { get; set; }
-
         /// <summary>
         /// The result of each method component, in the order added; null where none was found.
         /// </summary>
-        public List<KeyValuePair<string, double?>> Results { get; } = new List<KeyValuePair<string, double?>>();
+        private readonly List<double?> _results = new List<double?>();
+
+        public ChemometricMethodParametersInfo MethodParametersInfo { get; set; }
 
         /// <summary>
         /// The values shown for the results: each rounded to 3 decimals, or null.
@@ -19,15 +20,15 @@ namespace Pegasus.Client.Core.ViewObjects
 
         public void AddResult(string componentName, double? value)
         {
-            Results.Add(new KeyValuePair<string, double?>(componentName, value));
+            _results.Add(value);
         }
 
         public void PopulateQuantResultValues()
         {
             QuantResultValues.Clear();
-            foreach (var result in Results)
+            foreach (var result in _results)
             {
-                QuantResultValues.Add(result.Value.HasValue ? (object)System.Math.Round(result.Value.Value, 3) : null);
+                QuantResultValues.Add(result.HasValue ? (object)Math.Round(result.Value, 3) : null);
             }
         }
     }
