@@ -18,12 +18,24 @@ namespace ParamObj
 
         public List<IReportable> SubComponents { get; } = new List<IReportable>();
 
-        public int GetReportParamCount() => 1;
+        public int GetReportParamCount()
+        {
+            return 1;
+        }
 
-        public Type GetReportParamType(int index) => Value?.GetType();
+        public Type GetReportParamType(int index)
+        {
+            return Value?.GetType();
+        }
 
-        public string GetReportParamName(int index) => Title;
+        public string GetReportParamName(int index)
+        {
+            return Title;
+        }
 
-        public object GetReportParamValue(int index) => Value;
+        public object GetReportParamValue(int index)
+        {
+            return Value;
+        }
     }
 }

@@ -13,14 +13,29 @@ namespace ParamObj
 
         public List<IReportable> SubComponents { get; } = new List<IReportable>();
 
-        public List<IReportable> QuantElements => SubComponents;
+        public List<IReportable> QuantElements
+        {
+            get { return SubComponents; }
+        }
 
-        public int GetReportParamCount() => 0;
+        public int GetReportParamCount()
+        {
+            return 0;
+        }
 
-        public Type GetReportParamType(int index) => throw new ArgumentOutOfRangeException(nameof(index));
+        public Type GetReportParamType(int index)
+        {
+            throw new ArgumentOutOfRangeException(nameof(index));
+        }
 
-        public string GetReportParamName(int index) => throw new ArgumentOutOfRangeException(nameof(index));
+        public string GetReportParamName(int index)
+        {
+            throw new ArgumentOutOfRangeException(nameof(index));
+        }
 
-        public object GetReportParamValue(int index) => throw new ArgumentOutOfRangeException(nameof(index));
+        public object GetReportParamValue(int index)
+        {
+            throw new ArgumentOutOfRangeException(nameof(index));
+        }
     }
 }

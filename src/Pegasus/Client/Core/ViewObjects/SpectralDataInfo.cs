@@ -60,7 +60,10 @@ namespace Pegasus.Client.Core.ViewObjects
         /// <summary>
         /// Where the sample was measured: "Cuvette" or "Pedestal".
         /// </summary>
-        public string Location => UseCuvette ? "Cuvette" : "Pedestal";
+        public string Location
+        {
+            get { return UseCuvette ? "Cuvette" : "Pedestal"; }
+        }
 
         public bool UseCuvette { get; set; }
 
