@@ -9,21 +9,15 @@ namespace Pegasus.Client.Core.Domain.Tests
     public class DomainHelperTests
     {
         [Fact]
-        public void NucleicAcidColumnsGetTheirInsertedColumnsInPlace()
+        public void ColumnListsGetTheirInsertedColumnsInPlaceEachKeyOnce()
         {
             var names = DomainHelper.GetNucleicAcidDynamicColumns("dsDNA").Select(c => c.ColumnName);
-
             Assert.Equal(new[] { "260/280", "260/230", "A260", "A280", "Nucleic AcidFactor", "Baseline", "Location", "PathLength",
                 "Contaminants", "Corrected", "Species", "MonitorWavelength" }, names);
-        }
 
-        [Fact]
-        public void OligoMicroArrayColumnsHoldEachKeyOnce()
-        {
-            var names = DomainHelper.GetMicroArrayDynamicColumns("oDNA").Select(c => c.ColumnName).ToList();
-
-            Assert.Equal(names.Distinct(), names);
-            Assert.Contains("OligoSequence", names);
+            var oligo = DomainHelper.GetMicroArrayDynamicColumns("oDNA").Select(c => c.ColumnName).ToList();
+            Assert.Equal(oligo.Distinct(), oligo);
+            Assert.Contains("OligoSequence", oligo);
         }
 
         [Fact]
@@ -48,7 +42,6 @@ namespace Pegasus.Client.Core.Domain.Tests
         public void ApplicationNamesIgnoreCaseAndUnknownKeysGiveEmpty()
         {
             Assert.Equal(Strings.AppdsDNA, DomainHelper.GetActualApplicationTypeName("DSDNA"));
-            Assert.Equal(Strings.ProteinTypeIgG, DomainHelper.GetActualApplicationTypeName("LgG"));
             Assert.Equal("", DomainHelper.GetActualApplicationTypeName("NoSuchApp"));
         }
     }

@@ -8,17 +8,12 @@ namespace Pegasus.Client.Core.Domain.Tests
         private const string Key = "0123456789abcdef0123456789abcdef";
 
         [Fact]
-        public void EncryptedTextDecryptsToTheOriginal()
+        public void EncryptedTextDecryptsToTheOriginalAndPlainIdguidTextPassesThrough()
         {
             var cipher = EncryptionDecryptionWithAes.EncryptString(Key, "experiment:{Name:Run 1}");
 
             Assert.NotEqual("experiment:{Name:Run 1}", cipher);
             Assert.Equal("experiment:{Name:Run 1}", EncryptionDecryptionWithAes.DecryptString(Key, cipher));
-        }
-
-        [Fact]
-        public void PlainIdguidTextPassesThrough()
-        {
             Assert.Equal("idguid:1\r\nx", EncryptionDecryptionWithAes.DecryptString(Key, "idguid:1\r\nx"));
         }
     }
