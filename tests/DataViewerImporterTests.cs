@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using CalraLio.Client.Core.Domain.Importer;
 using CalraLio.Client.Core.Domain.Importer.Model;
-using NServiceKit.Text;
 using Pegasus.Backend.Core.DataObjects;
 using Pegasus.Common.Contracts.AnalysisEngine;
 using Pegasus.Common.Contracts.Instrument.TransferObjects;
@@ -18,11 +17,6 @@ namespace Pegasus.Client.Core.Domain.Tests
         private static readonly Guid ExpId = new Guid("5a5a5a5a-0000-4000-8000-000000000009");
 
         private const string Purity = "{MeasurementId:5a5a5a5a-0000-4000-8000-000000000009,HelpStatus:WarningBelowLimit,Ratio:1.5}";
-
-        private static List<AnalysisAlertMetaData> Alerts(Dictionary<string, object> blob)
-        {
-            return TypeSerializer.DeserializeFromString<List<AnalysisAlertMetaData>>((string)blob["AlertMetaDataList"]);
-        }
 
         private static MeasurementTO OldMeasurement(string appType, string blob)
         {
@@ -48,7 +42,7 @@ namespace Pegasus.Client.Core.Domain.Tests
             var cmd = Assert.Single(_engine.Experiments).Value;
             Assert.Equal("Run 9", cmd.experiment.ExperimentName);
             Assert.Equal(new[] { "Blank", "S1", "S2" }, cmd.MeasurementCmds.Select(c => c.MeasurementTO.SampleName));
-            var alert = Assert.Single(Alerts(cmd.MeasurementCmds[1].MeasurementTO.Blob.DeserializeDictionaryFromBytes()));
+            var alert = Assert.Single(Alerts(cmd.MeasurementCmds[1].MeasurementTO));
             Assert.Equal(AnalysisMetaDataType.Complex, alert.MetaDataType);
             Assert.Equal("25", alert.DeconvolutionResults[0].Results["DnaCorrectedCon"]);
             var audit = Assert.Single(_audit.AuditEvents);
@@ -67,8 +61,8 @@ namespace Pegasus.Client.Core.Domain.Tests
             Assert.Same(exp, new DataViewerImporter(_engine).ConvertMeasurement(exp));
 
             Assert.True(Validater.IsConvertedExperiment(exp));
-            var sample = _engine.Experiments[ExpId].MeasurementCmds.Single(c => c.MeasurementTO.MeasurementType == "Sample").MeasurementTO;
-            Assert.Equal("A260A230", Assert.Single(Alerts(sample.Blob.DeserializeDictionaryFromBytes())).WibMetaData.ComponentName);
+            var sample = Measurements(ExpId).Single(m => m.MeasurementType == "Sample");
+            Assert.Equal("A260A230", Assert.Single(Alerts(sample)).WibMetaData.ComponentName);
         }
 
         [Fact]
@@ -80,7 +74,7 @@ namespace Pegasus.Client.Core.Domain.Tests
             var converted = new DataViewerImporter(_engine).ConvertMeasurements(old);
 
             Assert.True(Validater.IsConvertedMeasurement(converted));
-            Assert.Equal(AnalysisMetaDataType.Alert, Assert.Single(Alerts(converted[0].Blob.DeserializeDictionaryFromBytes())).MetaDataType);
+            Assert.Equal(AnalysisMetaDataType.Alert, Assert.Single(Alerts(converted[0])).MetaDataType);
             Assert.Same(converted[0], Assert.Single(_engine.Measurements).MeasurementTO);
             Assert.Equal("Measurement", Assert.Single(_audit.AuditEvents).ObjectName);
         }

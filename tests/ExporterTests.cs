@@ -20,7 +20,6 @@ namespace Pegasus.Client.Core.Domain.Tests
 {
     public class ExporterTests : ImporterTests
     {
-        private static readonly Guid ExpId = new Guid("aaaaaaaa-0000-0000-0000-000000000002");
         private readonly IEventAggregator _eventAggregator = new EventAggregator();
         private readonly string _folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
 
@@ -46,7 +45,7 @@ namespace Pegasus.Client.Core.Domain.Tests
             locator.Services[typeof(IDataEngineClient)] = _engine;
             ServiceLocator.SetLocatorProvider(() => locator);
             Directory.CreateDirectory(_folder);
-            new SqlImporter(_engine).Import(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "ExportExperiment.sql"));
+            new SqlImporter(_engine).Import(DataFile("sample.sql"));
         }
 
         private DataExporter Exporter(params string[] experimentNames)
@@ -54,7 +53,7 @@ namespace Pegasus.Client.Core.Domain.Tests
             return new DataExporter
             {
                 LocalPath = _folder,
-                Experiments = experimentNames.Select(name => new ExperimentDetails { ExperimentId = ExpId, ExperimentName = name }).ToList()
+                Experiments = experimentNames.Select(name => new ExperimentDetails { ExperimentId = SampleId, ExperimentName = name }).ToList()
             };
         }
 
@@ -63,7 +62,7 @@ namespace Pegasus.Client.Core.Domain.Tests
         /// </summary>
         private static string Held(DataEngineClient engine)
         {
-            var cmd = engine.Experiments[ExpId];
+            var cmd = engine.Experiments[SampleId];
             cmd.experiment.CorrelationId = Guid.Empty;
             return cmd.experiment.SerializeToString() + cmd.tagCmd.Tags.SerializeToString() + cmd.MeasurementCmds.Select(c => c.MeasurementTO).ToList().SerializeToString();
         }
@@ -96,13 +95,13 @@ namespace Pegasus.Client.Core.Domain.Tests
             var sql = files.Single(f => f.EndsWith(".sql"));
             Assert.True(Validater.IsSQLChecksumValid(sql));
             var engine = new DataEngineClient();
-            Assert.Equal(ExpId, new SqlImporter(engine).Import(sql));
+            Assert.Equal(SampleId, new SqlImporter(engine).Import(sql));
             Assert.Equal(Held(_engine), Held(engine));
 
             var ned = files.Single(f => f.EndsWith(".ned"));
             Assert.True(Validater.ValidateDataHash(ned));
             engine = new DataEngineClient();
-            Assert.Equal(ExpId, new NedImporter(engine).Import(ned));
+            Assert.Equal(SampleId, new NedImporter(engine).Import(ned));
             Assert.Equal(Held(_engine), Held(engine));
         }
 

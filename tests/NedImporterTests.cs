@@ -1,14 +1,11 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using CalraLio.Client.Core.Domain.Importer;
 using CalraLio.Client.Core.Domain.Importer.Model;
-using NServiceKit.Text;
 using Pegasus.Client.Core.Domain.DataShuffle;
 using Pegasus.Client.Core.Infrastructure;
 using Pegasus.Common.Contracts.AnalysisEngine;
-using Pegasus.Common.Utilities;
 using SecurityInterfaces;
 using Xunit;
 
@@ -29,21 +26,20 @@ namespace Pegasus.Client.Core.Domain.Tests
         public void NedFileIsImportedWithItsMeasurementsTagsAndSignature(bool encrypted)
         {
             // The first measurement line belongs to another experiment: it is not imported and its id is not returned.
-            var text = "idguid:" + ExpId + "\r\ntags:[{Name:projA}]\r\n"
+            // The repeated tag is sent once; the unset measurement times are filled from the experiment's.
+            var text = "idguid:" + ExpId + "\r\ntags:[{Name:projA},{Name:projA}]\r\n"
                 + "experiment:{Id:" + ExpId + ",ExperimentName:Run 1,ApplicationType:NucleicAcid,ApplicationSubType:dsDNA,StartTime:2024-01-01T09:00:00Z,EndTime:2024-01-01T10:00:00Z}\r\n"
                 + "measurement:{Id:" + Guid.NewGuid() + ",ExperimentId:" + Guid.NewGuid() + ",MeasurementType:Sample,SampleName:X}\r\n"
                 + "measurement:{Id:" + Guid.NewGuid() + ",ExperimentId:" + ExpId + ",MeasurementType:Blank,SampleName:Blank}\r\n"
                 + "measurement:{Id:" + Guid.NewGuid() + ",ExperimentId:" + ExpId + ",MeasurementType:Sample,SampleName:S1}\r\n"
                 + "signatures:[{Id:" + Guid.NewGuid() + ",Signer:Ann,Reason:Approved,SignedTime:2024-01-01T11:00:00Z}]\r\n";
-            var path = Path.GetTempFileName();
-            File.WriteAllText(path, encrypted ? EncryptionDecryptionWithAes.EncryptString(GlobalSettings.AesKey, text) : text);
+            var path = TempFile(encrypted ? EncryptionDecryptionWithAes.EncryptString(GlobalSettings.AesKey, text) : text);
 
-            var id = new NedImporter(_engine).Import(path);
-            File.Delete(path);
+            Assert.Equal(ExpId, new NedImporter(_engine).Import(path));
 
-            Assert.Equal(ExpId, id);
             var cmd = Assert.Single(_engine.Experiments).Value;
             Assert.Equal("Run 1", cmd.experiment.ExperimentName);
+            Assert.Equal(cmd.experiment.StartTime.ToLocalTime(), cmd.experiment.FirstMeasurementTime);
             Assert.Equal(new[] { "Blank", "S1" }, cmd.MeasurementCmds.Select(c => c.MeasurementTO.SampleName));
             Assert.Equal(new[] { "projA" }, cmd.tagCmd.Tags);
             var signature = Assert.Single(cmd.SignatureImportCmds);
@@ -61,10 +57,9 @@ namespace Pegasus.Client.Core.Domain.Tests
 
             Assert.True(new NedImporter(_engine).Import(new List<SqlExperimentDetails> { Row("NucleicAcid^dsDNA", "Blank", "{WorkflowArgs:{samplename:Blank}}"), sample }));
 
-            var measurements = _engine.Experiments[ExpId].MeasurementCmds.Select(c => c.MeasurementTO).ToList();
+            var measurements = Measurements(ExpId);
             Assert.Equal(new[] { "Blank", "S1" }, measurements.Select(m => m.SampleName));
-            var alerts = TypeSerializer.DeserializeFromString<List<AnalysisAlertMetaData>>((string)measurements[1].Blob.DeserializeDictionaryFromBytes()["AlertMetaDataList"]);
-            var alert = Assert.Single(alerts);
+            var alert = Assert.Single(Alerts(measurements[1]));
             Assert.Equal("A260A280", alert.WibMetaData.ComponentName);
             Assert.Equal("WarningBelowLimit", alert.WibMetaData.HelpStatus);
             Assert.Equal(AnalysisMetaDataType.Alert, alert.MetaDataType);

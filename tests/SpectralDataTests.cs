@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Threading;
-using Pegasus.Backend.Core.DataObjects;
 using Pegasus.Client.Core.Domain.DataExtraction;
 using Pegasus.Client.Core.Infrastructure;
 using Pegasus.Client.Core.Resources.Localization;

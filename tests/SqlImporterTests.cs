@@ -7,58 +7,41 @@ using CalraLio.Client.Core.Domain.Importer.Model;
 using Pegasus.Common.Contracts.Instrument.TransferObjects;
 using Pegasus.Common.Utilities;
 using SecurityInterfaces;
-using SQLite;
 using Xunit;
 
 namespace Pegasus.Client.Core.Domain.Tests
 {
     public class SqlImporterTests : ImporterTests
     {
-        private static readonly Guid ExpId = new Guid("22222222-2222-2222-2222-222222222222");
-
-        private static string DataFile(string name)
-        {
-            return Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", name);
-        }
-
         private static Dictionary<string, object> Blob(MeasurementTO measurement)
         {
             return measurement.Blob.DeserializeDictionaryFromBytes();
         }
 
-        private List<MeasurementTO> Measurements(Guid experimentId)
-        {
-            return _engine.Experiments[experimentId].MeasurementCmds.Select(c => c.MeasurementTO).ToList();
-        }
-
-        /// <summary>
-        /// DsDnaExperiment.sql: a blank at 638000000000000000 ticks, samples S1 and S2 one and two minutes later,
-        /// both in one replicate group, S1 tagged "Lab 1|DNA"; and a chemometrics measurement of another experiment.
-        /// </summary>
-        private void AssertDsDnaExperimentImported()
+        private void AssertSampleExperimentImported()
         {
             var cmd = Assert.Single(_engine.Experiments).Value;
-            Assert.Equal("Exp 1", cmd.experiment.ExperimentName);
-            Assert.Equal(new DateTime(638000000000000000).ToLocalTime(), cmd.experiment.StartTime);
-            Assert.Equal(new DateTime(638000000600000000).ToLocalTime(), cmd.experiment.FirstMeasurementTime);
-            Assert.Equal(new DateTime(638000001200000000).ToLocalTime(), cmd.experiment.EndTime);
+            Assert.Equal("Exp 2", cmd.experiment.ExperimentName);
+            Assert.Equal(new DateTime(638100000000000000).ToLocalTime(), cmd.experiment.StartTime);
+            Assert.Equal(new DateTime(638100000600000000).ToLocalTime(), cmd.experiment.FirstMeasurementTime);
+            Assert.Equal(new DateTime(638100001200000000).ToLocalTime(), cmd.experiment.EndTime);
             Assert.Equal(2, cmd.experiment.MeasurementCount);
             Assert.Equal(3, cmd.MeasurementCmds.Count);
-            Assert.Equal(new[] { "Lab 1", "DNA" }, cmd.tagCmd.Tags);
-            Assert.All(Measurements(ExpId).Where(m => m.MeasurementType == "Sample"), m => Assert.Equal("49.25", Blob(m)["ReplicateAverage"]));
+            Assert.Equal(new[] { "Lab 2", "DNA" }, cmd.tagCmd.Tags);
+            Assert.All(Measurements(SampleId).Where(m => m.MeasurementType == "Sample"), m => Assert.Equal("49.25", Blob(m)["ReplicateAverage"]));
 
             var audit = Assert.Single(_audit.AuditEvents);
             Assert.Equal(AuditEventId.ExperimentImportAudited, audit.Id);
-            Assert.Equal("Exp 1", audit.Tags[2]);
+            Assert.Equal("Exp 2", audit.Tags[2]);
         }
 
         [Fact]
         public void SqlExportIsImportedIntoTheDataEngine()
         {
-            Assert.Equal(ExpId, new SqlImporter(_engine).Import(DataFile("DsDnaExperiment.sql")));
+            Assert.Equal(SampleId, new SqlImporter(_engine).Import(DataFile("sample.sql")));
 
-            AssertDsDnaExperimentImported();
-            var s1 = Measurements(ExpId).Single(m => m.SampleName == "S1");
+            AssertSampleExperimentImported();
+            var s1 = Measurements(SampleId).Single(m => m.SampleName == "S1");
             Assert.Contains("Species:Human", (string)Blob(s1)["WorkflowArgs"]);
             Assert.Equal(1000, s1.LongestPedestalPathlength);
         }
@@ -66,36 +49,34 @@ namespace Pegasus.Client.Core.Domain.Tests
         [Fact]
         public void InstrumentDatabaseRowsAreImportedLikeTheirExport()
         {
-            using (var conn = new SQLiteConnection(":memory:"))
+            using (var conn = InstrumentDatabase())
             {
-                SQLitePCL.raw.sqlite3_exec(conn.Handle, File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "InstrumentDatabase.sql")));
-                SQLitePCL.raw.sqlite3_exec(conn.Handle, string.Join("\n", File.ReadAllLines(DataFile("DsDnaExperiment.sql")).Where(l => !l.StartsWith("#"))));
-
-                Assert.True(new SqlImporter(_engine).Import(SqliteHelper.GetSqlExperimentDetailsByExperimentId(conn, ExpId)));
+                Assert.True(new SqlImporter(_engine).Import(SqliteHelper.GetSqlExperimentDetailsByExperimentId(conn, SampleId)));
             }
 
-            AssertDsDnaExperimentImported();
+            AssertSampleExperimentImported();
         }
 
         [Fact]
         public void FileWithoutMeasurementsImportsNothing()
         {
-            var path = Path.GetTempFileName();
-            File.WriteAllLines(path, File.ReadAllLines(DataFile("DsDnaExperiment.sql")).Where(l => !l.Contains("INTO Measurement")));
+            var path = TempFile(string.Join("\n", File.ReadAllLines(DataFile("sample.sql")).Where(l => !l.Contains("INTO Measurement"))));
 
             Assert.Equal(Guid.Empty, new SqlImporter(_engine).Import(path));
             Assert.Empty(_engine.Experiments);
         }
 
         [Fact]
-        public void RepeatedKeysDoNotStopTheImport()
+        public void OtherApplicationsFollowTheirOwnRules()
         {
-            // Two heater runs with the same pathlength spectrum (the older one is kept), and a standard already flagged as one.
+            // Two heater runs with the same pathlength spectrum (the older one is kept), a standard already flagged as one,
+            // and a chemometrics experiment, which is not imported.
             new SqlImporter(_engine).Import(DataFile("RepeatedKeys.sql"));
 
             var pv = Measurements(new Guid("99999999-9999-9999-9999-999999999901")).Single(m => m.SampleName == "PV1");
             Assert.Equal("{4:1,5:1 mm,6:1}", Blob(pv)["PcMeasureDiagnosticsPV.MeasurePV.1000d"]);
             Assert.Equal("Sample", Measurements(new Guid("99999999-9999-9999-9999-999999999902")).Single().MeasurementType);
+            Assert.Equal(2, _engine.Experiments.Count);
 
             // A custom method with formula has no quant results or group data to share.
             var formula = new SqlExperimentDetails { MeasurementId = Guid.NewGuid(), ExperimentId = Guid.NewGuid(), AppType = "UVVis^Customs", MeasurementType = "Sample", MeasurementBlobStr = "{WorkflowArgs:{samplename:F1}}", ExperimentName = "Formula 1" };
