@@ -47,10 +47,11 @@ namespace Pegasus.Client.Core.Domain.Tests
         }
 
         [Fact]
-        public void ProteinExperimentWithPurityResultsButNoAlertsIsNotConverted()
+        public void BlobChecksRefuseAMalformedVectorAndAProteinExperimentWithPurityResultsButNoAlerts()
         {
-            var measurement = new Measurement { BlobDictionary = new Dictionary<string, object> { { "WibAnalysisResults_Purity_260_280", "x" } } };
+            Assert.Throws<FormatException>(() => Validater.ValidateBlobData(new Dictionary<string, object> { { "IDataVector", "{1:abc}" } }));
 
+            var measurement = new Measurement { BlobDictionary = new Dictionary<string, object> { { "WibAnalysisResults_Purity_260_280", "x" } } };
             Assert.False(Validater.IsConvertedExperiment(new Experiment { ApplicationSubType = "Bsa", Measurements = new List<Measurement> { measurement } }));
         }
     }

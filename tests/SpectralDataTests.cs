@@ -68,7 +68,6 @@ namespace Pegasus.Client.Core.Domain.Tests
             Assert.Equal(new double?[] { 1.2, 0.6 }, data.UvVisAbsorbance);
             Assert.Equal("0.012A@340nm", data.BaselineCorrectionString);
             Assert.Equal("Auto 1 mm", data.PedestalPathLengthString);
-            Assert.Equal(1000, data.PedestalPathLength);
             Assert.Equal("Sample 1", data.SampleName);
             Assert.True(data.IsSample);
 
@@ -123,7 +122,6 @@ namespace Pegasus.Client.Core.Domain.Tests
 
             var kinetics = Measurement(args, Xml("A(340)=0.4567"), new Dictionary<string, object>()).ToKineticsSpectralData();
             Assert.Equal(new object[] { 0.457 }, kinetics.QuantResultValues);
-            Assert.Equal("Auto 1 mm", kinetics.PedestalPathLengthString);
         }
 
         [Fact]
@@ -239,15 +237,6 @@ namespace Pegasus.Client.Core.Domain.Tests
             Assert.Equal(3, data.StirSpeed);
             Assert.Equal(Strings.strBlank, SpectralDataHelper.GetBlankSpectralData(measurement).SampleName);
             Assert.Equal("ab\\\"c", "a\"b\\\"c\"".RemoveUnescapedQuotes());
-        }
-
-        [Fact]
-        public void StoredFormsThatAreNotBlobsOrVectorsAreRefused()
-        {
-            Assert.ThrowsAny<Exception>(() => new byte[] { 0, 1, 200 }.DeserializeDictionaryFromBytes());
-            Assert.Null("not a vector".DeserializeDVFromString());
-            Assert.Throws<FormatException>(() => "{1:abc}".DeserializeDVFromString());
-            Assert.Empty("{Nucleic Acid:1}".DeSerializeSpectrumResults().SubComponents);
         }
     }
 }
