@@ -26,7 +26,7 @@ namespace Pegasus.Client.Core.Domain.Tests
         public void NedFileIsImportedWithItsMeasurementsTagsAndSignature(bool encrypted)
         {
             // The first measurement line belongs to another experiment: it is not imported and its id is not returned.
-            // The repeated tag is sent once; the unset measurement times are filled from the experiment's.
+            // The repeated tag is sent once; the unset first-measurement time is filled from the start time.
             var text = "idguid:" + ExpId + "\r\ntags:[{Name:projA},{Name:projA}]\r\n"
                 + "experiment:{Id:" + ExpId + ",ExperimentName:Run 1,ApplicationType:NucleicAcid,ApplicationSubType:dsDNA,StartTime:2024-01-01T09:00:00Z,EndTime:2024-01-01T10:00:00Z}\r\n"
                 + "measurement:{Id:" + Guid.NewGuid() + ",ExperimentId:" + Guid.NewGuid() + ",MeasurementType:Sample,SampleName:X}\r\n"
