@@ -1,12 +1,16 @@
 using CalraLio.Client.Core.Domain.Importer.Model;
 using Pegasus.Backend.Core.DataObjects;
 using Pegasus.Client.Core.Infrastructure;
+using Pegasus.Client.Core.Messaging;
 using Pegasus.Common.Contracts.DataEngine;
 using Pegasus.Common.Contracts.Instrument.TransferObjects;
 using System;
 using System.Collections.Generic;
 using System.Threading;
+using CommonServiceLocator;
+using DataStorage.SharedObjects;
 using NDO.DataStorage;
+using NServiceKit.Text;
 using System.Linq;
 using Pegasus.Common.Utilities;
 

@@ -2,14 +2,18 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
+using System.Xml.Linq;
 using CalraLio.Client.Core.Domain.Importer.Model;
 using NServiceKit.Text;
 using Pegasus.Backend.Core.DataObjects;
 using Pegasus.Client.Core.Domain.DataExtraction;
+using Pegasus.Common.Constants;
 using Pegasus.Common.Contracts.AnalysisEngine;
 using Pegasus.Common.Contracts.DataEngine;
 using Pegasus.Common.Contracts.Instrument.TransferObjects;
 using Pegasus.Common.Utilities;
+using DataStorage.SharedObjects;
+using ParamProperties;
 using CustomMethodParametersInfo = DataStorage.SharedObjects.CustomMethodParametersInfo;
 
 namespace CalraLio.Client.Core.Domain.Importer

@@ -5,28 +5,21 @@ using System.Text.RegularExpressions;
 using System.Threading;
 using CalraLio.Client.Core.Domain.Importer.Model;
 using NServiceKit.Text;
+using Pegasus.Common.Constants;
 using Pegasus.Client.Core.Domain.DataExtraction;
 using Pegasus.Common.Contracts.AnalysisEngine;
 using Pegasus.Common.Contracts.DataEngine;
 using Pegasus.Common.Contracts.Instrument.TransferObjects;
 using CustomMethodParametersInfo = DataStorage.SharedObjects.CustomMethodParametersInfo;
+using Experiment = Pegasus.Backend.Core.DataObjects.Experiment;
 using Pegasus.Common.Utilities;
-using Pegasus.Client.Core.Messaging;
+using Pegasus.Backend.Core.DataObjects;
+using DataVectorInterfaces;
 
 namespace CalraLio.Client.Core.Domain.Importer
 {
     public partial class DataViewerImporter : IImporter
     {
-        IDataEngineClient _dataEngineClient;
-        private string _importedUser = "Instrument";
-        /// <summary>
-        /// The data engine client receives the imported records.
-        /// </summary>
-        public DataViewerImporter(IDataEngineClient dataEngineClient)
-        {
-            _dataEngineClient = dataEngineClient;
-        }
-
         /// <summary>
         /// Converts one experiment's rows from the older database and stores them. An empty list
         /// returns false at once. The result is true only when the experiment survives the switch

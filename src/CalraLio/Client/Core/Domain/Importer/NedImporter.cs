@@ -12,6 +12,7 @@ using System.Text.RegularExpressions;
 using System.Threading;
 using Pegasus.Backend.Core.DataObjects;
 using SecurityInterfaces;
+using NServiceKit.Text;
 using CalraLio.Client.Core.Domain.Importer.Model;
 
 namespace CalraLio.Client.Core.Domain.Importer

@@ -4,12 +4,16 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using DataStorage.SharedObjects;
 using CalraLio.Client.Core.Domain.Importer.Model;
+using Pegasus.Backend.Core.DataObjects;
 using Pegasus.Client.Core.Domain.DataExtraction;
+using Pegasus.Common.Constants;
 using Pegasus.Common.Contracts.AnalysisEngine;
 using Pegasus.Common.Contracts.DataEngine;
 using Pegasus.Common.Utilities;
 using NServiceKit.Text;
 using Pegasus.Common.Contracts.Instrument.TransferObjects;
+using Pegasus.Common.Contracts.Instrument;
+using Pegasus.Backend.Engines.AnalysisEngine;
 using System.Threading;
 
 namespace CalraLio.Client.Core.Domain.Importer

@@ -2,6 +2,7 @@ using Pegasus.Backend.Core.DataObjects;
 using Pegasus.Client.Core.Domain.DataExtraction;
 using Pegasus.Client.Core.Infrastructure;
 using Pegasus.Client.Core.Messaging;
+using Pegasus.Common.Constants;
 using Pegasus.Common.Contracts.DataEngine;
 using Pegasus.Common.Contracts.Instrument.TransferObjects;
 using CalraLio.Client.Core.Domain.Importer.Model;

@@ -5,6 +5,7 @@ using System.Text.RegularExpressions;
 using DataStorage.SharedObjects;
 using NServiceKit.Text;
 using Pegasus.Backend.Interface.DataObjects;
+using Pegasus.Client.Core.Domain;
 using Pegasus.Client.Core.Domain.DataExtraction;
 using CalraLio.Client.Core.Domain.Importer.Model;
 using Pegasus.Client.Core.Infrastructure.ExperimentData;

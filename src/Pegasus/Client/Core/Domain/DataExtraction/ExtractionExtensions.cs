@@ -11,6 +11,7 @@ using Pegasus.Client.Core.ViewObjects;
 using DataStorage.SharedObjects;
 using NServiceKit.Text;
 using System.Globalization;
+using DataStorage.SharedObjects_S;
 using DataVectorOperations;
 using ParamProperties;
 using Pegasus.Common;

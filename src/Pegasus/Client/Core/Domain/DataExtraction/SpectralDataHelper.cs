@@ -1,5 +1,6 @@
 using DataStorage.SharedObjects;
 using Pegasus.Backend.Core.DataObjects;
+using Pegasus.Client.Core.Infrastructure;
 using Pegasus.Client.Core.Resources.Localization;
 using Pegasus.Client.Core.ViewObjects;
 using Pegasus.Common.Contracts.Instrument.TransferObjects;
@@ -9,6 +10,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Globalization;
 using ParamObj;
+using ParamProperties;
 using NServiceKit.Text;
 
 namespace Pegasus.Client.Core.Domain.DataExtraction

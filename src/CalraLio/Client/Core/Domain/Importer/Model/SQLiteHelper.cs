@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Pegasus.Client.Core.Domain.DataExtraction;
+using NServiceKit.Text;
 using SQLite;
 
 namespace CalraLio.Client.Core.Domain.Importer.Model

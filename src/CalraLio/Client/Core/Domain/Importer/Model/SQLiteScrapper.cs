@@ -1,3 +1,4 @@
+using Pegasus.Common.Contracts.Instrument.TransferObjects;
 using System;
 using System.Collections.Generic;
 using System.Linq;
