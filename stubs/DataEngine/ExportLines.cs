@@ -120,9 +120,10 @@ namespace DataEngine
         /// </summary>
         private static List<string> EntryTable(List<MeasurementTO> measurements, string separator, Func<MeasurementTO, Dictionary<string, object>> entries)
         {
-            var names = measurements.SelectMany(m => entries(m).Keys).Distinct().ToList();
+            var entriesOf = measurements.ToDictionary(m => m, entries);
+            var names = entriesOf.Values.SelectMany(e => e.Keys).Distinct().ToList();
             return Table(measurements, separator, new[] { "Sample Name", "Date Time" }.Concat(names),
-                m => new object[] { m.SampleName, Time(m) }.Concat(names.Select(name => entries(m).TryGetValue(name, out var value) ? value : null)));
+                m => new object[] { m.SampleName, Time(m) }.Concat(names.Select(name => entriesOf[m].TryGetValue(name, out var value) ? value : null)));
         }
 
         private static Dictionary<string, object> Blob(MeasurementTO m)
