@@ -9,6 +9,7 @@ using NServiceKit.Text;
 using Pegasus.Client.Core.Resources.Localization;
 using Pegasus.Client.Core.ViewObjects;
 using Pegasus.Common.Utilities;
+using System.Windows;
 
 #endregion
 
