@@ -27,6 +27,7 @@ namespace Pegasus.Client.Core.Domain.Tests
             Assert.Equal(new DateTime(638100001200000000).ToLocalTime(), cmd.experiment.EndTime);
             Assert.Equal(2, cmd.experiment.MeasurementCount);
             Assert.Equal(3, cmd.MeasurementCmds.Count);
+            Assert.All(Measurements(SampleId), m => Assert.Equal("NucleicAcid", m.AppType));
             Assert.Equal(new[] { "Lab 2", "DNA" }, cmd.tagCmd.Tags);
             Assert.All(Measurements(SampleId).Where(m => m.MeasurementType == "Sample"), m => Assert.Equal("49.25", Blob(m)["ReplicateAverage"]));
 

@@ -194,6 +194,9 @@ namespace CalraLio.Client.Core.Domain.Importer
                 sqlMeasurement.AppTypeSearchable = sqlMeasurement.AppSubType;
             }
 
+            // Reading the sub type splits a combined "Type^Sub" AppType, as the .sql rows are split.
+            _ = sqlMeasurement.AppSubType;
+
             MeasurementTO m = new MeasurementTO
             {
                 Id = sqlMeasurement.MeasurementId,
