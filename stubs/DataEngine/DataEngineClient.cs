@@ -46,6 +46,10 @@ namespace DataEngine
 
         public void AddOrUpdateProteinMethod(ProteinMethodData method)
         {
+            if (method.MethodId == Guid.Empty)
+            {
+                method.MethodId = Guid.NewGuid();
+            }
             ProteinMethods[method.MethodId] = method;
         }
 
@@ -56,7 +60,7 @@ namespace DataEngine
 
         /// <summary>
         /// Answers on the event aggregator of the service locator with the lines of each requested export type,
-        /// computed from the held experiment; an experiment it does not hold gets a "failed -" line instead.
+        /// computed from the held experiment; for an experiment it does not hold, IsExported is false and there are no lines.
         /// </summary>
         public void Export(ExportDataParameter parameter)
         {
@@ -65,15 +69,16 @@ namespace DataEngine
             var exported = new ExportedEvent
             {
                 CorrelationId = parameter.CorrelationId,
-                IsExported = true,
+                IsExported = experiment != null,
                 ExportedData = new Dictionary<string, List<string>>(),
                 IndividualFilenames = new List<string>()
             };
-            foreach (var exportType in parameter.ExportTypes)
+            if (experiment != null)
             {
-                exported.ExportedData[exportType] = experiment == null
-                    ? new List<string> { $"Export of experiment {parameter.ExperimentId} failed - the data engine does not hold it." }
-                    : ExportLines.Compute(exportType, experiment, exported.IndividualFilenames);
+                foreach (var exportType in parameter.ExportTypes)
+                {
+                    exported.ExportedData[exportType] = ExportLines.Compute(exportType, experiment, exported.IndividualFilenames);
+                }
             }
 
             ServiceLocator.Current.TryResolve<IEventAggregator>().GetEvent<PubSubEvent<IExportedEvent>>().Publish(exported);

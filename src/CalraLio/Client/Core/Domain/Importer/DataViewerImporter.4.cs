@@ -959,7 +959,6 @@ namespace CalraLio.Client.Core.Domain.Importer
                                         var custom_name = full["customproteinname"].ToString();
                                         proteinMethodData = new ProteinMethodData()
                                         {
-                                            MethodId = Guid.NewGuid(),
                                             Name = custom_name,
                                             Author = _importedUser
                                         };
