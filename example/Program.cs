@@ -51,6 +51,13 @@ namespace Example
                 return 1;
             }
 
+            var extension = Path.GetExtension(args[0]).ToLowerInvariant();
+            if ((extension == ".sql" && !Validater.IsSQLChecksumValid(args[0])) || (extension == ".ned" && !Validater.ValidateDataHash(args[0])))
+            {
+                Console.Error.WriteLine($"Refused: {args[0]} was changed after it was exported (its checksum or hash does not match)");
+                return 1;
+            }
+
             var engine = new DataEngineClient();
             var locator = new Locator();
             locator.Services[typeof(IEventAggregator)] = new EventAggregator();
@@ -60,7 +67,7 @@ namespace Example
             GlobalSettings.ExportExcel = GlobalSettings.ExportTsv = GlobalSettings.ExportIndividualTsv = GlobalSettings.ExportTblTsv = true;
             GlobalSettings.ExportResTsv = GlobalSettings.ExportNed = GlobalSettings.ExportDnaRnaDecon = GlobalSettings.ExportSql = true;
 
-            switch (Path.GetExtension(args[0]).ToLowerInvariant())
+            switch (extension)
             {
                 case ".sql":
                     new SqlImporter(engine).Import(args[0]);
