@@ -1,11 +1,15 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using System.Text;
 using CalraLio.Client.Core.Domain.Importer;
 using CalraLio.Client.Core.Domain.Importer.Model;
 using Pegasus.Backend.Core.DataObjects;
 using Pegasus.Client.Core.Domain.DataShuffle;
 using Pegasus.Client.Core.Infrastructure;
+using Pegasus.Common.Contracts.Instrument.TransferObjects;
+using Pegasus.Common.Utilities;
 using Xunit;
 
 namespace Pegasus.Client.Core.Domain.Tests
@@ -30,7 +34,43 @@ namespace Pegasus.Client.Core.Domain.Tests
                 Assert.Equal(new DateTime(638100001200000000), SqliteHelper.GetSqlMeasurementLastMeasurementTime(conn, SampleId));
                 Assert.Equal(new[] { SampleId }, SqliteHelper.GetExpIdList(conn));
                 Assert.Equal("SN0002", SqliteHelper.GetSqlExperimentList(conn).Single().SerialNumber);
+
+                // GroupData and Tags carry ids of their own: the joins name whose column they filter on.
+                Assert.Equal(3, SqliteHelper.GetSqlExperimentDetailsByExperimentId(conn, SampleId).Count);
+                Assert.Equal("REPLICATES", Assert.Single(SqliteHelper.GetSqliteGroupsByMeasurementId(conn, new Guid("aaaaaaaa-0000-0000-0000-000000000102"))).GroupKey);
             }
+        }
+
+        [Fact]
+        public void RowsWithoutABlobStillGiveAnExperimentHeader()
+        {
+            var measurement = new SqlMeasurement { ExperimentId = SampleId, AppType = "dsDNA", MeasurementType = "Sample", ExperimentName = "Exp 2" };
+            Assert.Null(SqlExperiment.CreateExperimentFromSqlMeasurements(new List<SqlMeasurement> { measurement }).SoftwareVersion);
+            var details = new SqlExperimentDetails { ExperimentId = SampleId, AppType = "dsDNA", MeasurementType = "Sample" };
+            Assert.Equal(SampleId, SqlExperiment.CreateExperimentFromSqlMeasurements(new List<SqlExperimentDetails> { details }).Id);
+        }
+
+        [Fact]
+        public void BlobBytesOfARowWithOnlyItsBlobTextHoldThatText()
+        {
+            Assert.Equal("{a:1}", Encoding.UTF8.GetString(new SqlExperimentImport { BlobData = "{a:1}" }.Blob));
+            Assert.Equal("{a:1}", Encoding.UTF8.GetString(new SqlGroupData { BlobData = "{a:1}" }.Blob));
+        }
+
+        [Fact]
+        public void CustomMethodFileAndRowsWithoutSharedResultsAreRead()
+        {
+            // A method file writes its group and group-data columns in an order of its own.
+            var measurement = File.ReadAllLines(DataFile("sample.sql")).First(l => l.Contains("VALUES ('aaaaaaaa-0000-0000-0000-000000000102'"));
+            var path = TempFile(measurement
+                + "\r\nINSERT OR REPLACE INTO Groups (GroupDataId,GroupKey,MeasurementId,GroupId,ItemSpecificData,_id) VALUES ('eeeeeeee-0000-0000-0000-000000000001','STANDARDS','aaaaaaaa-0000-0000-0000-000000000102','ffffffff-0000-0000-0000-000000000001','','dddddddd-0000-0000-0000-000000000001');"
+                + "\r\nINSERT OR REPLACE INTO GroupData (BlobData,_id) VALUES ('{Curvetype:linear}','eeeeeeee-0000-0000-0000-000000000001');");
+            Assert.Null(Record.Exception(() => Transformer.GetCustomMethod(path)));
+
+            // Rows with no quant results and no group data have nothing to share.
+            SqlExperimentDetails Row(string appType) => new SqlExperimentDetails { MeasurementId = Guid.NewGuid(), ExperimentId = SampleId, AppType = appType, MeasurementType = "Sample", MeasurementBlobStr = "{WorkflowArgs:{samplename:F1}}" };
+            Assert.Equal(1, Transformer.GetCustomMethodExperiment(new List<SqlExperimentDetails> { Row("UVVis^Customs") }).MeasurementCount);
+            Assert.Equal(1, Transformer.GetNucleicExperiment(new List<SqlExperimentDetails> { Row("NucleicAcid^dsDNA") }).MeasurementCount);
         }
 
         [Fact]
@@ -47,12 +87,14 @@ namespace Pegasus.Client.Core.Domain.Tests
         }
 
         [Fact]
-        public void BlobChecksRefuseAMalformedVectorAndAProteinExperimentWithPurityResultsButNoAlerts()
+        public void BlobChecksRefuseAMalformedVectorAndProteinDataWithPurityResultsButNoAlerts()
         {
             Assert.Throws<FormatException>(() => Validater.ValidateBlobData(new Dictionary<string, object> { { "IDataVector", "{1:abc}" } }));
 
             var measurement = new Measurement { BlobDictionary = new Dictionary<string, object> { { "WibAnalysisResults_Purity_260_280", "x" } } };
             Assert.False(Validater.IsConvertedExperiment(new Experiment { ApplicationSubType = "Bsa", Measurements = new List<Measurement> { measurement } }));
+            var protein = new MeasurementTO { AppTypeSearchable = "Bsa", Blob = measurement.BlobDictionary.SerializeToBytes() };
+            Assert.False(Validater.IsConvertedMeasurement(new List<MeasurementTO> { protein }));
         }
     }
 }

@@ -595,7 +595,7 @@ namespace CalraLio.Client.Core.Domain.Importer
                     }
                     else if (unescapedformula.ToUpperInvariant().StartsWith("INSERT OR REPLACE INTO Groups".ToUpperInvariant()))
                     {
-                        var sqlGroup = Transformer.SQLToSQLGroups(unescapedformula);
+                        var sqlGroup = Transformer.MethodToSQLGroups(unescapedformula);
                         if (sqlGroup != null)
                         {
                             lstSqlGroups.Add(sqlGroup);
@@ -603,7 +603,7 @@ namespace CalraLio.Client.Core.Domain.Importer
                     }
                     else if (unescapedformula.ToUpperInvariant().StartsWith("INSERT OR REPLACE INTO GroupData".ToUpperInvariant()))
                     {
-                        var sqlGroupData = Transformer.SQLToGroupData(unescapedformula);
+                        var sqlGroupData = Transformer.MethodToGroupData(unescapedformula);
                         if (sqlGroupData != null)
                         {
                             lstSqlGroupData.Add(sqlGroupData);
@@ -1436,7 +1436,7 @@ namespace CalraLio.Client.Core.Domain.Importer
                 }
 
                 // Measurement keys take priority. Shared quant values only fill the gaps.
-                foreach (var keyvalue in quantBlobDic)
+                foreach (var keyvalue in quantBlobDic ?? new Dictionary<string, object>())
                 {
                     if (!measurement.BlobDictionary.ContainsKey(keyvalue.Key))
                     {
@@ -1631,7 +1631,7 @@ namespace CalraLio.Client.Core.Domain.Importer
                     measurement.LongestPedestalPathlength = longestPedValue;
                 }
 
-                foreach (var keyvalue in quantBlobDic)
+                foreach (var keyvalue in quantBlobDic ?? new Dictionary<string, object>())
                 {
                     if (!measurement.BlobDictionary.ContainsKey(keyvalue.Key))
                     {

@@ -1,6 +1,8 @@
 -- Schema of the instrument's SQLite database that SqliteHelper reads.
 -- GUIDs are stored as text in the form of Guid.ToString() (lowercase with hyphens), or NULL.
 -- DateTime holds .NET ticks (UTC); Blob and BlobData hold the blob's JSV map text.
+-- GroupData and Tags also hold the ids that SqliteHelper's ...ByExperimentId and ...ByMeasurementId helpers filter on
+-- (NULL in rows copied from a .sql export, whose lines do not carry them).
 CREATE TABLE Measurement (
   _id               TEXT PRIMARY KEY NOT NULL,
   AppType           TEXT NOT NULL,
@@ -26,14 +28,17 @@ CREATE TABLE Groups (
   MeasurementId    TEXT
 );
 CREATE TABLE GroupData (
-  _id      TEXT PRIMARY KEY NOT NULL,
-  BlobData TEXT
+  _id           TEXT PRIMARY KEY NOT NULL,
+  BlobData      TEXT,
+  ExperimentId  TEXT,
+  MeasurementId TEXT
 );
 CREATE TABLE Tags (
   _id           TEXT PRIMARY KEY NOT NULL,
   Label         TEXT,
   MeasurementId TEXT,
-  Tags          TEXT
+  Tags          TEXT,
+  ExperimentId  TEXT
 );
 CREATE TABLE ExperimentSetup (
   _id      TEXT PRIMARY KEY NOT NULL,

@@ -51,7 +51,7 @@ namespace CalraLio.Client.Core.Domain.Importer.Model
             // Left joins keep measurements that have no groups, group data or tags, with nulls in
             // those columns; a measurement with several groups or tags comes back once per
             // combination, so callers see repeated measurement rows.
-            string sql = "select M._id as MeasurementId, M.ExperimentId, M.MeasurementType, M.ExperimentName, ExperimentSetupId, M.AppType, M.AppTypeSearchable, M.BlankId, M.Blob, M.Blob as MeasurementBlobStr, M.Concentration, M.DateTime, M.WibStatus, M.WibTypes,M.BenchSerialNumber, G.GroupDataId,GD.BlobData, GD.BlobData as GroupDataBlobStr,G.GroupKey,G.GroupId,G.ItemSpecificData, T._id as TagId, T.Label, T.Tags from Measurement M left join groups G on M._id = G.MeasurementId  LEFT JOIN GroupData GD ON G.GroupDataId = GD._id LEFT JOIN Tags T ON M._id = T.MeasurementId where experimentId = ?";
+            string sql = "select M._id as MeasurementId, M.ExperimentId, M.MeasurementType, M.ExperimentName, ExperimentSetupId, M.AppType, M.AppTypeSearchable, M.BlankId, M.Blob, M.Blob as MeasurementBlobStr, M.Concentration, M.DateTime, M.WibStatus, M.WibTypes,M.BenchSerialNumber, G.GroupDataId,GD.BlobData, GD.BlobData as GroupDataBlobStr,G.GroupKey,G.GroupId,G.ItemSpecificData, T._id as TagId, T.Label, T.Tags from Measurement M left join groups G on M._id = G.MeasurementId  LEFT JOIN GroupData GD ON G.GroupDataId = GD._id LEFT JOIN Tags T ON M._id = T.MeasurementId where M.experimentId = ?";
             var cmd = new SQLiteCommand(conn);
             cmd.CommandText = sql;
             cmd.Bind(experimentId.ToString());
@@ -98,7 +98,7 @@ namespace CalraLio.Client.Core.Domain.Importer.Model
 
         public static List<SqlGroups> GetSqliteGroupsByMeasurementId(SQLiteConnection conn, Guid measurementId)
         {
-            string sql = "SELECT DISTINCT  G.GroupDataId,GD.BlobData,G.GroupKey,G.MeasurementId,G.GroupId,G.ItemSpecificData, G._id FROM Groups G INNER JOIN GroupData GD ON G.GroupDataId = GD._id where measurementId = ?";
+            string sql = "SELECT DISTINCT  G.GroupDataId,GD.BlobData,G.GroupKey,G.MeasurementId,G.GroupId,G.ItemSpecificData, G._id FROM Groups G INNER JOIN GroupData GD ON G.GroupDataId = GD._id where G.measurementId = ?";
             var cmd = new SQLiteCommand(conn);
             cmd.CommandText = sql;
             cmd.Bind(measurementId.ToString());

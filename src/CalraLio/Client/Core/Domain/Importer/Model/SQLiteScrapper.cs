@@ -102,7 +102,7 @@ namespace CalraLio.Client.Core.Domain.Importer.Model
                 // Reading this getter decodes the whole blob through BlobDictionary. The
                 // WorkflowArgs entry has to be a string holding a serialized dictionary, and the
                 // key is matched in lowercase.
-                if (string.IsNullOrEmpty(_softwareVersion) && BlobDictionary.ContainsKey("WorkflowArgs"))
+                if (string.IsNullOrEmpty(_softwareVersion) && BlobDictionary != null && BlobDictionary.ContainsKey("WorkflowArgs"))
                 {
                     var blobStr = BlobDictionary["WorkflowArgs"] as string;
                     Dictionary<string, object> dictionary = null;
@@ -130,7 +130,7 @@ namespace CalraLio.Client.Core.Domain.Importer.Model
         {
             get
             {
-                if (string.IsNullOrEmpty(_firmwareVersion) && BlobDictionary.ContainsKey("WorkflowArgs"))
+                if (string.IsNullOrEmpty(_firmwareVersion) && BlobDictionary != null && BlobDictionary.ContainsKey("WorkflowArgs"))
                 {
                     var blobStr = BlobDictionary["WorkflowArgs"] as string;
                     Dictionary<string, object> dictionary = null;
@@ -160,7 +160,7 @@ namespace CalraLio.Client.Core.Domain.Importer.Model
         {
             get
             {
-                if (string.IsNullOrEmpty(_sampleName) && BlobDictionary.ContainsKey("WorkflowArgs"))
+                if (string.IsNullOrEmpty(_sampleName) && BlobDictionary != null && BlobDictionary.ContainsKey("WorkflowArgs"))
                 {
                     var blobStr = BlobDictionary["WorkflowArgs"] as string;
                     Dictionary<string, object> dictionary = null;
@@ -455,7 +455,7 @@ namespace CalraLio.Client.Core.Domain.Importer.Model
                     if (_blobData != null)
                         return _blobData;
                 }
-                _blobData = _blotDictionary.SerializeToBytes();
+                _blobData = BlobDataDic.SerializeToBytes();
                 return _blobData;
             }
             set

@@ -156,7 +156,7 @@ namespace CalraLio.Client.Core.Domain.Importer.Model
 
             // A missing experiment name is filled from the blob's "experimentname" entry. This
             // writes back to the source row.
-            if (string.IsNullOrEmpty(firstMeasurement.ExperimentName) &&
+            if (string.IsNullOrEmpty(firstMeasurement.ExperimentName) && firstMeasurement.BlobDictionary != null &&
                 firstMeasurement.BlobDictionary.TryGetValue("experimentname", out var name))
             {
                 if (name != null)
@@ -507,7 +507,7 @@ namespace CalraLio.Client.Core.Domain.Importer.Model
                 // is looked up again on the next read.
                 if (String.IsNullOrEmpty(_softwareVersion))
                 {
-                    if (BlobDictionary.ContainsKey("WorkflowArgs"))
+                    if (BlobDictionary != null && BlobDictionary.ContainsKey("WorkflowArgs"))
                     {
                         var txt = BlobDictionary["WorkflowArgs"] as String;
 
@@ -538,7 +538,7 @@ namespace CalraLio.Client.Core.Domain.Importer.Model
             {
                 if (String.IsNullOrEmpty(_firmwareVersion))
                 {
-                    if (BlobDictionary.ContainsKey("WorkflowArgs"))
+                    if (BlobDictionary != null && BlobDictionary.ContainsKey("WorkflowArgs"))
                     {
                         var txt = BlobDictionary["WorkflowArgs"] as String;
 
@@ -569,7 +569,7 @@ namespace CalraLio.Client.Core.Domain.Importer.Model
             {
                 if (String.IsNullOrEmpty(_sampleName))
                 {
-                    if (BlobDictionary.ContainsKey("WorkflowArgs"))
+                    if (BlobDictionary != null && BlobDictionary.ContainsKey("WorkflowArgs"))
                     {
                         var txt = BlobDictionary["WorkflowArgs"] as String;
 
@@ -739,7 +739,7 @@ namespace CalraLio.Client.Core.Domain.Importer.Model
                     return _blobData;
                 }
                 // Reading Blob re-serializes the dictionary and replaces the stored bytes.
-                _blobData = _blotDictionary.SerializeToBytes();
+                _blobData = BlobDataDic.SerializeToBytes();
 
                 return _blobData;
             }
