@@ -85,11 +85,13 @@ namespace CalraLio.Client.Core.Domain.Importer
         private static string GenHashFromString(string strData)
         {
             string strSalt = "<DATA_EXPORT_SALT>" + strData;
-            var cryptoTransformSHA256 = new SHA256CryptoServiceProvider();
-            byte[] bytesHash = cryptoTransformSHA256.ComputeHash(
-                            Encoding.UTF8.GetBytes(strSalt));
+            using (var cryptoTransformSHA256 = new SHA256CryptoServiceProvider())
+            {
+                byte[] bytesHash = cryptoTransformSHA256.ComputeHash(
+                                Encoding.UTF8.GetBytes(strSalt));
 
-            return System.Text.Encoding.UTF8.GetString(bytesHash).Replace("\r", "_cr_").Replace("\n", "_nl_"); 
+                return System.Text.Encoding.UTF8.GetString(bytesHash).Replace("\r", "_cr_").Replace("\n", "_nl_"); 
+            }
         }
 
         // Verify the sql import file is valid. The sql file content may like this:

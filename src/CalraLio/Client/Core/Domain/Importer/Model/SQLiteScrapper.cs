@@ -206,6 +206,9 @@ namespace CalraLio.Client.Core.Domain.Importer.Model
                 // The value is stored as a copy so later changes to the caller's array do not
                 // reach the cached bytes.
                 _blobData = (byte[])value.Clone();
+                // Clears the cached dictionary so that the next read decodes it again instead of
+                // re-serializing the old one.
+                _blotDictionary = null;
             }
         }
         public Dictionary<string, object> BlobDictionary
@@ -258,7 +261,7 @@ namespace CalraLio.Client.Core.Domain.Importer.Model
                                 }
                                 else
                                 {
-                                    _blotDictionary = TypeSerializer.DeserializeFromString<Dictionary<string, object>>((BlobStr));
+                                    _blotDictionary = TypeSerializer.DeserializeFromString<Dictionary<string, object>>(new CustomOrmSerializer().SerializeToString(_blobData));
                                 }
 
                             }

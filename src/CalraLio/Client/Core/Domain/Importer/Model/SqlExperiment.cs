@@ -622,6 +622,9 @@ namespace CalraLio.Client.Core.Domain.Importer.Model
                 // The array is cloned so that later changes by the caller do not reach the stored
                 // bytes. Null is ignored and keeps the previous bytes.
                 _blobData = (Byte[])value.Clone();
+                // Clears the cached dictionary so that the next read decodes it again instead of
+                // re-serializing the old one.
+                _blotDictionary = null;
             }
         }
 
@@ -671,7 +674,7 @@ namespace CalraLio.Client.Core.Domain.Importer.Model
                             }
                             else
                             {
-                                _blotDictionary = TypeSerializer.DeserializeFromString<Dictionary<String, Object>>(MeasurementBlobStr);
+                                _blotDictionary = TypeSerializer.DeserializeFromString<Dictionary<String, Object>>(new NDO.DataStorage.CustomOrmSerializer().SerializeToString(_blobData));
                             }
                         }
                 }
