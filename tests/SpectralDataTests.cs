@@ -95,6 +95,9 @@ namespace Pegasus.Client.Core.Domain.Tests
             var wib = data.AlertMetaDataList.ToWibAnalysisResults("NucleicAcid");
             Assert.Equal("A260A230", wib[0].ComponentName);
             Assert.Equal("WarningBelowLimit", wib[0].HelpStatus);
+
+            // An empty quant result leaves the results empty.
+            Assert.Empty(Measurement("{applicationtype:dsDNA}", "").ToNucleicAcidSpectralData().QuantResultList);
         }
 
         [Fact]
@@ -137,6 +140,8 @@ namespace Pegasus.Client.Core.Domain.Tests
             Assert.Equal(6.7, a280.ExtCoeff);
             Assert.Equal(66400, a280.MolWeight);
             Assert.Equal(DomainHelper.GetActualApplicationTypeName("Bsa"), a280.ProteinSubType);
+            Assert.Empty(Measurement("{applicationtype:ProteinA280}", "").ToProteinA280SpectralData().QuantResultList);
+            Assert.Empty(Measurement("{applicationtype:ProteinA205}", "").ToProteinA205SpectralData().QuantResultList);
 
             // A205 is always in mg/mL, whatever unit is configured.
             ConfigurationData.ProteinUnits = ProteinUnitsEnum.Ug;
@@ -172,6 +177,9 @@ namespace Pegasus.Client.Core.Domain.Tests
             Assert.Equal(1.5, labels.Dye1Concentration);
             Assert.Equal(0.42, labels.AnalysisAbsorbance);
             Assert.Equal("0.420A@562nm", labels.AnalysisCorrectionString);
+
+            Assert.Empty(Measurement("{applicationtype:MicroArray}", "").ToMicroArraySpectralData().QuantResultList);
+            Assert.Empty(Measurement("{}", "").ToProteinsLabelsSpectralData().QuantResultList);
         }
 
         [Fact]

@@ -104,10 +104,9 @@ namespace Pegasus.Client.Core.Domain.DataExtraction
             {
                 //Encapsulate it by getting the calculated concentration to it
                 string spectrumQuantResults = blobDictObj[DomainHelper.Key.QuanParamResult] as string;
-                Dictionary<string, object> quantResult = null;
-                // quantResult stays null for an empty or null result string. The ContainsKey calls
-                // below would then throw NullReferenceException, so a present key is expected to
-                // hold content.
+                Dictionary<string, object> quantResult = new Dictionary<string, object>();
+                // quantResult stays empty for an empty or null result string, so the ContainsKey
+                // calls below find nothing and the properties keep their defaults.
                 if (!string.IsNullOrEmpty(spectrumQuantResults))
                 {
                     // A string holding "PARAM" after its first character is treated as XML and
@@ -669,7 +668,7 @@ namespace Pegasus.Client.Core.Domain.DataExtraction
             if (blobDictObj.ContainsKey(DomainHelper.Key.QuanParamResult))
             {
                 string spectrumQuantResults = blobDictObj[DomainHelper.Key.QuanParamResult] as string;
-                Dictionary<string, object> quantResult = null;
+                Dictionary<string, object> quantResult = new Dictionary<string, object>();
                 if (!string.IsNullOrEmpty(spectrumQuantResults))
                 {
                     if (spectrumQuantResults.IndexOf("PARAM") > 0)
@@ -787,7 +786,7 @@ namespace Pegasus.Client.Core.Domain.DataExtraction
             if (blobDictObj.ContainsKey(DomainHelper.Key.QuanParamResult))
             {
                 string spectrumQuantResults = blobDictObj[DomainHelper.Key.QuanParamResult] as string;
-                Dictionary<string, object> quantResult = null;
+                Dictionary<string, object> quantResult = new Dictionary<string, object>();
                 if (!string.IsNullOrEmpty(spectrumQuantResults))
                 {
                     if (spectrumQuantResults.IndexOf("PARAM") > 0)
@@ -933,7 +932,7 @@ namespace Pegasus.Client.Core.Domain.DataExtraction
             if (blobDictObj.ContainsKey(DomainHelper.Key.QuanParamResult))
             {
                 string spectrumQuantResults = blobDictObj[DomainHelper.Key.QuanParamResult] as string;
-                Dictionary<string, object> quantResult = null;
+                Dictionary<string, object> quantResult = new Dictionary<string, object>();
                 if (!string.IsNullOrEmpty(spectrumQuantResults))
                 {
                     if (spectrumQuantResults.IndexOf("PARAM") > 0)
@@ -1215,7 +1214,7 @@ namespace Pegasus.Client.Core.Domain.DataExtraction
             if (blobDictObj.ContainsKey(DomainHelper.Key.QuanParamResult))
             {
                 string spectrumQuantResults = blobDictObj[DomainHelper.Key.QuanParamResult] as string;
-                Dictionary<string, object> quantResult = null;
+                Dictionary<string, object> quantResult = new Dictionary<string, object>();
                 if (!string.IsNullOrEmpty(spectrumQuantResults))
                 {
                     if (spectrumQuantResults.IndexOf("PARAM") > 0)
