@@ -91,6 +91,10 @@ namespace Pegasus.Client.Core.Domain.Tests
             Assert.Equal("1.235", table.ResultList[1].Values[0]);
             Assert.Equal("0.3", table.ResultList[3].Values[2]);
             Assert.Equal(new[] { "1000", "200", "100", "50", "30" }, table.ResultList[5].Values);
+
+            // A Diagnostics_Pv result whose 200 entry is empty leaves that column empty.
+            var pv = new PerformanceResultsExtractor(new Dictionary<string, string> { { "Diagnostics_Pv", analysis.Replace(",200:{", ",200:,Other:{") } }).GetResultsInfo();
+            Assert.Equal(new[] { "1.23457", null, "1.23457", "1.23457", "1.23457" }, pv.ResultList[0].Values);
         }
     }
 }

@@ -312,7 +312,8 @@ namespace Pegasus.Client.Core.Domain.DataExtraction
             perfResultsInfo.NumMeasurementsComplete = numMeasurements;
 
             // In the Diagnostics_Pv form, only values1000 is checked before the table is built. A
-            // standard whose entry is empty stays null while the 1000 entry is present.
+            // standard whose entry is empty stays null while the 1000 entry is present, and its
+            // column is left empty.
             if (isDiagnosticsResult && values1000 == null)
             {
                 return perfResultsInfo;
@@ -333,18 +334,23 @@ namespace Pegasus.Client.Core.Domain.DataExtraction
             {
                 var item = new PerformanceResultItem() { ResultName = resultList[i] };
 
-                string value1000, value200, value100, value50, value30;
-                values1000.TryGetValue(keyList[i], out value1000);
-                values200.TryGetValue(keyList[i], out value200);
-                values100.TryGetValue(keyList[i], out value100);
-                values50.TryGetValue(keyList[i], out value50);
-                values30.TryGetValue(keyList[i], out value30);
+                string value1000 = null, value200 = null, value100 = null, value50 = null, value30 = null;
+                values1000?.TryGetValue(keyList[i], out value1000);
+                values200?.TryGetValue(keyList[i], out value200);
+                values100?.TryGetValue(keyList[i], out value100);
+                values50?.TryGetValue(keyList[i], out value50);
+                values30?.TryGetValue(keyList[i], out value30);
 
                 // Columns always come in the order 1000, 200, 100, 50, 30, the same standard order
                 // used by GetAnalysisResults and GetSpectraData.
                 item.Values = new List<string>() { value1000, value200, value100, value50, value30 };
                 for (var k = 0; k < item.Values.Count; k++)
                 {
+                    if (item.Values[k] == null)
+                    {
+                        continue;
+                    }
+
                     // Each row i gets its own rounding: target absorbance 5 decimals, current,
                     // average and standard deviation 3, percent error 1. For example "0.123456"
                     // gives "0.12346" in row 0 and "0.123" in row 1. The parse is
