@@ -80,6 +80,7 @@ namespace Pegasus.Client.Core.Domain.Tests
             Assert.Equal(2, spectra.SpectrumVectors.Count);
             Assert.Equal(replicate, spectra.ReplicateId);
             Assert.Equal("PV 1", spectra.SampleName);
+            Assert.Equal(deviations, extractor.GetAnalysisResults(ref measurements));
 
             var table = extractor.GetResultsInfo();
             Assert.Equal(Strings.Warning, table.PassFailDisplayStatus);

@@ -16,8 +16,8 @@ using System.Windows;
 namespace Pegasus.Client.Core.Domain.DataExtraction
 {
     /// <summary>
-    /// Reads one stored performance-check result set. Methods share _nameMaker, whose GroupName
-    /// changes between calls, so call order matters.
+    /// Reads one stored performance-check result set. Methods share _nameMaker, and each sets the
+    /// GroupName its keys need, so the methods can be called in any order.
     /// </summary>
     public class PerformanceResultsExtractor
     {
@@ -31,8 +31,8 @@ namespace Pegasus.Client.Core.Domain.DataExtraction
         public PerformanceResultsExtractor(Dictionary<string, string> results)
         {
             _results = results;
-            // KeyNameMaker starts with group "AnalyzePV". GetSpectraData changes the group, so the
-            // key prefix depends on which methods have already run on this instance.
+            // KeyNameMaker starts with group "AnalyzePV". GetSpectraData changes the group, and the
+            // other methods set it back before building a key.
             _nameMaker = new KeyNameMaker("PcMeasureDiagnosticsPV", "AnalyzePV");
         }
         
@@ -45,6 +45,7 @@ namespace Pegasus.Client.Core.Domain.DataExtraction
         {
             // Returns an empty dictionary, and leaves measureNumber unchanged, when neither result
             // key holds data or AbsoluteDeviation1000 is not a string.
+            _nameMaker.GroupName = "AnalyzePV";
             var diagnosticsValues = new Dictionary<int, float[]>();
             var results = new Dictionary<string, object>();
             var valRes = string.Empty;
@@ -98,7 +99,7 @@ namespace Pegasus.Client.Core.Domain.DataExtraction
             }
 
             // This changes the group for every later KeyName call on this instance. GetResultsInfo
-            // resets it, but GetAnalysisResults does not.
+            // and GetAnalysisResults reset it.
             _nameMaker.GroupName = "MeasurePV";
             var replicateData = new PerformanceSpectralData
             {
