@@ -114,7 +114,8 @@ namespace Pegasus.Client.Core.Domain.Tests
 
             exporter.Export(done.Set);
 
-            Assert.False(done.Wait(1000));
+            // The callback still tells the caller that the export has ended.
+            Assert.True(done.Wait(10000));
             Assert.DoesNotContain(Directory.GetFiles(_folder), f => Path.GetFileName(f).StartsWith("Exp 2 again"));
         }
 

@@ -56,7 +56,7 @@ namespace Pegasus.Client.Core.Domain.Exporter
             {
                 if (_cancellationTokenSource.IsCancellationRequested)
                 {
-                    return;
+                    break;
                 }
 
                 if (_cancellationTokenSource.IsCancellationRequested)
