@@ -243,7 +243,8 @@ namespace Pegasus.Client.Core.Domain.Tests
             Assert.Equal("10 mm", data.PedestalPathLengthString);
             Assert.True(data.HeaterOn);
             Assert.Equal(3, data.StirSpeed);
-            Assert.Equal(Strings.strBlank, SpectralDataHelper.GetBlankSpectralData(measurement).SampleName);
+            Assert.Null(SpectralDataHelper.GetBlankSpectralData(measurement));
+            Assert.Equal(Strings.strBlank, SpectralDataHelper.GetBlankSpectralData(Measurement("{}", type: "Blank")).SampleName);
             Assert.Equal("ab\\\"c", "a\"b\\\"c\"".RemoveUnescapedQuotes());
         }
     }

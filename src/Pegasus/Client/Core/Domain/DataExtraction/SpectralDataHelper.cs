@@ -22,12 +22,12 @@ namespace Pegasus.Client.Core.Domain.DataExtraction
     public static class SpectralDataHelper
     {
         /// <summary>
-        /// Returns null for a blank measurement itself, because this overload is meant to find
-        /// blank data inside another record's blob.
+        /// Returns null for a record that is not a blank, because only a blank record's blob holds
+        /// blank data.
         /// </summary>
         public static SpectralDataInfo GetBlankSpectralData(MeasurementTO measurementTO)
         {
-            if (measurementTO.MeasurementType == "Blank")
+            if (measurementTO.MeasurementType != "Blank")
             {
                 return null;
             }
