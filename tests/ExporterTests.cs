@@ -106,6 +106,20 @@ namespace Pegasus.Client.Core.Domain.Tests
         }
 
         [Fact]
+        public void EachExportIsAnnouncedOnce()
+        {
+            var announced = 0;
+            _eventAggregator.GetEvent<PubSubEvent<IFileExportedEvent>>().Subscribe(e => announced++, ThreadOption.PublisherThread);
+            var done = new ManualResetEventSlim();
+
+            Exporter("Exp 2", "Exp 2 again").Export(done.Set);
+
+            // Eight formats for each of the two experiments.
+            Assert.True(done.Wait(10000));
+            Assert.Equal(2 * 8, announced);
+        }
+
+        [Fact]
         public void CancelledExportStops()
         {
             var exporter = Exporter("Exp 2", "Exp 2 again");
