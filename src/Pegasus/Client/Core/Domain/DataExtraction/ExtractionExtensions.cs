@@ -1817,10 +1817,9 @@ namespace Pegasus.Client.Core.Domain.DataExtraction
                             sum = 0;
                         }
                     }
-                    // The concentration tail is flushed only when its sum is positive. A trailing
-                    // partial group summing to zero or less is dropped, unlike in the absorbance
-                    // loop above.
-                    if (sum > 0)
+                    // A trailing partial group is averaged over the readings it actually has, as in
+                    // the absorbance loop above, even when its sum is zero.
+                    if (num != (replicateNum - 1))
                     {
                         // num + 1 is the number of readings in the unfinished group. With
                         // replicateNum 3 and {0.5, 0.5, 0.5, 2}, the result is {0.5, 2}.

@@ -231,7 +231,7 @@ namespace Pegasus.Client.Core.Domain.DataExtraction
         /// <summary>
         /// Handles the older plain-key layout. The title must be exactly "UV", "Vis" or "Bias" to
         /// set a name, status and message. Any other title gives only the spectrum, time and
-        /// baseline. Returns null when there is no "IDataVector" key.
+        /// baseline. Returns null when there is no or an empty "IDataVector" entry.
         /// </summary>
         public IntensityCheckSpectralData GetIntensityCheckSpectraDataInfo(Dictionary<string, string> blob, string title)
         {
@@ -274,7 +274,7 @@ namespace Pegasus.Client.Core.Domain.DataExtraction
                 }
             }
 
-            if (blob.ContainsKey("IDataVector"))
+            if (blob.ContainsKey("IDataVector") && !string.IsNullOrEmpty(blob["IDataVector"]))
             {
                 // All three titles share this one vector, so UV, Vis and Bias get the same
                 // spectrum on this path.
@@ -370,7 +370,7 @@ namespace Pegasus.Client.Core.Domain.DataExtraction
 
                 var isCuvette = "false";
 
-                if (_results.ContainsKey("WorkflowArgs"))
+                if (_results.ContainsKey("WorkflowArgs") && !string.IsNullOrEmpty(_results["WorkflowArgs"]))
                 {
                     var dict = TypeSerializer.DeserializeFromString<Dictionary<string, string>>(_results["WorkflowArgs"]);
                     // This match is case sensitive on "Cuvette", unlike the "cuvette" check in
