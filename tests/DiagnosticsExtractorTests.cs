@@ -49,6 +49,8 @@ namespace Pegasus.Client.Core.Domain.Tests
             Assert.Equal(0.25, summary.ValBias);
             Assert.Equal(-0.1, summary.ValShift);
             Assert.Equal(new[] { 1.5, 0, 0, 0, 2 }, new[] { summary.ValWave1, summary.ValWave2, summary.ValWave3, summary.ValWave4, summary.ValWave5 });
+            Assert.Equal("Fail", extractor.ProcessUV().PassFailStatus);
+            Assert.Equal("Pass", extractor.ProcessVisible().PassFailStatus);
         }
 
         [Fact]

@@ -33,7 +33,7 @@ namespace Pegasus.Client.Core.Domain.DataExtraction
             _results = results;
             // Keys start out under the "MeasureIntensity" group, for example
             // "PcMeasureDiagnosticsIntensityCheck.MeasureIntensity.SampleUV". GetResultsInfo
-            // changes this group for good, so the Process methods must run before it.
+            // changes this group, and the Process methods set it back.
             _nameMaker = new KeyNameMaker("PcMeasureDiagnosticsIntensityCheck", "MeasureIntensity");
         }
 
@@ -44,6 +44,7 @@ namespace Pegasus.Client.Core.Domain.DataExtraction
         /// </summary>
         public IntensityCheckSpectralData ProcessUV()
         {
+            _nameMaker.GroupName = "MeasureIntensity";
             IntensityCheckSpectralData intensityCheckResult = null;
 
             if (_results.ContainsKey(_nameMaker.KeyName("SampleUV")))
@@ -112,6 +113,7 @@ namespace Pegasus.Client.Core.Domain.DataExtraction
         /// </summary>
         public IntensityCheckSpectralData ProcessVisible()
         {
+            _nameMaker.GroupName = "MeasureIntensity";
             IDataVector sampleVis = null;
             IntensityCheckSpectralData intensityCheckResult = null;
 
@@ -172,6 +174,7 @@ namespace Pegasus.Client.Core.Domain.DataExtraction
         /// </summary>
         public IntensityCheckSpectralData ProcessBias()
         {
+            _nameMaker.GroupName = "MeasureIntensity";
             IntensityCheckSpectralData intensityCheckResult = null;
 
             if (_results.ContainsKey(_nameMaker.KeyName("SampleBias")))
@@ -354,9 +357,8 @@ namespace Pegasus.Client.Core.Domain.DataExtraction
         public PedestalIntensityCheckResultsInfo GetResultsInfo()
         {
             var resultsInfoView = new PedestalIntensityCheckResultsInfo();
-            // From here on, every key built by _nameMaker uses "AnalyzeIntensity", and this is
-            // never reset. A later ProcessUV, ProcessVisible or ProcessBias call would then look
-            // for keys such as "PcMeasureDiagnosticsIntensityCheck.AnalyzeIntensity.SampleUV".
+            // From here on, every key built by _nameMaker uses "AnalyzeIntensity", until a later
+            // ProcessUV, ProcessVisible or ProcessBias call sets "MeasureIntensity" again.
             _nameMaker.GroupName = "AnalyzeIntensity";
 
             // Returns an empty info object, not null, when neither layout is present.
