@@ -49,6 +49,8 @@ namespace Pegasus.Client.Core.Domain.Tests
             Assert.Equal(0.25, summary.ValBias);
             Assert.Equal(-0.1, summary.ValShift);
             Assert.Equal(new[] { 1.5, 0, 0, 0, 2 }, new[] { summary.ValWave1, summary.ValWave2, summary.ValWave3, summary.ValWave4, summary.ValWave5 });
+            Assert.Equal("Fail", extractor.ProcessUV().PassFailStatus);
+            Assert.Equal("Pass", extractor.ProcessVisible().PassFailStatus);
         }
 
         [Fact]
@@ -80,6 +82,7 @@ namespace Pegasus.Client.Core.Domain.Tests
             Assert.Equal(2, spectra.SpectrumVectors.Count);
             Assert.Equal(replicate, spectra.ReplicateId);
             Assert.Equal("PV 1", spectra.SampleName);
+            Assert.Equal(deviations, extractor.GetAnalysisResults(ref measurements));
 
             var table = extractor.GetResultsInfo();
             Assert.Equal(Strings.Warning, table.PassFailDisplayStatus);
@@ -91,6 +94,10 @@ namespace Pegasus.Client.Core.Domain.Tests
             Assert.Equal("1.235", table.ResultList[1].Values[0]);
             Assert.Equal("0.3", table.ResultList[3].Values[2]);
             Assert.Equal(new[] { "1000", "200", "100", "50", "30" }, table.ResultList[5].Values);
+
+            // A Diagnostics_Pv result whose 200 entry is empty leaves that column empty.
+            var pv = new PerformanceResultsExtractor(new Dictionary<string, string> { { "Diagnostics_Pv", analysis.Replace(",200:{", ",200:,Other:{") } }).GetResultsInfo();
+            Assert.Equal(new[] { "1.23457", null, "1.23457", "1.23457", "1.23457" }, pv.ResultList[0].Values);
         }
     }
 }

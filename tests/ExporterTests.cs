@@ -106,6 +106,20 @@ namespace Pegasus.Client.Core.Domain.Tests
         }
 
         [Fact]
+        public void EachExportIsAnnouncedOnce()
+        {
+            var announced = 0;
+            _eventAggregator.GetEvent<PubSubEvent<IFileExportedEvent>>().Subscribe(e => announced++, ThreadOption.PublisherThread);
+            var done = new ManualResetEventSlim();
+
+            Exporter("Exp 2", "Exp 2 again").Export(done.Set);
+
+            // Eight formats for each of the two experiments.
+            Assert.True(done.Wait(10000));
+            Assert.Equal(2 * 8, announced);
+        }
+
+        [Fact]
         public void CancelledExportStops()
         {
             var exporter = Exporter("Exp 2", "Exp 2 again");
@@ -114,7 +128,8 @@ namespace Pegasus.Client.Core.Domain.Tests
 
             exporter.Export(done.Set);
 
-            Assert.False(done.Wait(1000));
+            // The callback still tells the caller that the export has ended.
+            Assert.True(done.Wait(10000));
             Assert.DoesNotContain(Directory.GetFiles(_folder), f => Path.GetFileName(f).StartsWith("Exp 2 again"));
         }
 

@@ -16,8 +16,8 @@ using System.Windows;
 namespace Pegasus.Client.Core.Domain.DataExtraction
 {
     /// <summary>
-    /// Reads one stored performance-check result set. Methods share _nameMaker, whose GroupName
-    /// changes between calls, so call order matters.
+    /// Reads one stored performance-check result set. Methods share _nameMaker, and each sets the
+    /// GroupName its keys need, so the methods can be called in any order.
     /// </summary>
     public class PerformanceResultsExtractor
     {
@@ -31,8 +31,8 @@ namespace Pegasus.Client.Core.Domain.DataExtraction
         public PerformanceResultsExtractor(Dictionary<string, string> results)
         {
             _results = results;
-            // KeyNameMaker starts with group "AnalyzePV". GetSpectraData changes the group, so the
-            // key prefix depends on which methods have already run on this instance.
+            // KeyNameMaker starts with group "AnalyzePV". GetSpectraData changes the group, and the
+            // other methods set it back before building a key.
             _nameMaker = new KeyNameMaker("PcMeasureDiagnosticsPV", "AnalyzePV");
         }
         
@@ -45,6 +45,7 @@ namespace Pegasus.Client.Core.Domain.DataExtraction
         {
             // Returns an empty dictionary, and leaves measureNumber unchanged, when neither result
             // key holds data or AbsoluteDeviation1000 is not a string.
+            _nameMaker.GroupName = "AnalyzePV";
             var diagnosticsValues = new Dictionary<int, float[]>();
             var results = new Dictionary<string, object>();
             var valRes = string.Empty;
@@ -98,7 +99,7 @@ namespace Pegasus.Client.Core.Domain.DataExtraction
             }
 
             // This changes the group for every later KeyName call on this instance. GetResultsInfo
-            // resets it, but GetAnalysisResults does not.
+            // and GetAnalysisResults reset it.
             _nameMaker.GroupName = "MeasurePV";
             var replicateData = new PerformanceSpectralData
             {
@@ -312,7 +313,8 @@ namespace Pegasus.Client.Core.Domain.DataExtraction
             perfResultsInfo.NumMeasurementsComplete = numMeasurements;
 
             // In the Diagnostics_Pv form, only values1000 is checked before the table is built. A
-            // standard whose entry is empty stays null while the 1000 entry is present.
+            // standard whose entry is empty stays null while the 1000 entry is present, and its
+            // column is left empty.
             if (isDiagnosticsResult && values1000 == null)
             {
                 return perfResultsInfo;
@@ -333,18 +335,23 @@ namespace Pegasus.Client.Core.Domain.DataExtraction
             {
                 var item = new PerformanceResultItem() { ResultName = resultList[i] };
 
-                string value1000, value200, value100, value50, value30;
-                values1000.TryGetValue(keyList[i], out value1000);
-                values200.TryGetValue(keyList[i], out value200);
-                values100.TryGetValue(keyList[i], out value100);
-                values50.TryGetValue(keyList[i], out value50);
-                values30.TryGetValue(keyList[i], out value30);
+                string value1000 = null, value200 = null, value100 = null, value50 = null, value30 = null;
+                values1000?.TryGetValue(keyList[i], out value1000);
+                values200?.TryGetValue(keyList[i], out value200);
+                values100?.TryGetValue(keyList[i], out value100);
+                values50?.TryGetValue(keyList[i], out value50);
+                values30?.TryGetValue(keyList[i], out value30);
 
                 // Columns always come in the order 1000, 200, 100, 50, 30, the same standard order
                 // used by GetAnalysisResults and GetSpectraData.
                 item.Values = new List<string>() { value1000, value200, value100, value50, value30 };
                 for (var k = 0; k < item.Values.Count; k++)
                 {
+                    if (item.Values[k] == null)
+                    {
+                        continue;
+                    }
+
                     // Each row i gets its own rounding: target absorbance 5 decimals, current,
                     // average and standard deviation 3, percent error 1. For example "0.123456"
                     // gives "0.12346" in row 0 and "0.123" in row 1. The parse is
