@@ -68,7 +68,11 @@ namespace Pegasus.Client.Core.Domain.Tests
             Assert.Null(Record.Exception(() => Transformer.GetCustomMethod(path)));
 
             // Rows with no quant results and no group data have nothing to share.
-            SqlExperimentDetails Row(string appType) => new SqlExperimentDetails { MeasurementId = Guid.NewGuid(), ExperimentId = SampleId, AppType = appType, MeasurementType = "Sample", MeasurementBlobStr = "{WorkflowArgs:{samplename:F1}}" };
+            SqlExperimentDetails Row(string appType)
+            {
+                return new SqlExperimentDetails { MeasurementId = Guid.NewGuid(), ExperimentId = SampleId, AppType = appType, MeasurementType = "Sample", MeasurementBlobStr = "{WorkflowArgs:{samplename:F1}}" };
+            }
+
             Assert.Equal(1, Transformer.GetCustomMethodExperiment(new List<SqlExperimentDetails> { Row("UVVis^Customs") }).MeasurementCount);
             Assert.Equal(1, Transformer.GetNucleicExperiment(new List<SqlExperimentDetails> { Row("NucleicAcid^dsDNA") }).MeasurementCount);
         }
