@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
+using System.Threading;
 using CalraLio.Client.Core.Domain.Importer;
 using CalraLio.Client.Core.Domain.Importer.Model;
 using Pegasus.Backend.Core.DataObjects;
@@ -16,11 +18,18 @@ namespace Pegasus.Client.Core.Domain.Tests
     {
         private static readonly Guid ExpId = new Guid("5a5a5a5a-0000-4000-8000-000000000009");
 
+        private const string Quant = "<PARAM><GROUP Title=\"Factor\"><RESULT Title=\"Factor\" ResultType=\"Nucleic AcidFactor\" Value=\"0.5\" /></GROUP></PARAM>";
+
         private const string Purity = "{MeasurementId:5a5a5a5a-0000-4000-8000-000000000009,HelpStatus:WarningBelowLimit,Ratio:1.5}";
 
         private static MeasurementTO OldMeasurement(string appType, string blob)
         {
             return new MeasurementTO { Id = Guid.NewGuid(), ExperimentId = ExpId, AppTypeSearchable = appType, MeasurementType = "Sample", ExperimentName = "Run 9", Blob = blob.DeserializeFromString<Dictionary<string, object>>().SerializeToBytes() };
+        }
+
+        private static Measurement Stored(string type, string blob)
+        {
+            return new Measurement { Id = Guid.NewGuid(), ExperimentId = ExpId, MeasurementType = type, SampleName = type, BlobDictionary = blob.DeserializeFromString<Dictionary<string, object>>() };
         }
 
         [Fact]
@@ -32,7 +41,7 @@ namespace Pegasus.Client.Core.Domain.Tests
             var s1 = new Dictionary<string, object>
             {
                 ["WorkflowArgs"] = "{samplename:S1,softwareversion:2.1}",
-                ["quant"] = "<PARAM><GROUP Title=\"Factor\"><RESULT Title=\"Factor\" ResultType=\"Nucleic AcidFactor\" Value=\"0.5\" /></GROUP></PARAM>",
+                ["quant"] = Quant,
                 ["WibAnalysisResults_Deconvolution"] = "{MeasurementId:" + ExpId + ",HelpStatus:Good,WibSpectra:{PureSpectrum:p,DnaOrRnaSpectrum:c},WibResults:{PureAvrConc:50}}"
             };
             var rows = new List<SqlExperimentDetails> { Row("Blank", 0, new Dictionary<string, object> { ["WorkflowArgs"] = "{samplename:Blank}" }), Row("Sample", 1, s1), Row("Sample", 2, new Dictionary<string, object> { ["WorkflowArgs"] = "{samplename:S2}" }) };
@@ -51,10 +60,28 @@ namespace Pegasus.Client.Core.Domain.Tests
         }
 
         [Fact]
+        public void CustomMethodRowsShareTheirResults()
+        {
+            // The first row brings the curve, the second the quant result; both rows get both.
+            var rows = new List<SqlExperimentDetails>
+            {
+                new SqlExperimentDetails { MeasurementId = Guid.NewGuid(), ExperimentId = ExpId, AppType = "UVVis^Custom", MeasurementType = "Sample", ExperimentName = "Run 9", GroupKey = "STANDARD", GroupDataBlobStr = "{Curvetype:linear}", BlobDictionary = new Dictionary<string, object> { ["WorkflowArgs"] = "{samplename:S1}" } },
+                new SqlExperimentDetails { MeasurementId = Guid.NewGuid(), ExperimentId = ExpId, AppType = "UVVis^Custom", MeasurementType = "Sample", ExperimentName = "Run 9", BlobDictionary = new Dictionary<string, object> { ["WorkflowArgs"] = "{samplename:S2}", ["quant"] = Quant } }
+            };
+
+            Assert.True(new DataViewerImporter(_engine).Import(rows));
+
+            Assert.All(Measurements(ExpId), m => Assert.Equal("0.5", m.Blob.DeserializeDictionaryFromBytes()["Nucleic AcidFactor"]));
+            Assert.All(Measurements(ExpId), m => Assert.Equal("Linear", m.Blob.DeserializeDictionaryFromBytes()["Curvetype"]));
+
+            // A custom method with formula has no quant results or group data to share.
+            var formula = new SqlExperimentDetails { MeasurementId = Guid.NewGuid(), ExperimentId = Guid.NewGuid(), AppType = "UVVis^Customs", MeasurementType = "Sample", ExperimentName = "Formula 1", BlobDictionary = new Dictionary<string, object> { ["WorkflowArgs"] = "{samplename:F1}" } };
+            Assert.True(new DataViewerImporter(_engine).Import(new List<SqlExperimentDetails> { formula }));
+        }
+
+        [Fact]
         public void OldExperimentIsConvertedAndImportedAgain()
         {
-            Measurement Stored(string type, string blob) =>
-                new Measurement { Id = Guid.NewGuid(), ExperimentId = ExpId, MeasurementType = type, SampleName = type, BlobDictionary = blob.DeserializeFromString<Dictionary<string, object>>() };
             var exp = new Experiment { Id = ExpId, ExperimentName = "Run 9", ApplicationType = "NucleicAcid", ApplicationSubType = "dsDNA", Measurements = new List<Measurement> { Stored("Blank", "{}"), Stored("Sample", "{WibAnalysisResults_Purity_260_230:" + Purity + "}") } };
             Assert.False(Validater.IsConvertedExperiment(exp));
 
@@ -63,6 +90,49 @@ namespace Pegasus.Client.Core.Domain.Tests
             Assert.True(Validater.IsConvertedExperiment(exp));
             var sample = Measurements(ExpId).Single(m => m.MeasurementType == "Sample");
             Assert.Equal("A260A230", Assert.Single(Alerts(sample)).WibMetaData.ComponentName);
+        }
+
+        [Fact]
+        public void OldCustomMethodExperimentsAreConvertedWithTheirSharedResults()
+        {
+            // The first measurement brings the curve, the second the quant result; both get both.
+            var exp = new Experiment { Id = ExpId, ExperimentName = "Run 9", ApplicationType = "UVVis", ApplicationSubType = "CustomMethodWithStandards", Measurements = new List<Measurement> { Stored("Sample", "{GroupData:\"{Curvetype:linear}\"}"), Stored("Sample", "{quant:\"" + Quant.Replace("\"", "\"\"") + "\"}") } };
+
+            new DataViewerImporter(_engine).ConvertMeasurement(exp);
+
+            Assert.All(Measurements(ExpId), m => Assert.Equal("0.5", m.Blob.DeserializeDictionaryFromBytes()["Nucleic AcidFactor"]));
+            Assert.All(Measurements(ExpId), m => Assert.Equal("Linear", m.Blob.DeserializeDictionaryFromBytes()["Curvetype"]));
+
+            // A custom method with formula has no quant results or group data to share.
+            var formula = new Experiment { Id = Guid.NewGuid(), ExperimentName = "Formula 1", ApplicationType = "UVVis", ApplicationSubType = "CustomMethodWithFormula", Measurements = new List<Measurement> { Stored("Sample", "{}") } };
+            new DataViewerImporter(_engine).ConvertMeasurement(formula);
+            Assert.Single(Measurements(formula.Id));
+        }
+
+        [Fact]
+        public void MicroArrayDyesAreReadWithTheirStoredDecimalPoint()
+        {
+            const string dye = "{DyeId:6b6b6b6b-0000-4000-8000-000000000001,Name:Cy3,Coefficient:0.15,Wavelength:550,Unit:M,Correction260:0.08,Correction280:0.05,Locked:False,IsVisible:True}";
+            var culture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                var row = new SqlExperimentDetails { MeasurementId = Guid.NewGuid(), ExperimentId = Guid.NewGuid(), AppType = "MicroArray^dsDNA", MeasurementType = "Sample", ExperimentName = "Array 1", BlobDictionary = new Dictionary<string, object> { ["WorkflowArgs"] = "{samplename:A1}", ["dye1"] = dye } };
+                Assert.True(new DataViewerImporter(_engine).Import(new List<SqlExperimentDetails> { row }));
+                Assert.Equal(0.15, Assert.Single(_engine.Dyes).Value.Coefficient);
+                _engine.Dyes.Clear();
+
+                // An old experiment is converted and its measurement imported along with the dye.
+                var exp = new Experiment { Id = ExpId, ExperimentName = "Run 9", ApplicationType = "MicroArray", ApplicationSubType = "dsDNA", Measurements = new List<Measurement> { Stored("Sample", "{WibAnalysisResults_Purity_260_230:" + Purity + "}") } };
+                exp.Measurements[0].BlobDictionary["dye2"] = dye;
+                new DataViewerImporter(_engine).ConvertMeasurement(exp);
+                Assert.Equal(0.08, Assert.Single(_engine.Dyes).Value.Correction260);
+                Assert.Single(Measurements(ExpId));
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
+            }
         }
 
         [Fact]

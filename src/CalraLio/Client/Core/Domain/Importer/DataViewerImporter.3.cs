@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Threading;
 using System.Xml.Linq;
@@ -415,12 +416,15 @@ namespace CalraLio.Client.Core.Domain.Importer
                                 {
                                     var sr = quantStr.DeSerializeSpectrumResults();
                                     var quantParamDict = SpectralDataHelper.GetQuantResultDictionary(sr);
-                                    // Only the first quant result that qualifies seeds the shared
-                                    // key set. Quant parameters from later measurements are not
-                                    // merged, although QuantMethodState is still ensured.
+                                    // The first quant result that qualifies seeds the shared key
+                                    // set. Later ones add only keys that are still missing.
                                     if (combinedCustomKeys == null)
                                     {
                                         combinedCustomKeys = new Dictionary<string, object>(quantParamDict);
+                                    }
+                                    foreach (var keyValuePair in quantParamDict.Where(a => !combinedCustomKeys.ContainsKey(a.Key)))
+                                    {
+                                        combinedCustomKeys.Add(keyValuePair.Key, keyValuePair.Value);
                                     }
                                     if (!combinedCustomKeys.ContainsKey("QuantMethodState"))
                                     {
@@ -571,10 +575,9 @@ namespace CalraLio.Client.Core.Domain.Importer
                             
                             #endregion
 
-                            // This requires the first pass to have found at least one qualifying
-                            // quant result or GroupData. If it found none, combinedCustomKeys is
-                            // still null here.
-                            foreach (var keyValuePair in combinedCustomKeys)
+                            // If the first pass found no qualifying quant result or GroupData,
+                            // combinedCustomKeys is still null and there is nothing to copy.
+                            foreach (var keyValuePair in combinedCustomKeys ?? new Dictionary<string, object>())
                             {
                                 // Keys that a measurement already carries win over the shared
                                 // values.
@@ -1241,18 +1244,17 @@ namespace CalraLio.Client.Core.Domain.Importer
                                         measurement.BlobDictionary["dye1"].ToString());
 
                                     // Every dye field is required. A missing key throws
-                                    // KeyNotFoundException, and the numbers are parsed with the
-                                    // current culture, so a malformed or culture-mismatched value
-                                    // throws FormatException.
+                                    // KeyNotFoundException, and a malformed number throws
+                                    // FormatException.
                                     var dyeData = new DyeData
                                     {
                                         Id = new Guid(dye1["DyeId"]),
                                         Name = dye1["Name"],
-                                        Coefficient = double.Parse(dye1["Coefficient"]),
+                                        Coefficient = double.Parse(dye1["Coefficient"], CultureInfo.InvariantCulture),
                                         WaveLength = int.Parse(dye1["Wavelength"]),
                                         Unit = dye1["Unit"],
-                                        Correction260 = double.Parse(dye1["Correction260"]),
-                                        Correction280 = double.Parse(dye1["Correction280"]),
+                                        Correction260 = double.Parse(dye1["Correction260"], CultureInfo.InvariantCulture),
+                                        Correction280 = double.Parse(dye1["Correction280"], CultureInfo.InvariantCulture),
                                         IsLocked = bool.Parse(dye1["Locked"]),
                                         IsActive = bool.Parse(dye1["IsVisible"])
                                     };
@@ -1272,11 +1274,11 @@ namespace CalraLio.Client.Core.Domain.Importer
                                     {
                                         Id = new Guid(dye2["DyeId"]),
                                         Name = dye2["Name"],
-                                        Coefficient = double.Parse(dye2["Coefficient"]),
+                                        Coefficient = double.Parse(dye2["Coefficient"], CultureInfo.InvariantCulture),
                                         WaveLength = int.Parse(dye2["Wavelength"]),
                                         Unit = dye2["Unit"].ToString(),
-                                        Correction260 = double.Parse(dye2["Correction260"]),
-                                        Correction280 = double.Parse(dye2["Correction280"]),
+                                        Correction260 = double.Parse(dye2["Correction260"], CultureInfo.InvariantCulture),
+                                        Correction280 = double.Parse(dye2["Correction280"], CultureInfo.InvariantCulture),
                                         IsLocked = bool.Parse(dye2["Locked"]),
                                         IsActive = bool.Parse(dye2["IsVisible"])
                                     };
@@ -1284,6 +1286,9 @@ namespace CalraLio.Client.Core.Domain.Importer
                                     _dataEngineClient.AddOrUpdateDye(dyeData);
                                 }
                                 #endregion
+
+                                var contract = Transformer.MeasurementTOFromMeasurement(measurement);
+                                measurements.Add(contract);
                             }
                         }
 
@@ -1755,11 +1760,11 @@ namespace CalraLio.Client.Core.Domain.Importer
                                     {
                                         Id = new Guid(dye1["DyeId"]),
                                         Name = dye1["Name"],
-                                        Coefficient = double.Parse(dye1["Coefficient"]),
+                                        Coefficient = double.Parse(dye1["Coefficient"], CultureInfo.InvariantCulture),
                                         WaveLength = int.Parse(dye1["Wavelength"]),
                                         Unit = dye1["Unit"],
-                                        Correction260 = double.Parse(dye1["Correction260"]),
-                                        Correction280 = double.Parse(dye1["Correction280"]),
+                                        Correction260 = double.Parse(dye1["Correction260"], CultureInfo.InvariantCulture),
+                                        Correction280 = double.Parse(dye1["Correction280"], CultureInfo.InvariantCulture),
                                         IsLocked = bool.Parse(dye1["Locked"]),
                                         IsActive = bool.Parse(dye1["IsVisible"])
                                     };
@@ -1776,11 +1781,11 @@ namespace CalraLio.Client.Core.Domain.Importer
                                     {
                                         Id = new Guid(dye2["DyeId"]),
                                         Name = dye2["Name"],
-                                        Coefficient = double.Parse(dye2["Coefficient"]),
+                                        Coefficient = double.Parse(dye2["Coefficient"], CultureInfo.InvariantCulture),
                                         WaveLength = int.Parse(dye2["Wavelength"]),
                                         Unit = dye2["Unit"].ToString(),
-                                        Correction260 = double.Parse(dye2["Correction260"]),
-                                        Correction280 = double.Parse(dye2["Correction280"]),
+                                        Correction260 = double.Parse(dye2["Correction260"], CultureInfo.InvariantCulture),
+                                        Correction280 = double.Parse(dye2["Correction280"], CultureInfo.InvariantCulture),
                                         IsLocked = bool.Parse(dye2["Locked"]),
                                         IsActive = bool.Parse(dye2["IsVisible"])
                                     };
@@ -2094,9 +2099,7 @@ namespace CalraLio.Client.Core.Domain.Importer
                 if (exp != null)
                 {
                     // ImportData runs only when at least one converted measurement has
-                    // MeasurementType "Sample". MicroArray experiments never add to measurements,
-                    // so they register dyes but import nothing here. Subtypes that match no case
-                    // also import nothing.
+                    // MeasurementType "Sample". Subtypes that match no case import nothing.
                     if (measurements.Any(m => m.MeasurementType == "Sample"))
                     {
 

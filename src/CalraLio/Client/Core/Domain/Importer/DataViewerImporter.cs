@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Text.RegularExpressions;
 using System.Threading;
@@ -588,11 +589,14 @@ namespace CalraLio.Client.Core.Domain.Importer
                                     var resultInfo = quantBlobData.DeSerializeSpectrumResults();
                                     var quantDic = SpectralDataHelper.GetQuantResultDictionary(resultInfo);
                                     // The first quant result seeds the shared dictionary. Later
-                                    // quant results do not add to it; they only mark their row as
-                                    // a standard.
+                                    // quant results add only keys that are still missing.
                                     if (combinedQuantcMeasurementDic == null)
                                     {
                                         combinedQuantcMeasurementDic = new Dictionary<string, object>(quantDic);
+                                    }
+                                    foreach (var dicItem in quantDic.Where(a => !combinedQuantcMeasurementDic.ContainsKey(a.Key)))
+                                    {
+                                        combinedQuantcMeasurementDic.Add(dicItem.Key, dicItem.Value);
                                     }
                                     // QuantMethodState is set once per experiment, on the first
                                     // usable quant row.
@@ -746,10 +750,9 @@ namespace CalraLio.Client.Core.Domain.Importer
                                 measurementSample.LongestPedestalPathlength = PedestalPL;
                             }
 
-                            // The shared dictionary must be non-null at this point. That requires
-                            // at least one row with a usable quant blob or group data; otherwise
-                            // enumerating it throws.
-                            foreach (var item in combinedQuantcMeasurementDic)
+                            // The shared dictionary is still null when no row had a usable quant
+                            // blob or group data; then there is nothing to copy.
+                            foreach (var item in combinedQuantcMeasurementDic ?? new Dictionary<string, object>())
                             {
                                 if (!(measurementSample.BlobDictionary.ContainsKey(item.Key)))
                                 {
@@ -1476,19 +1479,18 @@ namespace CalraLio.Client.Core.Domain.Importer
                             if (measurementSample.BlobDictionary.ContainsKey("dye1"))
                             {
                                 // Dye fields are read with indexers and Parse, so a missing field
-                                // or unparsable text throws and stops the import. Parsing uses the
-                                // current culture.
+                                // or unparsable text throws and stops the import.
                                 var dye1 = TypeSerializer.DeserializeFromString<Dictionary<string, string>>(measurementSample.BlobDictionary["dye1"].ToString());
 
                                 var dyedata1 = new DyeData()
                                 {
                                     Id = new Guid(dye1["DyeId"]),
                                     Name = dye1["Name"],
-                                    Coefficient = double.Parse(dye1["Coefficient"]),
+                                    Coefficient = double.Parse(dye1["Coefficient"], CultureInfo.InvariantCulture),
                                     WaveLength = int.Parse(dye1["Wavelength"]),
                                     Unit = dye1["Unit"],
-                                    Correction260 = double.Parse(dye1["Correction260"]),
-                                    Correction280 = double.Parse(dye1["Correction280"]),
+                                    Correction260 = double.Parse(dye1["Correction260"], CultureInfo.InvariantCulture),
+                                    Correction280 = double.Parse(dye1["Correction280"], CultureInfo.InvariantCulture),
                                     IsLocked = bool.Parse(dye1["Locked"]),
                                     IsActive = bool.Parse(dye1["IsVisible"])
                                 };
@@ -1505,11 +1507,11 @@ namespace CalraLio.Client.Core.Domain.Importer
                                 {
                                     Id = new Guid(dye2["DyeId"]),
                                     Name = dye2["Name"],
-                                    Coefficient = double.Parse(dye2["Coefficient"]),
+                                    Coefficient = double.Parse(dye2["Coefficient"], CultureInfo.InvariantCulture),
                                     WaveLength = int.Parse(dye2["Wavelength"]),
                                     Unit = dye2["Unit"].ToString(),
-                                    Correction260 = double.Parse(dye2["Correction260"]),
-                                    Correction280 = double.Parse(dye2["Correction280"]),
+                                    Correction260 = double.Parse(dye2["Correction260"], CultureInfo.InvariantCulture),
+                                    Correction280 = double.Parse(dye2["Correction280"], CultureInfo.InvariantCulture),
                                     IsLocked = bool.Parse(dye2["Locked"]),
                                     IsActive = bool.Parse(dye2["IsVisible"])
                                 };
@@ -2203,11 +2205,11 @@ namespace CalraLio.Client.Core.Domain.Importer
                                 {
                                     Id = new Guid(dye1["DyeId"]),
                                     Name = dye1["Name"],
-                                    Coefficient = double.Parse(dye1["Coefficient"]),
+                                    Coefficient = double.Parse(dye1["Coefficient"], CultureInfo.InvariantCulture),
                                     WaveLength = int.Parse(dye1["Wavelength"]),
                                     Unit = dye1["Unit"],
-                                    Correction260 = double.Parse(dye1["Correction260"]),
-                                    Correction280 = double.Parse(dye1["Correction280"]),
+                                    Correction260 = double.Parse(dye1["Correction260"], CultureInfo.InvariantCulture),
+                                    Correction280 = double.Parse(dye1["Correction280"], CultureInfo.InvariantCulture),
                                     IsLocked = bool.Parse(dye1["Locked"]),
                                     IsActive = bool.Parse(dye1["IsVisible"])
                                 };
@@ -2223,11 +2225,11 @@ namespace CalraLio.Client.Core.Domain.Importer
                                 {
                                     Id = new Guid(dye2["DyeId"]),
                                     Name = dye2["Name"],
-                                    Coefficient = double.Parse(dye2["Coefficient"]),
+                                    Coefficient = double.Parse(dye2["Coefficient"], CultureInfo.InvariantCulture),
                                     WaveLength = int.Parse(dye2["Wavelength"]),
                                     Unit = dye2["Unit"].ToString(),
-                                    Correction260 = double.Parse(dye2["Correction260"]),
-                                    Correction280 = double.Parse(dye2["Correction280"]),
+                                    Correction260 = double.Parse(dye2["Correction260"], CultureInfo.InvariantCulture),
+                                    Correction280 = double.Parse(dye2["Correction280"], CultureInfo.InvariantCulture),
                                     IsLocked = bool.Parse(dye2["Locked"]),
                                     IsActive = bool.Parse(dye2["IsVisible"])
                                 };
