@@ -150,6 +150,29 @@ namespace Pegasus.Client.Core.Domain.Tests
         }
 
         [Fact]
+        public void OldCustomMethodBatchSharesTheFirstRecordsResults()
+        {
+            // Both records hold the same old-style quant result and group data keys.
+            var record = "{quant:\"" + Quant.Replace("\"", "\"\"") + "\",GroupData:\"{Slope:2}\"}";
+            var batch = new List<MeasurementTO> { OldMeasurement("CustomMethodWithStandards", record), OldMeasurement("CustomMethodWithStandards", record) };
+
+            var converted = new DataViewerImporter(_engine).ConvertMeasurements(batch);
+
+            Assert.All(converted, m => Assert.Equal("2", m.Blob.DeserializeDictionaryFromBytes()["Slope"]));
+            Assert.All(converted, m => Assert.Equal("0.5", m.Blob.DeserializeDictionaryFromBytes()["Nucleic AcidFactor"]));
+        }
+
+        [Fact]
+        public void OldIntensityCheckKeepsItsCleanedArguments()
+        {
+            var check = OldMeasurement("DiagnosticsIntensityCheck", "{WorkflowArgs:\"{samplename:\"\"I1\"\"}\"}");
+
+            var converted = new DataViewerImporter(_engine).ConvertMeasurements(new List<MeasurementTO> { check });
+
+            Assert.Equal("{samplename:I1}", Assert.Single(converted).Blob.DeserializeDictionaryFromBytes()["WorkflowArgs"]);
+        }
+
+        [Fact]
         public void CustomProteinsOfABatchAreRegisteredEachUnderItsOwnMethod()
         {
             var batch = new List<MeasurementTO>

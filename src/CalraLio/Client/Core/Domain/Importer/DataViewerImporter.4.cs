@@ -396,10 +396,12 @@ namespace CalraLio.Client.Core.Domain.Importer
                                     if (!string.IsNullOrEmpty(extractedData))
                                     {
                                         extractedData = extractedData.RemoveUnescapedQuotes();
-                                        // The cleaned arguments are written back to the sibling's
-                                        // blob, which is never re-serialized. The merged blob
-                                        // keeps its own stored arguments.
-                                        fromBlob["WorkflowArgs"] = extractedData;
+                                        // The merged blob keeps its own arguments, cleaned. A
+                                        // sibling's arguments are not copied.
+                                        if (item == measurementSample)
+                                        {
+                                            newBlob["WorkflowArgs"] = extractedData;
+                                        }
                                     }
                                 }
                             }
@@ -441,10 +443,9 @@ namespace CalraLio.Client.Core.Domain.Importer
                                 {
                                     var deserializedQuant = SpectralDataHelper.GetQuantResultDictionary(quant.DeSerializeSpectrumResults());
 
-                                    // Keys with the quant prefix are skipped. Dictionary.Add
-                                    // throws on a key that is already present, so a second record
-                                    // that yields the same key aborts the conversion.
-                                    foreach (var item in deserializedQuant.Where(a => !a.Key.StartsWith(AnalysisKeyName.QuantPrefix, StringComparison.OrdinalIgnoreCase) ))
+                                    // Keys with the quant prefix are skipped, and a key that an
+                                    // earlier record already supplied keeps its first value.
+                                    foreach (var item in deserializedQuant.Where(a => !a.Key.StartsWith(AnalysisKeyName.QuantPrefix, StringComparison.OrdinalIgnoreCase) && !quantResult.ContainsKey(a.Key)))
                                     {
                                         quantResult.Add(item.Key, item.Value);
                                     }
@@ -463,9 +464,9 @@ namespace CalraLio.Client.Core.Domain.Importer
                                 // A GroupData value set to null would make ToString throw here.
                                 var groupData = TypeSerializer.DeserializeFromString<Dictionary<string, object>>(gData.ToString());
                               
-                                // Keys without the abs or curve prefix go in first. Add throws if
-                                // an earlier record already supplied the same key.
-                                foreach (var item in groupData.Where(a => !a.Key.StartsWith(AnalysisKeyName.AbsPrefix, StringComparison.OrdinalIgnoreCase) && !a.Key.StartsWith(AnalysisKeyName.CurvePrefix, StringComparison.OrdinalIgnoreCase)))
+                                // Keys without the abs or curve prefix go in first. A key that an
+                                // earlier record already supplied keeps its first value.
+                                foreach (var item in groupData.Where(a => !a.Key.StartsWith(AnalysisKeyName.AbsPrefix, StringComparison.OrdinalIgnoreCase) && !a.Key.StartsWith(AnalysisKeyName.CurvePrefix, StringComparison.OrdinalIgnoreCase) && !quantResult.ContainsKey(a.Key)))
                                 {
                                     quantResult.Add(item.Key,item.Value);
                                 }
