@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using CalraLio.Client.Core.Domain.Importer;
 using CalraLio.Client.Core.Domain.Importer.Model;
 using Pegasus.Common.Contracts.Instrument.TransferObjects;
@@ -65,6 +67,46 @@ namespace Pegasus.Client.Core.Domain.Tests
 
             Assert.Equal(Guid.Empty, new SqlImporter(_engine).Import(path));
             Assert.Empty(_engine.Experiments);
+        }
+
+        [Fact]
+        public void StandardsStayWithTheirExperiment()
+        {
+            // Curve A's first standard group has no data and its second holds the curve; No curve B has no groups;
+            // BCA C's standard group has no data, so its quant result finds no curve; Array D's dye has a decimal point.
+            var culture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                new SqlImporter(_engine).Import(DataFile("Standards.sql"));
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
+            }
+
+            Assert.Equal(4, _engine.Experiments.Count);
+            Assert.All(Measurements(new Guid("77777777-0000-0000-0000-000000000001")), m => Assert.Equal("2", Blob(m)["Slope"]));
+            Assert.False(Blob(Measurements(new Guid("77777777-0000-0000-0000-000000000002")).Single()).ContainsKey("Slope"));
+            Assert.False(Blob(Measurements(new Guid("77777777-0000-0000-0000-000000000003")).Single(m => m.SampleName == "P2")).ContainsKey("quant"));
+            Assert.Equal(0.15, Assert.Single(_engine.Dyes).Value.Coefficient);
+        }
+
+        [Fact]
+        public void CustomMethodRowsShareTheirResults()
+        {
+            // The first row brings the curve, the second the quant result; both rows get both.
+            var expId = Guid.NewGuid();
+            var rows = new List<SqlExperimentDetails>
+            {
+                new SqlExperimentDetails { MeasurementId = Guid.NewGuid(), ExperimentId = expId, AppType = "UVVis^Custom", MeasurementType = "Sample", ExperimentName = "Curve 1", GroupKey = "STANDARD", GroupDataBlobStr = "{Curvetype:linear}", MeasurementBlobStr = "{WorkflowArgs:{samplename:S1}}" },
+                new SqlExperimentDetails { MeasurementId = Guid.NewGuid(), ExperimentId = expId, AppType = "UVVis^Custom", MeasurementType = "Sample", ExperimentName = "Curve 1", MeasurementBlobStr = "{WorkflowArgs:{samplename:S2},quant:<PARAM><GROUP><RESULT ResultType='Factor' Value='0.5'/></GROUP></PARAM>}" }
+            };
+
+            Assert.True(new SqlImporter(_engine).Import(rows));
+
+            Assert.All(Measurements(expId), m => Assert.Equal("0.5", Blob(m)["Factor"]));
+            Assert.All(Measurements(expId), m => Assert.Equal("Linear", Blob(m)["Curvetype"]));
         }
 
         [Fact]

@@ -593,6 +593,10 @@ namespace CalraLio.Client.Core.Domain.Importer
                                 {
                                     sampleSpectrumAnalysisResultDict = new Dictionary<string, object>(tuple);
                                 }
+                                foreach (var value in tuple.Where(a => !sampleSpectrumAnalysisResultDict.ContainsKey(a.Key)))
+                                {
+                                    sampleSpectrumAnalysisResultDict.Add(value.Key, value.Value);
+                                }
                                 // old DB doesn't have QuantMethodState key....so add missing key here.
                                 if (!sampleSpectrumAnalysisResultDict.ContainsKey("QuantMethodState"))
                                 {

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Text.RegularExpressions;
 using DataStorage.SharedObjects;
@@ -518,10 +519,10 @@ namespace CalraLio.Client.Core.Domain.Importer
 
                                     foreach (SqlMeasurement sqlMeasurement in measurementInExpInDb)
                                     {
-                                        // Every group of the whole import is attached here, not
-                                        // only the groups of this experiment or measurement, and
-                                        // group data is appended again on each pass.
-                                        foreach (var g in lstSqlGroups)
+                                        // Every group of this experiment is visited here, so each
+                                        // measurement sees the experiment's standard curve.
+                                        // AddGroups keeps only the measurement's own groups.
+                                        foreach (var g in lstSqlGroups.Where(x => measurementInExpInDb.Any(m => m.ID == x.MeasurementId)))
                                         {
                                             foreach (SqlGroupData sqlGroupData in lstSqlGroupData.Where(x => x._id == g.GroupDataId))
                                             {
@@ -573,11 +574,9 @@ namespace CalraLio.Client.Core.Domain.Importer
                                                     }
                                                 }
 
-                                                // This dereferences quantDictionary even when the
-                                                // group blob was empty. If no earlier blob seeded
-                                                // it, it is still null at this point and this line
-                                                // throws.
-                                                if (quantDictionary.ContainsKey("StandardCurve"))
+                                                // quantDictionary is still null when no standard
+                                                // blob so far had data.
+                                                if (quantDictionary != null && quantDictionary.ContainsKey("StandardCurve"))
                                                 {
                                                     if (!quantDictionary.ContainsKey ("StandardsCurveStatus"))
                                                     {
@@ -591,7 +590,7 @@ namespace CalraLio.Client.Core.Domain.Importer
                                                 // names. Values that are not listed stay unchanged.
                                                 // For example, "linear" becomes "Linear" and
                                                 // "linearthroughzero" becomes "LinearThruZero".
-                                                if (quantDictionary.TryGetValue("Curvetype", out object metricValue))
+                                                if (quantDictionary != null && quantDictionary.TryGetValue("Curvetype", out object metricValue))
                                                 {
                                                     if (metricValue.ToString() == "linear")
                                                     {
@@ -1549,11 +1548,11 @@ namespace CalraLio.Client.Core.Domain.Importer
                                                 {
                                                     Id = new Guid(dyedic["DyeId"]),
                                                     Name = dyedic["Name"],
-                                                    Coefficient = double.Parse(dyedic["Coefficient"]),
+                                                    Coefficient = double.Parse(dyedic["Coefficient"], CultureInfo.InvariantCulture),
                                                     WaveLength = Int32.Parse(dyedic["Wavelength"]),
                                                     Unit = dyedic["Unit"],
-                                                    Correction260 = double.Parse(dyedic["Correction260"]),
-                                                    Correction280 = double.Parse(dyedic["Correction280"]),
+                                                    Correction260 = double.Parse(dyedic["Correction260"], CultureInfo.InvariantCulture),
+                                                    Correction280 = double.Parse(dyedic["Correction280"], CultureInfo.InvariantCulture),
                                                     IsLocked = bool.Parse(dyedic["Locked"]),
                                                     IsActive = bool.Parse(dyedic["IsVisible"])
                                                 };
@@ -1568,11 +1567,11 @@ namespace CalraLio.Client.Core.Domain.Importer
                                                 {
                                                     Id = new Guid(dyedic["DyeId"]),
                                                     Name = dyedic["Name"],
-                                                    Coefficient = double.Parse(dyedic["Coefficient"]),
+                                                    Coefficient = double.Parse(dyedic["Coefficient"], CultureInfo.InvariantCulture),
                                                     WaveLength = Int32.Parse(dyedic["Wavelength"]),
                                                     Unit = dyedic["Unit"].ToString(),
-                                                    Correction260 = double.Parse(dyedic["Correction260"]),
-                                                    Correction280 = double.Parse(dyedic["Correction280"]),
+                                                    Correction260 = double.Parse(dyedic["Correction260"], CultureInfo.InvariantCulture),
+                                                    Correction280 = double.Parse(dyedic["Correction280"], CultureInfo.InvariantCulture),
                                                     IsLocked = bool.Parse(dyedic["Locked"]),
                                                     IsActive = bool.Parse(dyedic["IsVisible"])
                                                 };
@@ -2319,11 +2318,11 @@ namespace CalraLio.Client.Core.Domain.Importer
                                                 {
                                                     Id = new Guid(dyedic["DyeId"]),
                                                     Name = dyedic["Name"],
-                                                    Coefficient = double.Parse(dyedic["Coefficient"]),
+                                                    Coefficient = double.Parse(dyedic["Coefficient"], CultureInfo.InvariantCulture),
                                                     WaveLength = Int32.Parse(dyedic["Wavelength"]),
                                                     Unit = dyedic["Unit"],
-                                                    Correction260 = double.Parse(dyedic["Correction260"]),
-                                                    Correction280 = double.Parse(dyedic["Correction280"]),
+                                                    Correction260 = double.Parse(dyedic["Correction260"], CultureInfo.InvariantCulture),
+                                                    Correction280 = double.Parse(dyedic["Correction280"], CultureInfo.InvariantCulture),
                                                     IsLocked = bool.Parse(dyedic["Locked"]),
                                                     IsActive = bool.Parse(dyedic["IsVisible"])
                                                 };
@@ -2336,11 +2335,11 @@ namespace CalraLio.Client.Core.Domain.Importer
                                                 {
                                                     Id = new Guid(dyedic["DyeId"]),
                                                     Name = dyedic["Name"],
-                                                    Coefficient = double.Parse(dyedic["Coefficient"]),
+                                                    Coefficient = double.Parse(dyedic["Coefficient"], CultureInfo.InvariantCulture),
                                                     WaveLength = Int32.Parse(dyedic["Wavelength"]),
                                                     Unit = dyedic["Unit"].ToString(),
-                                                    Correction260 = double.Parse(dyedic["Correction260"]),
-                                                    Correction280 = double.Parse(dyedic["Correction280"]),
+                                                    Correction260 = double.Parse(dyedic["Correction260"], CultureInfo.InvariantCulture),
+                                                    Correction280 = double.Parse(dyedic["Correction280"], CultureInfo.InvariantCulture),
                                                     IsLocked = bool.Parse(dyedic["Locked"]),
                                                     IsActive = bool.Parse(dyedic["IsVisible"])
                                                 };
@@ -2529,7 +2528,7 @@ namespace CalraLio.Client.Core.Domain.Importer
                                     // index in the order the groups appear. For example, three
                                     // groups get 0, 1 and 2.
                                     Dictionary<string, int> standardReplicateIdDictionary = new Dictionary<string, int>();
-                                    var dictionary = lstSqlGroups.Where(x => x.GroupKey == Globals.Standard).GroupBy(x => x.GroupId);
+                                    var dictionary = lstSqlGroups.Where(x => x.GroupKey == Globals.Standard && measurementInExpInDb.Any(m => m.ID == x.MeasurementId)).GroupBy(x => x.GroupId);
                                     int standardId = -1;
 
                                     foreach (var group in dictionary)
@@ -2540,7 +2539,7 @@ namespace CalraLio.Client.Core.Domain.Importer
 
                                     foreach (SqlMeasurement sqlMeasurement in measurementInExpInDb)
                                     {
-                                        foreach (var g in lstSqlGroups)
+                                        foreach (var g in lstSqlGroups.Where(x => measurementInExpInDb.Any(m => m.ID == x.MeasurementId)))
                                         {
                                             foreach (SqlGroupData sqlGroupData in lstSqlGroupData.Where(x => x._id == g.GroupDataId))
                                             {
@@ -2588,7 +2587,7 @@ namespace CalraLio.Client.Core.Domain.Importer
                                                     }
                                                 }
 
-                                                if (quantDictionary.ContainsKey("StandardCurve"))
+                                                if (quantDictionary != null && quantDictionary.ContainsKey("StandardCurve"))
                                                 {
                                                     if (!quantDictionary.ContainsKey("StandardsCurveStatus"))
                                                     {
@@ -2596,7 +2595,7 @@ namespace CalraLio.Client.Core.Domain.Importer
                                                     }
                                                 }
 
-                                                if (quantDictionary.TryGetValue("Curvetype", out object metricValue))
+                                                if (quantDictionary != null && quantDictionary.TryGetValue("Curvetype", out object metricValue))
                                                 {
                                                     // The curve type name is converted by
                                                     // Transformer.ConvertCurveType.
@@ -2620,10 +2619,9 @@ namespace CalraLio.Client.Core.Domain.Importer
                                                 //Its xml string contains data parameters
                                                 if (blobData.IndexOf("PARAM") > 0)
                                                 {
-                                                    // quantDictionary can still be null here if no
-                                                    // STANDARD group had a blob, in which case this line
-                                                    // throws.
-                                                    if (!quantDictionary.ContainsKey("QuantMethodState"))
+                                                    // quantDictionary is still null here if no
+                                                    // STANDARD group had a blob; then nothing is marked.
+                                                    if (quantDictionary != null && !quantDictionary.ContainsKey("QuantMethodState"))
                                                     {
                                                         quantDictionary.Add("QuantMethodState", true);
                                                     }
