@@ -6,6 +6,7 @@ using CalraLio.Client.Core.Domain.Importer.Model;
 using Pegasus.Client.Core.Domain.DataShuffle;
 using Pegasus.Client.Core.Infrastructure;
 using Pegasus.Common.Contracts.AnalysisEngine;
+using Pegasus.Common.Utilities;
 using SecurityInterfaces;
 using Xunit;
 
@@ -75,6 +76,13 @@ namespace Pegasus.Client.Core.Domain.Tests
             Assert.Equal("Prot A", method.Name);
             Assert.Equal("Molar", method.ProteinSubType);
             Assert.Equal(66.4, method.MolWeight);
+
+            // A custom method whose first row brings the curve and whose second row brings the quant result shares both.
+            var curve = Row("UVVis^Custom", "Sample", "{WorkflowArgs:{samplename:S1}}");
+            curve.GroupKey = "STANDARD";
+            curve.GroupDataBlobStr = "{Curvetype:linear}";
+            Assert.True(new NedImporter(_engine).Import(new List<SqlExperimentDetails> { curve, Row("UVVis^Custom", "Sample", "{WorkflowArgs:{samplename:S2},quant:<PARAM><GROUP><RESULT ResultType='Factor' Value='0.5'/></GROUP></PARAM>}") }));
+            Assert.All(_engine.Experiments[ExpId].MeasurementCmds, c => Assert.Equal("0.5", c.MeasurementTO.Blob.DeserializeDictionaryFromBytes()["Factor"]));
 
             // A custom method with formula has no quant results or group data to share.
             Assert.True(new NedImporter(_engine).Import(new List<SqlExperimentDetails> { Row("UVVis^Customs", "Sample", "{WorkflowArgs:{samplename:F1}}") }));

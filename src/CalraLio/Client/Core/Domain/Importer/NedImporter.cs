@@ -544,11 +544,14 @@ namespace CalraLio.Client.Core.Domain.Importer
                                 var customResults = quantStr.DeSerializeSpectrumResults();
                                 var tempCustomDict = SpectralDataHelper.GetQuantResultDictionary(customResults);
                                 // The first quantitation result seeds the shared dictionary. Later
-                                // quantitation results only mark their record as a standard and
-                                // flag QuantMethodState.
+                                // quantitation results add only keys that are still missing.
                                 if (customResultsDict == null)
                                 {
                                     customResultsDict = new Dictionary<string, object>(tempCustomDict);
+                                }
+                                foreach (var itemKey in tempCustomDict.Where(a => !customResultsDict.ContainsKey(a.Key)))
+                                {
+                                    customResultsDict.Add(itemKey.Key, itemKey.Value);
                                 }
 
                                 if (!customResultsDict.ContainsKey("QuantMethodState"))
