@@ -72,8 +72,9 @@ namespace Pegasus.Client.Core.Domain.Tests
         [Fact]
         public void StandardsStayWithTheirExperiment()
         {
-            // Curve A's first standard group has no data and its second holds the curve; No curve B has no groups;
-            // BCA C's standard group has no data, so its quant result finds no curve; Array D's dye has a decimal point.
+            // Curve A's standard is already flagged as one, its first standard group has no data and its second holds
+            // the curve; No curve B has no groups; BCA C's standard group has no data, so its quant result finds no
+            // curve; Array D's dye is stored with a decimal point and read on a machine that writes a decimal comma.
             var culture = Thread.CurrentThread.CurrentCulture;
             Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
             try

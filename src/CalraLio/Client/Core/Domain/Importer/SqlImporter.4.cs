@@ -672,9 +672,8 @@ namespace CalraLio.Client.Core.Domain.Importer
 
                                                 if (sqlMeasurement.MeasurementType == "Standard")
                                                 {
-                                                    // Dictionary.Add throws if IsStandardSample is
-                                                    // already present in the stored arguments.
-                                                    dicWorkflowArgs.Add("IsStandardSample", true);
+                                                    // A re-imported export already holds IsStandardSample.
+                                                    if (!dicWorkflowArgs.ContainsKey("IsStandardSample")) dicWorkflowArgs.Add("IsStandardSample", true);
                                                     sqlMeasurement.IsStandard = true;
                                                 }
                                                 if (dicWorkflowArgs.ContainsKey("softwareversion"))
