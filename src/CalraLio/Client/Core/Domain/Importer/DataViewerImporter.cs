@@ -521,13 +521,13 @@ namespace CalraLio.Client.Core.Domain.Importer
                                     }
                                 }
 
-                                // The path length is set on the step row, so only the merged row's
-                                // own value reaches the built measurement.
+                                // The path length is set on the merged row, so the newest step
+                                // that has one decides it.
                                 if (diagIntensitystep.BlobDictionary.ContainsKey("LongestPedestalPathlength"))
                                 {
 
                                     var PedestalPL = diagIntensitystep.BlobDictionary["LongestPedestalPathlength"] as string;
-                                    diagIntensitystep.LongestPedestalPathlength = PedestalPL;
+                                    combinedmeasurementSample.LongestPedestalPathlength = PedestalPL;
                                 }
 
                                 /*  Convert data from old sq3 to specific fields db  */

@@ -529,9 +529,9 @@ namespace CalraLio.Client.Core.Domain.Importer
                             if (sameNamedSamples.BlobDictionary.ContainsKey("LongestPedestalPathlength"))
                             {
                                 var blobStr = sameNamedSamples.BlobDictionary["LongestPedestalPathlength"] as string;
-                                // The pathlength also goes to the contributing record. The carrier
-                                // gets it only when it is one of the same-named records.
-                                sameNamedSamples.LongestPedestalPathlength = blobStr;
+                                // The pathlength goes to the carrier, so the newest same-named
+                                // record that has one decides it.
+                                measurementSample.LongestPedestalPathlength = blobStr;
                             }
 
                             if (sameNamedSamples.GroupDataBlobStr != null)
