@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.Linq;
-using System.Threading;
 using CalraLio.Client.Core.Domain.Importer;
 using CalraLio.Client.Core.Domain.Importer.Model;
 using Pegasus.Backend.Core.DataObjects;
@@ -113,9 +111,7 @@ namespace Pegasus.Client.Core.Domain.Tests
         public void MicroArrayDyesAreReadWithTheirStoredDecimalPoint()
         {
             const string dye = "{DyeId:6b6b6b6b-0000-4000-8000-000000000001,Name:Cy3,Coefficient:0.15,Wavelength:550,Unit:M,Correction260:0.08,Correction280:0.05,Locked:False,IsVisible:True}";
-            var culture = Thread.CurrentThread.CurrentCulture;
-            Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
-            try
+            OnCommaCulture(() =>
             {
                 var row = new SqlExperimentDetails { MeasurementId = Guid.NewGuid(), ExperimentId = Guid.NewGuid(), AppType = "MicroArray^dsDNA", MeasurementType = "Sample", ExperimentName = "Array 1", BlobDictionary = new Dictionary<string, object> { ["WorkflowArgs"] = "{samplename:A1}", ["dye1"] = dye } };
                 Assert.True(new DataViewerImporter(_engine).Import(new List<SqlExperimentDetails> { row }));
@@ -128,11 +124,25 @@ namespace Pegasus.Client.Core.Domain.Tests
                 new DataViewerImporter(_engine).ConvertMeasurement(exp);
                 Assert.Equal(0.08, Assert.Single(_engine.Dyes).Value.Correction260);
                 Assert.Single(Measurements(ExpId));
-            }
-            finally
+            });
+        }
+
+        [Fact]
+        public void CustomProteinsAreReadWithTheirStoredDecimalPoint()
+        {
+            OnCommaCulture(() =>
             {
-                Thread.CurrentThread.CurrentCulture = culture;
-            }
+                foreach (var application in new[] { "ProteinA280", "ProteinsAndLabels" })
+                {
+                    var row = new SqlExperimentDetails { MeasurementId = Guid.NewGuid(), ExperimentId = Guid.NewGuid(), AppType = application + "^OtherProteinEmw", MeasurementType = "Sample", ExperimentName = "Prot 1", BlobDictionary = new Dictionary<string, object> { ["WorkflowArgs"] = CustomProteinArgs } };
+                    new DataViewerImporter(_engine).Import(new List<SqlExperimentDetails> { row });
+                    var exp = new Experiment { Id = ExpId, ExperimentName = "Run 9", ApplicationType = application, ApplicationSubType = "OtherProteinEmw", Measurements = new List<Measurement> { Stored("Sample", "{WibAnalysisResults_Purity_260_280:" + Purity + "}") } };
+                    exp.Measurements[0].BlobDictionary["WorkflowArgs"] = CustomProteinArgs;
+                    new DataViewerImporter(_engine).ConvertMeasurement(exp);
+                }
+            });
+
+            Assert.Equal(Enumerable.Repeat((43.8, 66.4), 4), _engine.ProteinMethods.Values.Select(p => (p.ExtCoeff1000, p.MolWeight)));
         }
 
         [Fact]
@@ -181,9 +191,12 @@ namespace Pegasus.Client.Core.Domain.Tests
                 OldMeasurement("OtherProteinE1", "{WorkflowArgs:{samplename:P2,customproteinname:Prot B,sampletype:OtherProteinEmw,e1000:43.8,mw:66.4}}")
             };
 
-            new DataViewerImporter(_engine).ConvertMeasurements(batch);
+            OnCommaCulture(() => new DataViewerImporter(_engine).ConvertMeasurements(batch));
 
             Assert.Equal(new[] { "Mass", "Molar" }, _engine.ProteinMethods.Values.OrderBy(p => p.Name).Select(p => p.ProteinSubType));
+            Assert.Equal(6.7, _engine.ProteinMethods.Values.Single(p => p.Name == "Prot A").ExtCoeff);
+            var protB = _engine.ProteinMethods.Values.Single(p => p.Name == "Prot B");
+            Assert.Equal((43.8, 66.4), (protB.ExtCoeff1000, protB.MolWeight));
         }
     }
 }

@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using DataEngine;
 using NServiceKit.Text;
 using Pegasus.Client.Core.Infrastructure;
@@ -23,6 +25,11 @@ namespace Pegasus.Client.Core.Domain.Tests
         /// samples S1 and S2 one and two minutes later in one replicate group, S1 tagged "Lab 2|DNA".
         /// </summary>
         protected static readonly Guid SampleId = new Guid("aaaaaaaa-0000-0000-0000-000000000002");
+
+        /// <summary>
+        /// The workflow arguments of a custom protein with a molar extinction coefficient, numbers written with a decimal point.
+        /// </summary>
+        protected const string CustomProteinArgs = "{samplename:P1,customproteinname:Prot A,sampletype:OtherProteinEmw,e1000:43.8,mw:66.4}";
 
         protected readonly DataEngineClient _engine = new DataEngineClient();
         protected readonly AuditTrailSecurityService _audit = new AuditTrailSecurityService();
@@ -63,6 +70,23 @@ namespace Pegasus.Client.Core.Domain.Tests
             _tempFiles.Add(path);
             File.WriteAllText(path, text);
             return path;
+        }
+
+        /// <summary>
+        /// Runs the action in a culture that writes a decimal comma, as a client set to German does.
+        /// </summary>
+        protected static void OnCommaCulture(Action action)
+        {
+            var culture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                action();
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
+            }
         }
 
         protected List<MeasurementTO> Measurements(Guid experimentId)

@@ -69,13 +69,14 @@ namespace Pegasus.Client.Core.Domain.Tests
         [Fact]
         public void MethodRowsRegisterTheirMethods()
         {
-            var protein = Row("Protein^OtherProteinEmw", "Sample", "{WorkflowArgs:{samplename:P1,customproteinname:Prot A,sampletype:OtherProteinEmw,e1000:43.8,mw:66.4}}");
-            Assert.True(new NedImporter(_engine).Import(new List<SqlExperimentDetails> { protein }));
+            // The numbers of the protein are written with a decimal point and read on a machine that writes a decimal comma.
+            var protein = Row("Protein^OtherProteinEmw", "Sample", "{WorkflowArgs:" + CustomProteinArgs + "}");
+            OnCommaCulture(() => Assert.True(new NedImporter(_engine).Import(new List<SqlExperimentDetails> { protein })));
 
             var method = Assert.Single(_engine.ProteinMethods).Value;
             Assert.Equal("Prot A", method.Name);
             Assert.Equal("Molar", method.ProteinSubType);
-            Assert.Equal(66.4, method.MolWeight);
+            Assert.Equal((43.8, 66.4), (method.ExtCoeff1000, method.MolWeight));
 
             // A custom method whose first row brings the curve and whose second row brings the quant result shares both.
             var curve = Row("UVVis^Custom", "Sample", "{WorkflowArgs:{samplename:S1}}");

@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.IO;
 using System.Linq;
-using System.Threading;
 using CalraLio.Client.Core.Domain.Importer;
 using CalraLio.Client.Core.Domain.Importer.Model;
 using Pegasus.Common.Contracts.Instrument.TransferObjects;
@@ -75,22 +73,32 @@ namespace Pegasus.Client.Core.Domain.Tests
             // Curve A's standard is already flagged as one, its first standard group has no data and its second holds
             // the curve; No curve B has no groups; BCA C's standard group has no data, so its quant result finds no
             // curve; Array D's dye is stored with a decimal point and read on a machine that writes a decimal comma.
-            var culture = Thread.CurrentThread.CurrentCulture;
-            Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
-            try
-            {
-                new SqlImporter(_engine).Import(DataFile("Standards.sql"));
-            }
-            finally
-            {
-                Thread.CurrentThread.CurrentCulture = culture;
-            }
+            OnCommaCulture(() => new SqlImporter(_engine).Import(DataFile("Standards.sql")));
 
             Assert.Equal(4, _engine.Experiments.Count);
             Assert.All(Measurements(new Guid("77777777-0000-0000-0000-000000000001")), m => Assert.Equal("2", Blob(m)["Slope"]));
             Assert.False(Blob(Measurements(new Guid("77777777-0000-0000-0000-000000000002")).Single()).ContainsKey("Slope"));
             Assert.False(Blob(Measurements(new Guid("77777777-0000-0000-0000-000000000003")).Single(m => m.SampleName == "P2")).ContainsKey("quant"));
             Assert.Equal(0.15, Assert.Single(_engine.Dyes).Value.Coefficient);
+        }
+
+        [Fact]
+        public void CustomProteinsAreReadWithTheirStoredDecimalPoint()
+        {
+            string Line(string application)
+            {
+                return "INSERT OR REPLACE INTO Measurement (_id,AppType,AppTypeSearchable,BlankId,Blob,Concentration,DateTime,ExperimentId,ExperimentSetupId,MeasurementType,WibStatus,WibTypes,ExperimentName,BenchSerialNumber) VALUES ('"
+                    + Guid.NewGuid() + "','" + application + "^OtherProteinEmw','Protein','" + Guid.Empty + "','{WorkflowArgs:\\\"" + CustomProteinArgs + "\\\"}','0','638100000000000000','" + Guid.NewGuid() + "','" + Guid.Empty + "','Sample','Good','0','" + application + "','SN0002');";
+            }
+            var row = new SqlExperimentDetails { MeasurementId = Guid.NewGuid(), ExperimentId = Guid.NewGuid(), AppType = "Protein^OtherProteinEmw", MeasurementType = "Sample", MeasurementBlobStr = "{WorkflowArgs:" + CustomProteinArgs + "}", ExperimentName = "Prot 2" };
+
+            OnCommaCulture(() =>
+            {
+                new SqlImporter(_engine).Import(TempFile(Line("ProteinA280") + "\n" + Line("ProteinsAndLabels")));
+                new SqlImporter(_engine).Import(new List<SqlExperimentDetails> { row });
+            });
+
+            Assert.Equal(Enumerable.Repeat((43.8, 66.4), 3), _engine.ProteinMethods.Values.Select(p => (p.ExtCoeff1000, p.MolWeight)));
         }
 
         [Fact]

@@ -1335,7 +1335,7 @@ namespace CalraLio.Client.Core.Domain.Importer
                                             // coefficient that fails to parse is left unset.
                                             if (proteinSubType == "OtherProteinE1")
                                             {
-                                                if (double.TryParse(workflowArgsDict["extcoef"].ToString(), out var extCoef))
+                                                if (double.TryParse(workflowArgsDict["extcoef"].ToString(), NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out var extCoef))
                                                 {
                                                     proteinMethodData.ExtCoeff = extCoef;
                                                 }
@@ -1343,11 +1343,11 @@ namespace CalraLio.Client.Core.Domain.Importer
                                             }
                                             else if (proteinSubType == "OtherProteinEmw")
                                             {
-                                                if (double.TryParse(workflowArgsDict["e1000"].ToString(), out var extCoef1000))
+                                                if (double.TryParse(workflowArgsDict["e1000"].ToString(), NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out var extCoef1000))
                                                 {
                                                     proteinMethodData.ExtCoeff1000 = extCoef1000;
                                                 }
-                                                if (double.TryParse(workflowArgsDict["mw"].ToString(), out var molWeight))
+                                                if (double.TryParse(workflowArgsDict["mw"].ToString(), NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out var molWeight))
                                                 {
                                                     proteinMethodData.MolWeight = molWeight;
                                                 }
@@ -1693,7 +1693,7 @@ namespace CalraLio.Client.Core.Domain.Importer
 
                                             if (proteinSubType == "OtherProteinE1")
                                             {
-                                                if (double.TryParse(workflowArgsDict["extcoef"].ToString(), out var extCoef))
+                                                if (double.TryParse(workflowArgsDict["extcoef"].ToString(), NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out var extCoef))
                                                 {
                                                     proteinMethodData.ExtCoeff = extCoef;
                                                 }
@@ -1701,11 +1701,11 @@ namespace CalraLio.Client.Core.Domain.Importer
                                             }
                                             else if (proteinSubType == "OtherProteinEmw")
                                             {
-                                                if (double.TryParse(workflowArgsDict["e1000"].ToString(), out var extCoef1000))
+                                                if (double.TryParse(workflowArgsDict["e1000"].ToString(), NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out var extCoef1000))
                                                 {
                                                     proteinMethodData.ExtCoeff1000 = extCoef1000;
                                                 }
-                                                if (double.TryParse(workflowArgsDict["mw"].ToString(), out var molWeight))
+                                                if (double.TryParse(workflowArgsDict["mw"].ToString(), NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out var molWeight))
                                                 {
                                                     proteinMethodData.MolWeight = molWeight;
                                                 }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Threading;
 using DataStorage.SharedObjects;
@@ -974,7 +975,7 @@ namespace CalraLio.Client.Core.Domain.Importer
                                         if (sample_type == "OtherProteinE1")
                                         {
                                             //ext coef            
-                                            if (double.TryParse(full["extcoef"].ToString(), out var extCoef))
+                                            if (double.TryParse(full["extcoef"].ToString(), NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out var extCoef))
                                                 proteinMethodData.ExtCoeff = extCoef;
 
                                             //ProteinSubType => Mass, Molar, Measured
@@ -983,14 +984,14 @@ namespace CalraLio.Client.Core.Domain.Importer
                                         else if (sample_type == "OtherProteinEmw")
                                         {
                                             //measured e1000
-                                            if (double.TryParse(full["e1000"].ToString(), out var e1000))
+                                            if (double.TryParse(full["e1000"].ToString(), NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out var e1000))
                                                 proteinMethodData.ExtCoeff1000 = e1000;
 
                                             //ProteinSubType => Mass, Molar, Measured
                                             proteinMethodData.ProteinSubType = nameof(CustomProteinType.Molar);
                                             
                                             //MW determined ?
-                                            if (double.TryParse(full["mw"].ToString(), out var mw))
+                                            if (double.TryParse(full["mw"].ToString(), NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out var mw))
                                                 proteinMethodData.MolWeight = mw;
                                         }
 

@@ -1738,7 +1738,7 @@ namespace CalraLio.Client.Core.Domain.Importer
                                         // only a name.
                                         if (sampleType == "OtherProteinE1")
                                         {
-                                            if (double.TryParse(argDic["extcoef"].ToString(), out var extCoef))
+                                            if (double.TryParse(argDic["extcoef"].ToString(), NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out var extCoef))
                                             {
                                                 customProtein.ExtCoeff = extCoef;
                                             }
@@ -1746,11 +1746,11 @@ namespace CalraLio.Client.Core.Domain.Importer
                                         }
                                         else if (sampleType == "OtherProteinEmw")
                                         {
-                                            if (double.TryParse(argDic["e1000"].ToString(), out var extCoef1000))
+                                            if (double.TryParse(argDic["e1000"].ToString(), NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out var extCoef1000))
                                             {
                                                 customProtein.ExtCoeff1000 = extCoef1000;
                                             }
-                                            if (double.TryParse(argDic["mw"].ToString(), out var molWt))
+                                            if (double.TryParse(argDic["mw"].ToString(), NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out var molWt))
                                             {
                                                 customProtein.MolWeight = molWt;
                                             }
@@ -2154,7 +2154,7 @@ namespace CalraLio.Client.Core.Domain.Importer
                                         var sampleType = argDic["sampletype"].ToString();
                                         if (sampleType == "OtherProteinE1")
                                         {
-                                            if (double.TryParse(argDic["extcoef"].ToString(), out var extCoef))
+                                            if (double.TryParse(argDic["extcoef"].ToString(), NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out var extCoef))
                                             {
                                                 customProtein.ExtCoeff = extCoef;
                                             }
@@ -2162,11 +2162,11 @@ namespace CalraLio.Client.Core.Domain.Importer
                                         }
                                         else if (sampleType == "OtherProteinEmw")
                                         {
-                                            if (double.TryParse(argDic["e1000"].ToString(), out var extCoef1000))
+                                            if (double.TryParse(argDic["e1000"].ToString(), NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out var extCoef1000))
                                             {
                                                 customProtein.ExtCoeff1000 = extCoef1000;
                                             }
-                                            if (double.TryParse(argDic["mw"].ToString(), out var molWt))
+                                            if (double.TryParse(argDic["mw"].ToString(), NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out var molWt))
                                             {
                                                 customProtein.MolWeight = molWt;
                                             }

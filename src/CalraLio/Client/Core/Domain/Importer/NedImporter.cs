@@ -6,6 +6,7 @@ using Pegasus.Client.Core.Domain.DataExtraction;
 using Pegasus.Client.Core.Infrastructure;
 using Pegasus.Client.Core.Messaging;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System;
 using System.Text.RegularExpressions;
@@ -1139,7 +1140,7 @@ namespace CalraLio.Client.Core.Domain.Importer
                                     {
                                         // When a coefficient does not parse, it keeps its default
                                         // value and the method is still registered.
-                                        if (double.TryParse(variableDict["extcoef"].ToString(), out double extCoefResult))
+                                        if (double.TryParse(variableDict["extcoef"].ToString(), NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out double extCoefResult))
                                         {
                                             proteinMethod.ExtCoeff = extCoefResult;
                                         }
@@ -1148,11 +1149,11 @@ namespace CalraLio.Client.Core.Domain.Importer
                                     }
                                     else if (proteinStype == "OtherProteinEmw")
                                     {
-                                        if (double.TryParse(variableDict["e1000"].ToString(), out double e1000Result))
+                                        if (double.TryParse(variableDict["e1000"].ToString(), NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out double e1000Result))
                                         {
                                             proteinMethod.ExtCoeff1000 = e1000Result;
                                         }
-                                        if (double.TryParse(variableDict["mw"].ToString(), out double mwResult))
+                                        if (double.TryParse(variableDict["mw"].ToString(), NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out double mwResult))
                                         {
                                             proteinMethod.MolWeight = mwResult;
                                         }

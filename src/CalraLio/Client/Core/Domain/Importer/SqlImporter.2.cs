@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Text.RegularExpressions;
 using DataStorage.SharedObjects;
@@ -1245,15 +1246,15 @@ namespace CalraLio.Client.Core.Domain.Importer
                                     // value that fails to parse leaves the property unset.
                                     if (sampleType == "OtherProteinE1")
                                     {
-                                        if (Double.TryParse(blobDict["extcoef"].ToString(), out temp))
+                                        if (Double.TryParse(blobDict["extcoef"].ToString(), NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out temp))
                                             pMethod.ExtCoeff = temp;
                                         pMethod.ProteinSubType = "Mass";
                                     }
                                     else if (sampleType == "OtherProteinEmw")
                                     {
-                                        if (Double.TryParse(blobDict["e1000"].ToString(), out temp))
+                                        if (Double.TryParse(blobDict["e1000"].ToString(), NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out temp))
                                             pMethod.ExtCoeff1000 = temp;
-                                        if (Double.TryParse(blobDict["mw"].ToString(), out temp))
+                                        if (Double.TryParse(blobDict["mw"].ToString(), NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out temp))
                                             pMethod.MolWeight = temp;
                                         pMethod.ProteinSubType = "Molar";
                                     }

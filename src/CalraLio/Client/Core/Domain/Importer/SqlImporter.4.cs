@@ -1811,7 +1811,7 @@ namespace CalraLio.Client.Core.Domain.Importer
                                                         var sampletype = dicWorkflowArgs["sampletype"].ToString();
                                                         if (sampletype == "OtherProteinE1")
                                                         {
-                                                            if (double.TryParse(dicWorkflowArgs["extcoef"].ToString(), out var cfvalue))
+                                                            if (double.TryParse(dicWorkflowArgs["extcoef"].ToString(), NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out var cfvalue))
                                                             {
                                                                 customProtein.ExtCoeff = cfvalue;
                                                             }
@@ -1825,12 +1825,12 @@ namespace CalraLio.Client.Core.Domain.Importer
                                                         }
                                                         else if (sampletype == "OtherProteinEmw")
                                                         {
-                                                            if (double.TryParse(dicWorkflowArgs["e1000"].ToString(), out var cfvalue))
+                                                            if (double.TryParse(dicWorkflowArgs["e1000"].ToString(), NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out var cfvalue))
                                                             {
                                                                 customProtein.ExtCoeff1000 = cfvalue;
                                                             }
 
-                                                            if (double.TryParse(dicWorkflowArgs["mw"].ToString(), out var mwvalue))
+                                                            if (double.TryParse(dicWorkflowArgs["mw"].ToString(), NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out var mwvalue))
                                                             {
                                                                 customProtein.MolWeight = mwvalue;
                                                             }
@@ -2250,7 +2250,7 @@ namespace CalraLio.Client.Core.Domain.Importer
                                                         var sampletype = dicWorkflowArgs["sampletype"].ToString();
                                                         if (sampletype == "OtherProteinE1")
                                                         {
-                                                            if (double.TryParse(dicWorkflowArgs["extcoef"].ToString(), out var cfvalue))
+                                                            if (double.TryParse(dicWorkflowArgs["extcoef"].ToString(), NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out var cfvalue))
                                                             {
                                                                 customProtein.ExtCoeff = cfvalue;
                                                             }
@@ -2260,12 +2260,12 @@ namespace CalraLio.Client.Core.Domain.Importer
                                                         }
                                                         else if (sampletype == "OtherProteinEmw")
                                                         {
-                                                            if (double.TryParse(dicWorkflowArgs["e1000"].ToString(), out var cfvalue))
+                                                            if (double.TryParse(dicWorkflowArgs["e1000"].ToString(), NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out var cfvalue))
                                                             {
                                                                 customProtein.ExtCoeff1000 = cfvalue;
                                                             }
 
-                                                            if (double.TryParse(dicWorkflowArgs["mw"].ToString(), out var mwvalue))
+                                                            if (double.TryParse(dicWorkflowArgs["mw"].ToString(), NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out var mwvalue))
                                                             {
                                                                 customProtein.MolWeight = mwvalue;
                                                             }
