@@ -18,6 +18,8 @@ namespace Pegasus.Client.Core.Domain.Tests
 
         private const string Quant = "<PARAM><GROUP Title=\"Factor\"><RESULT Title=\"Factor\" ResultType=\"Nucleic AcidFactor\" Value=\"0.5\" /></GROUP></PARAM>";
 
+        private static readonly string Deconvolution = "{MeasurementId:" + ExpId + ",HelpStatus:Good,WibSpectra:{PureSpectrum:p,DnaOrRnaSpectrum:c},WibResults:{PureAvrConc:50.5}}";
+
         private const string Purity = "{MeasurementId:5a5a5a5a-0000-4000-8000-000000000009,HelpStatus:WarningBelowLimit,Ratio:1.5}";
 
         private static MeasurementTO OldMeasurement(string appType, string blob)
@@ -35,23 +37,24 @@ namespace Pegasus.Client.Core.Domain.Tests
         {
             SqlExperimentDetails Row(string type, long minutes, Dictionary<string, object> blob) =>
                 new SqlExperimentDetails { MeasurementId = Guid.NewGuid(), ExperimentId = ExpId, AppType = "NucleicAcid^dsDNA", MeasurementType = type, ExperimentName = "Run 9", Datetime = 638000000000000000 + minutes * 600000000, BlobDictionary = blob };
-            // S1's quant gives the factor 0.5 that scales the deconvolution's average concentration of 50.
+            // S1's quant gives the factor 0.5 that scales the deconvolution's average concentration of 50.5, read on a
+            // machine that writes a decimal comma.
             var s1 = new Dictionary<string, object>
             {
                 ["WorkflowArgs"] = "{samplename:S1,softwareversion:2.1}",
                 ["quant"] = Quant,
-                ["WibAnalysisResults_Deconvolution"] = "{MeasurementId:" + ExpId + ",HelpStatus:Good,WibSpectra:{PureSpectrum:p,DnaOrRnaSpectrum:c},WibResults:{PureAvrConc:50}}"
+                ["WibAnalysisResults_Deconvolution"] = Deconvolution
             };
             var rows = new List<SqlExperimentDetails> { Row("Blank", 0, new Dictionary<string, object> { ["WorkflowArgs"] = "{samplename:Blank}" }), Row("Sample", 1, s1), Row("Sample", 2, new Dictionary<string, object> { ["WorkflowArgs"] = "{samplename:S2}" }) };
 
-            Assert.True(new DataViewerImporter(_engine).Import(rows));
+            OnCommaCulture(() => Assert.True(new DataViewerImporter(_engine).Import(rows)));
 
             var cmd = Assert.Single(_engine.Experiments).Value;
             Assert.Equal("Run 9", cmd.experiment.ExperimentName);
             Assert.Equal(new[] { "Blank", "S1", "S2" }, cmd.MeasurementCmds.Select(c => c.MeasurementTO.SampleName));
             var alert = Assert.Single(Alerts(cmd.MeasurementCmds[1].MeasurementTO));
             Assert.Equal(AnalysisMetaDataType.Complex, alert.MetaDataType);
-            Assert.Equal("25", alert.DeconvolutionResults[0].Results["DnaCorrectedCon"]);
+            Assert.Equal("25.25", alert.DeconvolutionResults[0].Results["DnaCorrectedCon"]);
             var audit = Assert.Single(_audit.AuditEvents);
             Assert.Equal(AuditEventId.DataAdded, audit.Id);
             Assert.Equal("Experiment", audit.ObjectName);
@@ -88,6 +91,20 @@ namespace Pegasus.Client.Core.Domain.Tests
             Assert.True(Validater.IsConvertedExperiment(exp));
             var sample = Measurements(ExpId).Single(m => m.MeasurementType == "Sample");
             Assert.Equal("A260A230", Assert.Single(Alerts(sample)).WibMetaData.ComponentName);
+        }
+
+        [Fact]
+        public void OldCorrectedConcentrationIsReadWithItsStoredDecimalPoint()
+        {
+            var sample = Stored("Sample", "{WibAnalysisResults_Purity_260_230:" + Purity + "}");
+            sample.BlobDictionary["quant"] = Quant;
+            sample.BlobDictionary["WibAnalysisResults_Deconvolution"] = Deconvolution;
+            var exp = new Experiment { Id = ExpId, ExperimentName = "Run 9", ApplicationType = "NucleicAcid", ApplicationSubType = "dsDNA", Measurements = new List<Measurement> { sample } };
+
+            OnCommaCulture(() => new DataViewerImporter(_engine).ConvertMeasurement(exp));
+
+            var alert = Alerts(Measurements(ExpId).Single()).Single(a => a.DeconvolutionResults != null);
+            Assert.Equal("25.25", alert.DeconvolutionResults[0].Results["DnaCorrectedCon"]);
         }
 
         [Fact]

@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using CalraLio.Client.Core.Domain.Importer;
 using CalraLio.Client.Core.Domain.Importer.Model;
+using Pegasus.Common.Contracts.AnalysisEngine;
 using Pegasus.Common.Contracts.Instrument.TransferObjects;
 using Pegasus.Common.Utilities;
 using SecurityInterfaces;
@@ -68,18 +69,21 @@ namespace Pegasus.Client.Core.Domain.Tests
         }
 
         [Fact]
-        public void StandardsStayWithTheirExperiment()
+        public void ExperimentsOfOneExportKeepTheirOwnResults()
         {
             // Curve A's standard is already flagged as one, its first standard group has no data and its second holds
             // the curve; No curve B has no groups; BCA C's standard group has no data, so its quant result finds no
-            // curve; Array D's dye is stored with a decimal point and read on a machine that writes a decimal comma.
+            // curve; Array D's dye and DNA E's average concentration are stored with a decimal point and read on a
+            // machine that writes a decimal comma.
             OnCommaCulture(() => new SqlImporter(_engine).Import(DataFile("Standards.sql")));
 
-            Assert.Equal(4, _engine.Experiments.Count);
+            Assert.Equal(5, _engine.Experiments.Count);
             Assert.All(Measurements(new Guid("77777777-0000-0000-0000-000000000001")), m => Assert.Equal("2", Blob(m)["Slope"]));
             Assert.False(Blob(Measurements(new Guid("77777777-0000-0000-0000-000000000002")).Single()).ContainsKey("Slope"));
             Assert.False(Blob(Measurements(new Guid("77777777-0000-0000-0000-000000000003")).Single(m => m.SampleName == "P2")).ContainsKey("quant"));
             Assert.Equal(0.15, Assert.Single(_engine.Dyes).Value.Coefficient);
+            var dna = Measurements(new Guid("77777777-0000-0000-0000-000000000005")).Single();
+            Assert.Equal("25.25", Alerts(dna).Single(a => a.MetaDataType == AnalysisMetaDataType.SpectraData).DeconvolutionResults[0].Results["DnaCorrectedCon"]);
         }
 
         [Fact]

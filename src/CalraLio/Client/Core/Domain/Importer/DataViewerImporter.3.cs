@@ -1004,7 +1004,7 @@ namespace CalraLio.Client.Core.Domain.Importer
                                             // concentration at all.
                                             if (isCustom)
                                             {
-                                                if (double.TryParse(pureAvrConc.ToString(), out var pureConc))
+                                                if (double.TryParse(pureAvrConc.ToString(), NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out var pureConc))
                                                 {
                                                     if (exp.ApplicationSubType == "dsDNA")
                                                     {

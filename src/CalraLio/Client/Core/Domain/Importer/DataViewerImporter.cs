@@ -1199,7 +1199,7 @@ namespace CalraLio.Client.Core.Domain.Importer
                                             // A PureAvrConc that is not numeric is skipped
                                             // entirely when a factor exists, so no corrected
                                             // concentration is stored for that row.
-                                            if (double.TryParse(concValue.ToString(), out var convConc))
+                                            if (double.TryParse(concValue.ToString(), NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out var convConc))
                                             {
                                                 if ((measurementSample.AppSubType == "dsDNA") && !wibresults.ContainsKey("DnaCorrectedCon"))
                                                 {

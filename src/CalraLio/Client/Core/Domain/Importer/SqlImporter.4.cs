@@ -1210,7 +1210,7 @@ namespace CalraLio.Client.Core.Domain.Importer
                                                         if (isEvberenDna)
                                                         {
                                                             double pureAvgConcentration;
-                                                            if (double.TryParse(pureAvrConc.ToString(), out pureAvgConcentration))
+                                                            if (double.TryParse(pureAvrConc.ToString(), NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out pureAvgConcentration))
                                                             {
                                                                 if (measurement.AppSubType == "dsDNA" &&
                                                                     !contaminantResults.ContainsKey("DnaCorrectedCon"))
