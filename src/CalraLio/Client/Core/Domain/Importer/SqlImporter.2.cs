@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Text.RegularExpressions;
 using DataStorage.SharedObjects;
@@ -529,9 +530,9 @@ namespace CalraLio.Client.Core.Domain.Importer
                             if (sameNamedSamples.BlobDictionary.ContainsKey("LongestPedestalPathlength"))
                             {
                                 var blobStr = sameNamedSamples.BlobDictionary["LongestPedestalPathlength"] as string;
-                                // The pathlength also goes to the contributing record. The carrier
-                                // gets it only when it is one of the same-named records.
-                                sameNamedSamples.LongestPedestalPathlength = blobStr;
+                                // The pathlength goes to the carrier, so the newest same-named
+                                // record that has one decides it.
+                                measurementSample.LongestPedestalPathlength = blobStr;
                             }
 
                             if (sameNamedSamples.GroupDataBlobStr != null)
@@ -592,6 +593,10 @@ namespace CalraLio.Client.Core.Domain.Importer
                                 if (sampleSpectrumAnalysisResultDict == null)
                                 {
                                     sampleSpectrumAnalysisResultDict = new Dictionary<string, object>(tuple);
+                                }
+                                foreach (var value in tuple.Where(a => !sampleSpectrumAnalysisResultDict.ContainsKey(a.Key)))
+                                {
+                                    sampleSpectrumAnalysisResultDict.Add(value.Key, value.Value);
                                 }
                                 // old DB doesn't have QuantMethodState key....so add missing key here.
                                 if (!sampleSpectrumAnalysisResultDict.ContainsKey("QuantMethodState"))
@@ -1241,15 +1246,15 @@ namespace CalraLio.Client.Core.Domain.Importer
                                     // value that fails to parse leaves the property unset.
                                     if (sampleType == "OtherProteinE1")
                                     {
-                                        if (Double.TryParse(blobDict["extcoef"].ToString(), out temp))
+                                        if (Double.TryParse(blobDict["extcoef"].ToString(), NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out temp))
                                             pMethod.ExtCoeff = temp;
                                         pMethod.ProteinSubType = "Mass";
                                     }
                                     else if (sampleType == "OtherProteinEmw")
                                     {
-                                        if (Double.TryParse(blobDict["e1000"].ToString(), out temp))
+                                        if (Double.TryParse(blobDict["e1000"].ToString(), NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out temp))
                                             pMethod.ExtCoeff1000 = temp;
-                                        if (Double.TryParse(blobDict["mw"].ToString(), out temp))
+                                        if (Double.TryParse(blobDict["mw"].ToString(), NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out temp))
                                             pMethod.MolWeight = temp;
                                         pMethod.ProteinSubType = "Molar";
                                     }
