@@ -58,7 +58,7 @@ namespace Pegasus.Client.Core.Domain.Tests
         }
 
         [Fact]
-        public void CustomMethodFileAndRowsWithoutSharedResultsAreRead()
+        public void CustomMethodFileAndRowsWithOrWithoutSharedResultsAreRead()
         {
             // A method file writes its group and group-data columns in an order of its own.
             var measurement = File.ReadAllLines(DataFile("sample.sql")).First(l => l.Contains("VALUES ('aaaaaaaa-0000-0000-0000-000000000102'"));
@@ -75,6 +75,14 @@ namespace Pegasus.Client.Core.Domain.Tests
 
             Assert.Equal(1, Transformer.GetCustomMethodExperiment(new List<SqlExperimentDetails> { Row("UVVis^Customs") }).MeasurementCount);
             Assert.Equal(1, Transformer.GetNucleicExperiment(new List<SqlExperimentDetails> { Row("NucleicAcid^dsDNA") }).MeasurementCount);
+
+            // A quant result after the first row's curve still adds its keys to the shared results.
+            var rows = new List<SqlExperimentDetails> { Row("UVVis^Custom"), Row("UVVis^Custom") };
+            rows[0].GroupKey = "STANDARD";
+            rows[0].GroupDataBlobStr = "{Curvetype:linear}";
+            rows[1].MeasurementBlobStr = "{WorkflowArgs:{samplename:S2},quant:<PARAM><GROUP><RESULT ResultType='Factor' Value='0.5'/></GROUP></PARAM>}";
+            Transformer.GetCustomMethodExperiment(rows);
+            Assert.All(rows, r => Assert.Equal("0.5", r.BlobDictionary["Factor"].ToString()));
         }
 
         [Fact]

@@ -10,6 +10,7 @@ using Pegasus.Common.Contracts.Instrument.TransferObjects;
 using Pegasus.Common.Utilities;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text;
@@ -1278,6 +1279,10 @@ namespace CalraLio.Client.Core.Domain.Importer
                             // earliest value of each key wins.
                             quantBlobDic = new Dictionary<string, object>(quantblobdic);
                         }
+                        foreach (var keyvalue in quantblobdic.Where(a => !quantBlobDic.ContainsKey(a.Key)))
+                        {
+                            quantBlobDic.Add(keyvalue.Key, keyvalue.Value);
+                        }
                         if (!quantBlobDic.ContainsKey(GlobalSettings.QuantMethodState))
                         {
                             quantBlobDic.Add(GlobalSettings.QuantMethodState, true);
@@ -1486,6 +1491,10 @@ namespace CalraLio.Client.Core.Domain.Importer
                         {
                             quantBlobDic = new Dictionary<string, object>(quantblobdic);
                         }
+                        foreach (var keyvalue in quantblobdic.Where(a => !quantBlobDic.ContainsKey(a.Key)))
+                        {
+                            quantBlobDic.Add(keyvalue.Key, keyvalue.Value);
+                        }
                         if (!quantBlobDic.ContainsKey(GlobalSettings.QuantMethodState))
                         {
                             quantBlobDic.Add(GlobalSettings.QuantMethodState, true);
@@ -1690,7 +1699,7 @@ namespace CalraLio.Client.Core.Domain.Importer
                             if (sampleType == GlobalSettings.ApplicationType_OtherProteinE1)
                             {
                                 double extCoeff;
-                                if (double.TryParse(workFlowBlobDictionary["extcoef"].ToString(), out extCoeff))
+                                if (double.TryParse(workFlowBlobDictionary["extcoef"].ToString(), NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out extCoeff))
                                 {
                                     proteinMethod.ExtCoeff = extCoeff;
                                 }
@@ -1699,12 +1708,12 @@ namespace CalraLio.Client.Core.Domain.Importer
                             else if (sampleType == GlobalSettings.ApplicationType_OtherProteinEmw)
                             {
                                 double ext1000Coeff;
-                                if (double.TryParse(workFlowBlobDictionary["e1000"].ToString(), out ext1000Coeff))
+                                if (double.TryParse(workFlowBlobDictionary["e1000"].ToString(), NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out ext1000Coeff))
                                 {
                                     proteinMethod.ExtCoeff1000 = ext1000Coeff;
                                 }
                                 double molarWeight;
-                                if (double.TryParse(workFlowBlobDictionary["mw"].ToString(), out molarWeight))
+                                if (double.TryParse(workFlowBlobDictionary["mw"].ToString(), NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out molarWeight))
                                 {
                                     proteinMethod.MolWeight = molarWeight;
                                 }
