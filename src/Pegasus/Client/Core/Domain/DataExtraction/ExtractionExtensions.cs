@@ -84,11 +84,11 @@ namespace Pegasus.Client.Core.Domain.DataExtraction
                         // The mixed-case key is checked first. The lower-case key is used only
                         // when the mixed-case one is missing, so if both exist the mixed-case
                         // value wins.
-                        nucleicAcidSpectralData.OligoSequence = workflowArgs["OligoSequence"]?.ToString();
+                        nucleicAcidSpectralData.OligoSequence = workflowArgs["OligoSequence"];
                     }
                     else if (workflowArgs.ContainsKey("OligoSequence".ToLower()))
                     {
-                        nucleicAcidSpectralData.OligoSequence = workflowArgs["OligoSequence".ToLower()]?.ToString();
+                        nucleicAcidSpectralData.OligoSequence = workflowArgs["OligoSequence".ToLower()];
                     }
                     if (workflowArgs.ContainsKey("Species"))
                     {
@@ -200,8 +200,8 @@ namespace Pegasus.Client.Core.Domain.DataExtraction
             if (blobDictObj.ContainsKey(DomainHelper.Key.AlertMetaDataList))
             {
                 var alertMetaData = blobDictObj[DomainHelper.Key.AlertMetaDataList].ToString();
-                List<AnalysisAlertMetaData> ibfList = TypeSerializer.DeserializeFromString<List<AnalysisAlertMetaData>>(alertMetaData);
-                nucleicAcidSpectralData.AlertMetaDataList = ibfList;
+                List<AnalysisAlertMetaData> alertMetaDataList = TypeSerializer.DeserializeFromString<List<AnalysisAlertMetaData>>(alertMetaData);
+                nucleicAcidSpectralData.AlertMetaDataList = alertMetaDataList;
             }
 
             // The baseline absorbance always comes from the data vector, not from the quant
@@ -323,10 +323,10 @@ namespace Pegasus.Client.Core.Domain.DataExtraction
                             customMethodData.Method = customSpectralData.MethodParametersInfo;
                         }
                     }
-                    string jsonMeasuremntMethod;
-                    if (workflowArgs.TryGetValue("measurementsettings", out jsonMeasuremntMethod))
+                    string measurementSettingsText;
+                    if (workflowArgs.TryGetValue("measurementsettings", out measurementSettingsText))
                     {
-                        Dictionary<string, string> metaInfo = TypeSerializer.DeserializeFromString<Dictionary<string, string>>(jsonMeasuremntMethod);
+                        Dictionary<string, string> metaInfo = TypeSerializer.DeserializeFromString<Dictionary<string, string>>(measurementSettingsText);
                         // MethodCreateDate is parsed with DateTime.Parse in the current culture.
                         // An unparsable date throws and aborts the whole conversion.
                         if (metaInfo.TryGetValue("MethodCreator", out string creator))
@@ -381,9 +381,9 @@ namespace Pegasus.Client.Core.Domain.DataExtraction
             if (blobDictObj.ContainsKey(DomainHelper.Key.AnalysisResult))
             {
                 var analysisResult = blobDictObj[DomainHelper.Key.AnalysisResult].ToString();
-                var anaTemp = analysisResult.DeserializeFromString<Dictionary<string, object>>();
+                var analysisResultDictionary = analysisResult.DeserializeFromString<Dictionary<string, object>>();
 
-                foreach (var a in anaTemp)
+                foreach (var a in analysisResultDictionary)
                 {
                     // Blob keys take precedence. An analysis result key with the same name is
                     // skipped, not overwritten.
@@ -423,12 +423,12 @@ namespace Pegasus.Client.Core.Domain.DataExtraction
         /// </summary>
         /// <param name="measurementTO">the MeasurementTO instance</param>
         /// <returns>a KineticsSpectralData instance</returns>
-        public static KineticsSpectralData ToKineticsSpectralData(this MeasurementTO measurementTO, KineticsMethodData customMethodData = null)
+        public static KineticsSpectralData ToKineticsSpectralData(this MeasurementTO measurementTO, KineticsMethodData kineticsMethodData = null)
         {
             // As with custom data, a caller-supplied KineticsMethodData receives the parsed
             // method, author and creation date.
-            if (customMethodData == null)
-                customMethodData = new KineticsMethodData();
+            if (kineticsMethodData == null)
+                kineticsMethodData = new KineticsMethodData();
             KineticsSpectralData kineticsSpectralData = new KineticsSpectralData();
 
             //read from blob
@@ -459,20 +459,20 @@ namespace Pegasus.Client.Core.Domain.DataExtraction
                         {
                             string customMethodParamsInfo = methodMetadata[DomainHelper.Custom.CustomMethodParams] as string;
                             kineticsSpectralData.MethodParametersInfo = customMethodParamsInfo.DeserializeFromString<KineticsMethodParametersInfo>();
-                            customMethodData.Method = kineticsSpectralData.MethodParametersInfo;
+                            kineticsMethodData.Method = kineticsSpectralData.MethodParametersInfo;
                         }
                     }
-                    string jsonMeasuremntMethod;
-                    if (workflowArgs.TryGetValue("measurementsettings", out jsonMeasuremntMethod))
+                    string measurementSettingsText;
+                    if (workflowArgs.TryGetValue("measurementsettings", out measurementSettingsText))
                     {
-                        Dictionary<string, string> metaInfo = TypeSerializer.DeserializeFromString<Dictionary<string, string>>(jsonMeasuremntMethod);
+                        Dictionary<string, string> metaInfo = TypeSerializer.DeserializeFromString<Dictionary<string, string>>(measurementSettingsText);
                         if (metaInfo.TryGetValue("MethodCreator", out string creator))
                         {
-                            customMethodData.Author = creator;
+                            kineticsMethodData.Author = creator;
                         }
                         if (metaInfo.TryGetValue("MethodCreateDate", out string creationDateStr))
                         {
-                            customMethodData.CreationDate = DateTime.Parse(creationDateStr);
+                            kineticsMethodData.CreationDate = DateTime.Parse(creationDateStr);
                         }
                     }
                 }
@@ -498,9 +498,9 @@ namespace Pegasus.Client.Core.Domain.DataExtraction
             if (blobDictObj.ContainsKey(DomainHelper.Key.AnalysisResult))
             {
                 var analysisResult = blobDictObj[DomainHelper.Key.AnalysisResult].ToString();
-                var anaTemp = analysisResult.DeserializeFromString<Dictionary<string, object>>();
+                var analysisResultDictionary = analysisResult.DeserializeFromString<Dictionary<string, object>>();
 
-                foreach (var a in anaTemp)
+                foreach (var a in analysisResultDictionary)
                 {
                     if (!quantResultList.ContainsKey(a.Key))
                         quantResultList.Add(a.Key, a.Value);
@@ -530,17 +530,15 @@ namespace Pegasus.Client.Core.Domain.DataExtraction
         /// </summary>
         public static ChemometricSpectralData PopulateChemometricMethodDataInfo(ChemometricSpectralData spectralData, IReportable quantResults)
         {
-            var results = quantResults;
-
             // With no results at all, nothing is added and PopulateQuantResultValues is not
             // called.
-            if (results != null && results.SubComponents != null)
+            if (quantResults != null && quantResults.SubComponents != null)
             {
                 for (int i = 0; i < spectralData.MethodParametersInfo.QuantComponentList.Count; i++)
                 {
                     var compName = spectralData.MethodParametersInfo.QuantComponentList[i].ComponentName;
                     var found = false;
-                    foreach (IReportable comp in results.SubComponents)
+                    foreach (IReportable comp in quantResults.SubComponents)
                     {
                         // Only components without their own parameters are searched, one level
                         // deep. Each subcomponent's first parameter is matched by name and double
@@ -657,9 +655,9 @@ namespace Pegasus.Client.Core.Domain.DataExtraction
                         // it is applied even without a sampletype.
                         if (workflowArgs.ContainsKey("customproteinname"))
                         {
-                            string custome = workflowArgs["customproteinname"];
-                            if (custome != null)
-                                proteinA280SpectralData.ProteinSubType = custome;
+                            string customProteinName = workflowArgs["customproteinname"];
+                            if (customProteinName != null)
+                                proteinA280SpectralData.ProteinSubType = customProteinName;
                         }
                     }
                 }
@@ -726,8 +724,8 @@ namespace Pegasus.Client.Core.Domain.DataExtraction
             if (blobDictObj.ContainsKey(DomainHelper.Key.AlertMetaDataList))
             {
                 var alertMetaData = blobDictObj[DomainHelper.Key.AlertMetaDataList].ToString();
-                List<AnalysisAlertMetaData> ibfList = TypeSerializer.DeserializeFromString<List<AnalysisAlertMetaData>>(alertMetaData);
-                proteinA280SpectralData.AlertMetaDataList = ibfList;
+                List<AnalysisAlertMetaData> alertMetaDataList = TypeSerializer.DeserializeFromString<List<AnalysisAlertMetaData>>(alertMetaData);
+                proteinA280SpectralData.AlertMetaDataList = alertMetaDataList;
             }
 
             //baseline values are absolute
@@ -896,11 +894,11 @@ namespace Pegasus.Client.Core.Domain.DataExtraction
                         //client always stores this under 'OligoSequence' because when it reads back these values to report unit plot it uses 'OligoSequence'
                         if (workflowArgs.ContainsKey("OligoSequence"))
                         {
-                            microArraySpectralData.OligoSequence = workflowArgs["OligoSequence"]?.ToString();
+                            microArraySpectralData.OligoSequence = workflowArgs["OligoSequence"];
                         }
                         else if (workflowArgs.ContainsKey("OligoSequence".ToLower()))
                         {
-                            microArraySpectralData.OligoSequence = workflowArgs["OligoSequence".ToLower()]?.ToString();
+                            microArraySpectralData.OligoSequence = workflowArgs["OligoSequence".ToLower()];
                         }
 
                         if (workflowArgs.ContainsKey("useanalyticalwavelength"))
@@ -1006,16 +1004,6 @@ namespace Pegasus.Client.Core.Domain.DataExtraction
                         microArraySpectralData.AvgA280 = value;
                 }
 
-                // This repeats the 260/280 read above with the same key and gives the same value.
-                key = DomainHelper.Analysis.NucleicAcidAvgA260280;
-                if (quantResult.ContainsKey(key))
-                {
-                    var obj = quantResult[key];
-                    double value;
-                    if (obj != null && double.TryParse(obj.ToString(), out value))
-                        microArraySpectralData.AvgA260280 = value;
-                }
-
 
                 key = DomainHelper.NucleicAcidAnalysisItem.Dye1;
                 if (quantResult.ContainsKey(key))
@@ -1061,9 +1049,9 @@ namespace Pegasus.Client.Core.Domain.DataExtraction
                     microArraySpectralData.NucleicAcidFactor = nucAcidFactor;
 
                 key = DomainHelper.NucleicAcidAnalysisItem.AnalysisWL;
-                double value2;
-                if (quantResult.ContainsKey(key) && double.TryParse(quantResult[key].ToString(), out value2))
-                    microArraySpectralData.AnalysisAbsorbance = value2;
+                double analysisAbsorbance;
+                if (quantResult.ContainsKey(key) && double.TryParse(quantResult[key].ToString(), out analysisAbsorbance))
+                    microArraySpectralData.AnalysisAbsorbance = analysisAbsorbance;
             }
 
             if (blobDictObj.ContainsKey(DomainHelper.Key.Dye1))
@@ -1114,8 +1102,8 @@ namespace Pegasus.Client.Core.Domain.DataExtraction
             if (blobDictObj.ContainsKey(DomainHelper.Key.AlertMetaDataList))
             {
                 var alertMetaData = blobDictObj[DomainHelper.Key.AlertMetaDataList].ToString();
-                List<AnalysisAlertMetaData> ibfList = TypeSerializer.DeserializeFromString<List<AnalysisAlertMetaData>>(alertMetaData);
-                microArraySpectralData.AlertMetaDataList = ibfList;
+                List<AnalysisAlertMetaData> alertMetaDataList = TypeSerializer.DeserializeFromString<List<AnalysisAlertMetaData>>(alertMetaData);
+                microArraySpectralData.AlertMetaDataList = alertMetaDataList;
             }
 
             //build analysisWave string
@@ -1174,9 +1162,9 @@ namespace Pegasus.Client.Core.Domain.DataExtraction
 
                     if (workflowArgs.ContainsKey("customproteinname"))
                     {
-                        string custome = workflowArgs["customproteinname"];
-                        if (custome != null)
-                            proteinsLabelsSpectralData.ProteinSubType = custome;
+                        string customProteinName = workflowArgs["customproteinname"];
+                        if (customProteinName != null)
+                            proteinsLabelsSpectralData.ProteinSubType = customProteinName;
                     }
 
                     if (workflowArgs.ContainsKey("useanalyticalwavelength"))
@@ -1308,11 +1296,11 @@ namespace Pegasus.Client.Core.Domain.DataExtraction
                 key = DomainHelper.NucleicAcidAnalysisItem.AnalysisWL;
                 if (quantResult.ContainsKey(key))
                 {
-                    double value2;
+                    double analysisAbsorbance;
                     // Here a null value throws at ToString, because it is not guarded like the
                     // fields above.
-                    if (double.TryParse(quantResult[key].ToString(), out value2))
-                        proteinsLabelsSpectralData.AnalysisAbsorbance = value2;
+                    if (double.TryParse(quantResult[key].ToString(), out analysisAbsorbance))
+                        proteinsLabelsSpectralData.AnalysisAbsorbance = analysisAbsorbance;
                 }
                 else
                 {
@@ -1367,8 +1355,8 @@ namespace Pegasus.Client.Core.Domain.DataExtraction
             if (blobDictObj.ContainsKey(DomainHelper.Key.AlertMetaDataList))
             {
                 var alertMetaData = blobDictObj[DomainHelper.Key.AlertMetaDataList].ToString();
-                List<AnalysisAlertMetaData> ibfList = TypeSerializer.DeserializeFromString<List<AnalysisAlertMetaData>>(alertMetaData);
-                proteinsLabelsSpectralData.AlertMetaDataList = ibfList;
+                List<AnalysisAlertMetaData> alertMetaDataList = TypeSerializer.DeserializeFromString<List<AnalysisAlertMetaData>>(alertMetaData);
+                proteinsLabelsSpectralData.AlertMetaDataList = alertMetaDataList;
             }
 
             //build analysisWave string
@@ -1514,9 +1502,9 @@ namespace Pegasus.Client.Core.Domain.DataExtraction
                         List<double> absorbanceList = new List<double>();
                         Dictionary<string, object> dict = TypeSerializer.DeserializeFromString<Dictionary<string, object>>(absconcpairs.ToString());
                         // Indexing "3" directly throws if the pairs dictionary lacks that key.
-                        object item = dict["3"];
-                        if (item != null)
-                            absorbanceList = TypeSerializer.DeserializeFromString<List<double>>(item.ToString());
+                        object absorbanceSeries = dict["3"];
+                        if (absorbanceSeries != null)
+                            absorbanceList = TypeSerializer.DeserializeFromString<List<double>>(absorbanceSeries.ToString());
                         if (absorbanceList != null && absorbanceList.Count > 0)
                             colorimetricsSpectralData.StandardDataInfo.ReplicateAbsorbances.Add(absorbanceList[absorbanceList.Count - 1]);
                     }
@@ -1725,7 +1713,6 @@ namespace Pegasus.Client.Core.Domain.DataExtraction
         /// </summary>
         private static string GetEquationPart(double value, string xString = "")
         {
-            string part = "";
             if (value > 0)
             {
                 // The sign goes into the separator and the magnitude is printed unsigned. For -1.5
@@ -1736,7 +1723,7 @@ namespace Pegasus.Client.Core.Domain.DataExtraction
             {
                 return " - " + Math.Abs(value).ToString("F5") + xString;
             }
-            return part;
+            return "";
         }
         /// <summary>
         /// Fills the caller's lists with per-standard averages of the absorbance and concentration
@@ -1769,49 +1756,49 @@ namespace Pegasus.Client.Core.Domain.DataExtraction
             Dictionary<string, object> dict = TypeSerializer.DeserializeFromString<Dictionary<string, object>>(absconcpairs.ToString());
             // Direct indexing means a pairs dictionary without key "3" throws
             // KeyNotFoundException. Key "2" is indexed the same way further down.
-            object item = dict["3"];
-            if (item != null)
-                absorbances = TypeSerializer.DeserializeFromString<List<double>>(item.ToString());
+            object absorbanceSeries = dict["3"];
+            if (absorbanceSeries != null)
+                absorbances = TypeSerializer.DeserializeFromString<List<double>>(absorbanceSeries.ToString());
             if (absorbances != null && absorbances.Count > 0)
             {
                 absorbanceList.Clear();
                 double sum = 0;
-                int num = 0;
+                int replicateIndex = 0;
                 for (int i = 0; i < absorbances.Count; i++)
                 {
                     sum = sum + absorbances[i];
                     // Values are summed per standard across replicateNum consecutive replicates.
                     // With replicateNum 3 and absorbances {1, 2, 3, 4, 5}, the first group
                     // averages to 2.
-                    num = i % replicateNum;
-                    if (num == (replicateNum - 1))
+                    replicateIndex = i % replicateNum;
+                    if (replicateIndex == (replicateNum - 1))
                     {
                         absorbanceList.Add(sum / replicateNum);
                         sum = 0;
                     }
                 }
                 // A trailing partial group is averaged over the readings it actually has. In the
-                // example, {4, 5} leaves num = 1 and adds 9 / 2 = 4.5, so the list becomes {2,
+                // example, {4, 5} leaves replicateIndex = 1 and adds 9 / 2 = 4.5, so the list becomes {2,
                 // 4.5}.
-                if (num != (replicateNum - 1))
+                if (replicateIndex != (replicateNum - 1))
                 {
-                    absorbanceList.Add(sum / (num + 1));
+                    absorbanceList.Add(sum / (replicateIndex + 1));
                 }
             }
-            object item2 = dict["2"];
-            if (item2 != null)
+            object concentrationSeries = dict["2"];
+            if (concentrationSeries != null)
             {
-                concentrations = TypeSerializer.DeserializeFromString<List<double>>(item2.ToString());
+                concentrations = TypeSerializer.DeserializeFromString<List<double>>(concentrationSeries.ToString());
                 if (concentrations != null && concentrations.Count > 0)
                 {
                     concentrationList.Clear();
                     double sum = 0;
-                    int num = 0;
+                    int replicateIndex = 0;
                     for (int i = 0; i < concentrations.Count; i++)
                     {
                         sum = sum + concentrations[i];
-                        num = i % replicateNum;
-                        if (num == (replicateNum - 1))
+                        replicateIndex = i % replicateNum;
+                        if (replicateIndex == (replicateNum - 1))
                         {
                             concentrationList.Add(sum / replicateNum);
                             sum = 0;
@@ -1819,11 +1806,11 @@ namespace Pegasus.Client.Core.Domain.DataExtraction
                     }
                     // A trailing partial group is averaged over the readings it actually has, as in
                     // the absorbance loop above, even when its sum is zero.
-                    if (num != (replicateNum - 1))
+                    if (replicateIndex != (replicateNum - 1))
                     {
-                        // num + 1 is the number of readings in the unfinished group. With
+                        // replicateIndex + 1 is the number of readings in the unfinished group. With
                         // replicateNum 3 and {0.5, 0.5, 0.5, 2}, the result is {0.5, 2}.
-                        concentrationList.Add(sum / (num + 1));
+                        concentrationList.Add(sum / (replicateIndex + 1));
                     }
                 }
             }

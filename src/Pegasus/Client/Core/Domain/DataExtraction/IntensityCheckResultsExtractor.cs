@@ -283,7 +283,7 @@ namespace Pegasus.Client.Core.Domain.DataExtraction
                 // spectrum on this path.
                 var spectrum = blob["IDataVector"].DeserializeDVFromString();
 
-                var idsInfoView = new IntensityCheckSpectralData()
+                idsResultsInfoView = new IntensityCheckSpectralData()
                 {
                     DataVector = spectrum
                 };
@@ -291,13 +291,11 @@ namespace Pegasus.Client.Core.Domain.DataExtraction
                 // Spectrum time is converted to local time before display. The qualified-key path
                 // skips this step.
                 time = time.ToLocalTime();
-                idsInfoView.SampleTime = time.ToString(CultureInfo.CurrentCulture);
-                idsInfoView.ApplicationType = "Diagnostics";
-                idsInfoView.ApplicationSubType = "DiagnosticsIntensityCheck";
-                idsInfoView.BaselineWavelength = spectrum.GetBaseline();
-                idsInfoView.SpectrumType = title;
-
-                idsResultsInfoView = idsInfoView;
+                idsResultsInfoView.SampleTime = time.ToString(CultureInfo.CurrentCulture);
+                idsResultsInfoView.ApplicationType = "Diagnostics";
+                idsResultsInfoView.ApplicationSubType = "DiagnosticsIntensityCheck";
+                idsResultsInfoView.BaselineWavelength = spectrum.GetBaseline();
+                idsResultsInfoView.SpectrumType = title;
 
                 if (title == "UV")
                 {
@@ -385,8 +383,8 @@ namespace Pegasus.Client.Core.Domain.DataExtraction
 
                 var strAnalysisResults = TypeSerializer.DeserializeFromString<Dictionary<string, string>>(strAnalysisResult);
                 string serialNumber;
-                string uVStatus;
-                string vISStatus;
+                string uvStatus;
+                string visStatus;
                 string biasStatus;
                 string strIntegrationTimeUV;
                 string strIntegrationTimeVis;
@@ -403,8 +401,8 @@ namespace Pegasus.Client.Core.Domain.DataExtraction
                 // unparsed. The serial key here is lowercase "serialnumber", while the older
                 // layout uses "SerialNumber".
                 strAnalysisResults.TryGetValue("serialnumber", out serialNumber);
-                strAnalysisResults.TryGetValue("UVStatus", out uVStatus);
-                strAnalysisResults.TryGetValue("VisStatus", out vISStatus);
+                strAnalysisResults.TryGetValue("UVStatus", out uvStatus);
+                strAnalysisResults.TryGetValue("VisStatus", out visStatus);
                 strAnalysisResults.TryGetValue("BiasStatus", out biasStatus);
                 strAnalysisResults.TryGetValue("IntegrationTimeUV", out strIntegrationTimeUV);
                 strAnalysisResults.TryGetValue("IntegrationTimeVis", out strIntegrationTimeVis);
@@ -449,8 +447,8 @@ namespace Pegasus.Client.Core.Domain.DataExtraction
 
                 resultsInfoView.SerialNumber = serialNumber;
                 resultsInfoView.UseCuvette = isCuvette == "true";
-                resultsInfoView.UvStatus = uVStatus;
-                resultsInfoView.VisStatus = vISStatus;
+                resultsInfoView.UvStatus = uvStatus;
+                resultsInfoView.VisStatus = visStatus;
                 resultsInfoView.BiasStatus = biasStatus;
                 resultsInfoView.StrUvTime = strIntegrationTimeUV;
                 resultsInfoView.StrVisTime = strIntegrationTimeVis;
@@ -469,8 +467,8 @@ namespace Pegasus.Client.Core.Domain.DataExtraction
                 var strAnalysisResults = TypeSerializer.DeserializeFromString<Dictionary<string, string>>(_results["Diagnostics_Intensity"]);
 
                 string serialNumber;
-                string uVStatus;
-                string vISStatus;
+                string uvStatus;
+                string visStatus;
                 string biasStatus;
                 string strIntegrationTimeUV;
                 string strIntegrationTimeVis;
@@ -494,8 +492,8 @@ namespace Pegasus.Client.Core.Domain.DataExtraction
                 strAnalysisResults.TryGetValue("xe-484.43", out wave3);
                 strAnalysisResults.TryGetValue("xe-529.20", out wave4);
                 strAnalysisResults.TryGetValue("xe-823.16", out wave5);
-                strAnalysisResults.TryGetValue("UVStatus", out uVStatus);
-                strAnalysisResults.TryGetValue("VisStatus", out vISStatus);
+                strAnalysisResults.TryGetValue("UVStatus", out uvStatus);
+                strAnalysisResults.TryGetValue("VisStatus", out visStatus);
                 strAnalysisResults.TryGetValue("BiasStatus", out biasStatus);
                 strAnalysisResults.TryGetValue("SerialNumber", out serialNumber);
                 strAnalysisResults.TryGetValue("usecuvette", out useCuvetteStr);
@@ -533,8 +531,8 @@ namespace Pegasus.Client.Core.Domain.DataExtraction
 
                 resultsInfoView.UseCuvette = useCuvetteBool;
                 resultsInfoView.SerialNumber = serialNumber;
-                resultsInfoView.UvStatus = uVStatus;
-                resultsInfoView.VisStatus = vISStatus;
+                resultsInfoView.UvStatus = uvStatus;
+                resultsInfoView.VisStatus = visStatus;
                 resultsInfoView.BiasStatus = biasStatus;
                 resultsInfoView.StrUvTime = strIntegrationTimeUV;
                 resultsInfoView.StrVisTime = strIntegrationTimeVis;

@@ -288,28 +288,28 @@ namespace Pegasus.Client.Core.Domain.DataExtraction
             // and length. The switch on i below also relies on this order.
             var keyList = new List<string>() { "TargetAbsorbance", "CurrentAbsorbance", "AverageAbsorbance", "PercentError", "StandardDeviation", "MeasurementWL", "CorrectionWL", "IntergrationMS"};
 
-            string resultName, resultMain;
+            string passFailMessage, passFailDisplayStatus;
             // Only "narrowfailure" maps to warning, and only "widefailure" or "grossfailure" map
             // to fail. Any other value, including a missing PVState (null), is shown as pass.
             if (passFailStatus == "narrowfailure")
             {
-                resultMain = Strings.Warning;
-                resultName = Strings.strPvNarrowPassMessage;
+                passFailDisplayStatus = Strings.Warning;
+                passFailMessage = Strings.strPvNarrowPassMessage;
             }
             else if (passFailStatus == "widefailure" || passFailStatus == "grossfailure")
             {
-                resultMain = Strings.strFail;
-                resultName = Strings.strPvFailMessage;
+                passFailDisplayStatus = Strings.strFail;
+                passFailMessage = Strings.strPvFailMessage;
             }
             else
             {
-                resultMain = Strings.strPass;
-                resultName = Strings.strPvPassMessage;
+                passFailDisplayStatus = Strings.strPass;
+                passFailMessage = Strings.strPvPassMessage;
             }
 
             perfResultsInfo.PassFailStatus = passFailStatus;
-            perfResultsInfo.PassFailMessage = resultName;
-            perfResultsInfo.PassFailDisplayStatus = resultMain;
+            perfResultsInfo.PassFailMessage = passFailMessage;
+            perfResultsInfo.PassFailDisplayStatus = passFailDisplayStatus;
             perfResultsInfo.NumMeasurementsComplete = numMeasurements;
 
             // In the Diagnostics_Pv form, only values1000 is checked before the table is built. A

@@ -255,8 +255,8 @@ namespace Pegasus.Client.Core.Domain.DataExtraction
                                                 wibBlank.HelpLevels = TypeSerializer.DeserializeFromString<List<WibHelpLevel>>(wibStringResultsDictionary["HelpLevels"].ToString());
                                             }
 
-                                            var volumeString = wibStringResultsDictionary["MeasurementId"].ToString();
-                                            wibBlank.MeasurementId = new Guid(volumeString);
+                                            var measurementIdString = wibStringResultsDictionary["MeasurementId"].ToString();
+                                            wibBlank.MeasurementId = new Guid(measurementIdString);
                                         }
 
 
@@ -306,8 +306,8 @@ namespace Pegasus.Client.Core.Domain.DataExtraction
                                                 wibBubble.HelpLevels = TypeSerializer.DeserializeFromString<List<WibHelpLevel>>(wibStringResultsDictionary["HelpLevels"].ToString());
                                             }
 
-                                            var volumeString = wibStringResultsDictionary["MeasurementId"].ToString();
-                                            wibBubble.MeasurementId = new Guid(volumeString);
+                                            var measurementIdString = wibStringResultsDictionary["MeasurementId"].ToString();
+                                            wibBubble.MeasurementId = new Guid(measurementIdString);
                                         }
 
                                         // The same rule as the blank result: the name is forced
@@ -533,9 +533,9 @@ namespace Pegasus.Client.Core.Domain.DataExtraction
         public static string SetChemometriPathlengthString(SpectralDataInfo spectralData)
         {
             var tempPathLengthString = "";
-            var spectralDataCustom = spectralData as ChemometricSpectralData;
-            var mpi = spectralDataCustom?.MethodParametersInfo;
-            if (spectralDataCustom == null || mpi == null)
+            var chemometricSpectralData = spectralData as ChemometricSpectralData;
+            var mpi = chemometricSpectralData?.MethodParametersInfo;
+            if (chemometricSpectralData == null || mpi == null)
             {
                 return tempPathLengthString;
             }
