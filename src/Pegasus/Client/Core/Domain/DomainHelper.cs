@@ -153,15 +153,14 @@ namespace Pegasus.Client.Core.Domain
         /// </summary>
         public static List<ProteinUnit> GetProteinUnits()
         {
-            var proteinUnits = _proteinUnits;
-            if (proteinUnits == null)
+            if (_proteinUnits == null)
             {
-                _proteinUnits = proteinUnits = new List<ProteinUnit>();
-                proteinUnits.Add(new ProteinUnit { UnitName = "mg/mL", UnitId = ProteinUnitsEnum.Mg });
-                proteinUnits.Add(new ProteinUnit { UnitName = "µg/mL", UnitId = ProteinUnitsEnum.Ug });
+                _proteinUnits = new List<ProteinUnit>();
+                _proteinUnits.Add(new ProteinUnit { UnitName = "mg/mL", UnitId = ProteinUnitsEnum.Mg });
+                _proteinUnits.Add(new ProteinUnit { UnitName = "µg/mL", UnitId = ProteinUnitsEnum.Ug });
             }
 
-            return proteinUnits;
+            return _proteinUnits;
         }
 
         /// <summary>

@@ -32,7 +32,7 @@ namespace Pegasus.Common.Contracts.DataEngine
                 object value;
                 double number;
                 analysisResults.TryGetValue(name, out value);
-                resultValues.Add(value != null && double.TryParse(value.ToString(), out number) ? (object)Math.Round(number, 3) : value);
+                resultValues.Add(value != null && double.TryParse(value.ToString(), out number) ? Math.Round(number, 3) : value);
             }
         }
     }

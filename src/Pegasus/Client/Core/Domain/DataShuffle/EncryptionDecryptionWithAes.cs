@@ -11,7 +11,7 @@ namespace Pegasus.Client.Core.Domain.DataShuffle
         {
             var iv = new byte[16];
 
-            byte[] array;
+            byte[] encryptedBytes;
 
             using (Aes aes = Aes.Create())
             {
@@ -29,12 +29,12 @@ namespace Pegasus.Client.Core.Domain.DataShuffle
                             sw.Write(plainText);
                         }
 
-                        array = ms.ToArray();
+                        encryptedBytes = ms.ToArray();
                     }
                 }
             }
 
-            return Convert.ToBase64String(array);
+            return Convert.ToBase64String(encryptedBytes);
         }
 
         public static string DecryptString(string key, string cipherText)

@@ -59,11 +59,6 @@ namespace Pegasus.Client.Core.Domain.Exporter
                     break;
                 }
 
-                if (_cancellationTokenSource.IsCancellationRequested)
-                {
-                    break;
-                }
-
                 exporter.SaveExperiment(experiment);
                 exporter.WaitForComplete(_cancellationTokenSource.Token);
             }

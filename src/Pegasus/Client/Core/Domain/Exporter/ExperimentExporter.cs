@@ -61,22 +61,22 @@ namespace Pegasus.Client.Core.Domain.Exporter
 
             if (GlobalSettings.ExportTsv)
             {
-                SaveExperimentRawScanDataToExcelFile(experiment, FilePath);
+                SaveExperimentRawScanDataToTsvFile(experiment, FilePath);
             }
 
             if (GlobalSettings.ExportIndividualTsv)
             {
-                SaveExperimentIndividualScanDataToExcelFile(experiment, FilePath);
+                SaveExperimentIndividualScanDataToTsvFile(experiment, FilePath);
             }
 
             if (GlobalSettings.ExportTblTsv)
             {
-                SaveExperimentRawScanTblDataToExcelFile(experiment, FilePath);
+                SaveExperimentRawScanTblDataToTsvFile(experiment, FilePath);
             }
 
             if (GlobalSettings.ExportResTsv)
             {
-                SaveExperimentResultDataToExcelFile(experiment, FilePath);
+                SaveExperimentResultDataToTsvFile(experiment, FilePath);
             }
 
             if (GlobalSettings.ExportNed)
@@ -107,7 +107,7 @@ namespace Pegasus.Client.Core.Domain.Exporter
             });
         }
 
-        private void SaveExperimentRawScanDataToExcelFile(ExperimentDetails experiment, string filePath)
+        private void SaveExperimentRawScanDataToTsvFile(ExperimentDetails experiment, string filePath)
         {
             RunExporter(new RawScanExporter
             {
@@ -119,7 +119,7 @@ namespace Pegasus.Client.Core.Domain.Exporter
             });
         }
 
-        private void SaveExperimentIndividualScanDataToExcelFile(ExperimentDetails experiment, string filePath)
+        private void SaveExperimentIndividualScanDataToTsvFile(ExperimentDetails experiment, string filePath)
         {
             RunExporter(new IndividualScanExporter
             {
@@ -131,7 +131,7 @@ namespace Pegasus.Client.Core.Domain.Exporter
             });
         }
 
-        private void SaveExperimentRawScanTblDataToExcelFile(ExperimentDetails experiment, string filePath)
+        private void SaveExperimentRawScanTblDataToTsvFile(ExperimentDetails experiment, string filePath)
         {
             RunExporter(new RawScanTblExporter()
             {
@@ -143,7 +143,7 @@ namespace Pegasus.Client.Core.Domain.Exporter
             });
         }
 
-        private void SaveExperimentResultDataToExcelFile(ExperimentDetails experiment, string filePath)
+        private void SaveExperimentResultDataToTsvFile(ExperimentDetails experiment, string filePath)
         {
             RunExporter(new ResultDataExporter()
             {
