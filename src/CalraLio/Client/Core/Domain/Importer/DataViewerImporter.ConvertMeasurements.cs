@@ -649,8 +649,8 @@ namespace CalraLio.Client.Core.Domain.Importer
                                         ComponentName = oldResult260A230.ComponentName,
                                         HelpStatus = oldResult260A230.HelpStatus,
                                         HelpLevels = oldResult260A230.HelpLevels,
-                                        Spectra = (Dictionary<string, object>)oldResult260A230.WibSpectra,
-                                        Results = (Dictionary<string, object>)oldResult260A230.WibResults
+                                        Spectra = oldResult260A230.WibSpectra,
+                                        Results = oldResult260A230.WibResults
                                     };
 
                                     analysisAlertMetaData = new AnalysisAlertMetaData()
@@ -664,7 +664,7 @@ namespace CalraLio.Client.Core.Domain.Importer
                                             HelpStatus = oldResult260A230.HelpStatus,
                                         },
                                         MetaDataType = AnalysisMetaDataType.Alert,
-                                        AdditionalResults = (Dictionary<string, object>)oldResult260A230.WibResults,
+                                        AdditionalResults = oldResult260A230.WibResults,
                                         DeconvolutionResults = new List<DeconvolutionResult> { newResult260A230 }
                                     };
                                 }
@@ -703,8 +703,8 @@ namespace CalraLio.Client.Core.Domain.Importer
                                         ComponentName = oldResult260A280.ComponentName,
                                         HelpStatus = oldResult260A280.HelpStatus,
                                         HelpLevels = oldResult260A280.HelpLevels,
-                                        Spectra = (Dictionary<string, object>)oldResult260A280.WibSpectra,
-                                        Results = (Dictionary<string, object>)oldResult260A280.WibResults
+                                        Spectra = oldResult260A280.WibSpectra,
+                                        Results = oldResult260A280.WibResults
                                     };
 
                                     analysisAlertMetaData = new AnalysisAlertMetaData()
@@ -718,7 +718,7 @@ namespace CalraLio.Client.Core.Domain.Importer
                                             HelpStatus = oldResult260A280.HelpStatus,
                                         },
                                         MetaDataType = AnalysisMetaDataType.Alert,
-                                        AdditionalResults = (Dictionary<string, object>)oldResult260A280.WibResults,
+                                        AdditionalResults = oldResult260A280.WibResults,
                                         DeconvolutionResults = new List<DeconvolutionResult> { newResult260A280 }
                                     };
                                 }
@@ -758,8 +758,8 @@ namespace CalraLio.Client.Core.Domain.Importer
                                         ComponentName = oldBubbles.ComponentName,
                                         HelpStatus = oldBubbles.HelpStatus,
                                         HelpLevels = oldBubbles.HelpLevels,
-                                        Spectra = (Dictionary<string, object>)oldBubbles.WibSpectra,
-                                        Results = (Dictionary<string, object>)oldBubbles.WibResults
+                                        Spectra = oldBubbles.WibSpectra,
+                                        Results = oldBubbles.WibResults
                                     };
 
                                     analysisAlertMetaData = new AnalysisAlertMetaData()
@@ -773,7 +773,7 @@ namespace CalraLio.Client.Core.Domain.Importer
                                             HelpStatus = oldBubbles.HelpStatus,
                                         },
                                         MetaDataType = AnalysisMetaDataType.Alert,
-                                        AdditionalResults = (Dictionary<string, object>)oldBubbles.WibResults,
+                                        AdditionalResults = oldBubbles.WibResults,
                                         DeconvolutionResults = new List<DeconvolutionResult> { newBubbles }
                                     };
                                 }
@@ -822,8 +822,8 @@ namespace CalraLio.Client.Core.Domain.Importer
                                         ComponentName = oldBlank.ComponentName,
                                         HelpStatus = oldBlank.HelpStatus,
                                         HelpLevels = oldBlank.HelpLevels,
-                                        Spectra = (Dictionary<string, object>)oldBlank.WibSpectra,
-                                        Results = (Dictionary<string, object>)oldBlank.WibResults
+                                        Spectra = oldBlank.WibSpectra,
+                                        Results = oldBlank.WibResults
                                     };
 
                                     analysisAlertMetaData = new AnalysisAlertMetaData()
@@ -837,7 +837,7 @@ namespace CalraLio.Client.Core.Domain.Importer
                                             HelpStatus = oldBlank.HelpStatus,
                                         },
                                         MetaDataType = AnalysisMetaDataType.Alert,
-                                        AdditionalResults = (Dictionary<string, object>)oldBlank.WibResults,
+                                        AdditionalResults = oldBlank.WibResults,
                                         DeconvolutionResults = new List<DeconvolutionResult> { newBlank }
                                     };
                                 }
@@ -892,8 +892,8 @@ namespace CalraLio.Client.Core.Domain.Importer
                                         ComponentName = oldResult.ComponentName,
                                         HelpStatus = oldResult.HelpStatus,
                                         HelpLevels = oldResult.HelpLevels,
-                                        Spectra = (Dictionary<string, object>)oldResult.WibSpectra,
-                                        Results = (Dictionary<string, object>)oldResult.WibResults
+                                        Spectra = oldResult.WibSpectra,
+                                        Results = oldResult.WibResults
                                     };
 
                                     analysisAlertMetaData = new AnalysisAlertMetaData()
@@ -907,7 +907,7 @@ namespace CalraLio.Client.Core.Domain.Importer
                                             HelpStatus = oldResult.HelpStatus,
                                         },
                                         MetaDataType = AnalysisMetaDataType.Spectral,
-                                        AdditionalResults = (Dictionary<string, object>)oldResult.WibResults,
+                                        AdditionalResults = oldResult.WibResults,
                                         DeconvolutionResults = new List<DeconvolutionResult> { oldDeconvolution }
                                     };
                                 }
@@ -1042,8 +1042,8 @@ namespace CalraLio.Client.Core.Domain.Importer
                                         ComponentName = oldResult260A230.ComponentName,
                                         HelpStatus = oldResult260A230.HelpStatus,
                                         HelpLevels = oldResult260A230.HelpLevels,
-                                        Spectra = (Dictionary<string, object>)oldResult260A230.WibSpectra,
-                                        Results = (Dictionary<string, object>)oldResult260A230.WibResults
+                                        Spectra = oldResult260A230.WibSpectra,
+                                        Results = oldResult260A230.WibResults
                                     };
 
                                     analysisAlertMetaData = new AnalysisAlertMetaData()
@@ -1057,7 +1057,7 @@ namespace CalraLio.Client.Core.Domain.Importer
                                             HelpStatus = oldResult260A230.HelpStatus,
                                         },
                                         MetaDataType = AnalysisMetaDataType.Alert,
-                                        AdditionalResults = (Dictionary<string, object>)oldResult260A230.WibResults,
+                                        AdditionalResults = oldResult260A230.WibResults,
                                         DeconvolutionResults = new List<DeconvolutionResult> { newResult260A230 }
                                     };
                                 }
@@ -1096,8 +1096,8 @@ namespace CalraLio.Client.Core.Domain.Importer
                                         ComponentName = oldResult260A280.ComponentName,
                                         HelpStatus = oldResult260A280.HelpStatus,
                                         HelpLevels = oldResult260A280.HelpLevels,
-                                        Spectra = (Dictionary<string, object>)oldResult260A280.WibSpectra,
-                                        Results = (Dictionary<string, object>)oldResult260A280.WibResults
+                                        Spectra = oldResult260A280.WibSpectra,
+                                        Results = oldResult260A280.WibResults
                                     };
 
                                     analysisAlertMetaData = new AnalysisAlertMetaData()
@@ -1111,7 +1111,7 @@ namespace CalraLio.Client.Core.Domain.Importer
                                             HelpStatus = oldResult260A280.HelpStatus,
                                         },
                                         MetaDataType = AnalysisMetaDataType.Alert,
-                                        AdditionalResults = (Dictionary<string, object>)oldResult260A280.WibResults,
+                                        AdditionalResults = oldResult260A280.WibResults,
                                         DeconvolutionResults = new List<DeconvolutionResult> { newResult260A280 }
                                     };
                                 }
@@ -1149,8 +1149,8 @@ namespace CalraLio.Client.Core.Domain.Importer
                                         ComponentName = oldBubbles.ComponentName,
                                         HelpStatus = oldBubbles.HelpStatus,
                                         HelpLevels = oldBubbles.HelpLevels,
-                                        Spectra = (Dictionary<string, object>)oldBubbles.WibSpectra,
-                                        Results = (Dictionary<string, object>)oldBubbles.WibResults
+                                        Spectra = oldBubbles.WibSpectra,
+                                        Results = oldBubbles.WibResults
                                     };
 
                                     analysisAlertMetaData = new AnalysisAlertMetaData()
@@ -1164,7 +1164,7 @@ namespace CalraLio.Client.Core.Domain.Importer
                                             HelpStatus = oldBubbles.HelpStatus,
                                         },
                                         MetaDataType = AnalysisMetaDataType.Alert,
-                                        AdditionalResults = (Dictionary<string, object>)oldBubbles.WibResults,
+                                        AdditionalResults = oldBubbles.WibResults,
                                         DeconvolutionResults = new List<DeconvolutionResult> { newBubbles }
                                     };
                                 }
@@ -1211,8 +1211,8 @@ namespace CalraLio.Client.Core.Domain.Importer
                                         ComponentName = oldBlank.ComponentName,
                                         HelpStatus = oldBlank.HelpStatus,
                                         HelpLevels = oldBlank.HelpLevels,
-                                        Spectra = (Dictionary<string, object>)oldBlank.WibSpectra,
-                                        Results = (Dictionary<string, object>)oldBlank.WibResults
+                                        Spectra = oldBlank.WibSpectra,
+                                        Results = oldBlank.WibResults
                                     };
 
                                     analysisAlertMetaData = new AnalysisAlertMetaData()
@@ -1226,7 +1226,7 @@ namespace CalraLio.Client.Core.Domain.Importer
                                             HelpStatus = oldBlank.HelpStatus,
                                         },
                                         MetaDataType = AnalysisMetaDataType.Alert,
-                                        AdditionalResults = (Dictionary<string, object>)oldBlank.WibResults,
+                                        AdditionalResults = oldBlank.WibResults,
                                         DeconvolutionResults = new List<DeconvolutionResult> { newBlank }
                                     };
                                 }
@@ -1278,8 +1278,8 @@ namespace CalraLio.Client.Core.Domain.Importer
                                         ComponentName = oldResult.ComponentName,
                                         HelpStatus = oldResult.HelpStatus,
                                         HelpLevels = oldResult.HelpLevels,
-                                        Spectra = (Dictionary<string, object>)oldResult.WibSpectra,
-                                        Results = (Dictionary<string, object>)oldResult.WibResults
+                                        Spectra = oldResult.WibSpectra,
+                                        Results = oldResult.WibResults
                                     };
 
                                     analysisAlertMetaData = new AnalysisAlertMetaData()
@@ -1293,7 +1293,7 @@ namespace CalraLio.Client.Core.Domain.Importer
                                             HelpStatus = oldResult.HelpStatus,
                                         },
                                         MetaDataType = AnalysisMetaDataType.Spectral,
-                                        AdditionalResults = (Dictionary<string, object>)oldResult.WibResults,
+                                        AdditionalResults = oldResult.WibResults,
                                         DeconvolutionResults = new List<DeconvolutionResult> { oldDeconvolution }
                                     };
                                 }

@@ -257,8 +257,7 @@ namespace CalraLio.Client.Core.Domain.Importer
                                     {
                                         // The path length is overwritten on every step that has
                                         // it, so the newest step's value is kept.
-                                        var PedestalPL = diagPVstep.BlobDictionary["LongestPedestalPathlength"] as string;
-                                        combinedDiagnosticsPvSQLMeasurement.LongestPedestalPathlength = PedestalPL;
+                                        combinedDiagnosticsPvSQLMeasurement.LongestPedestalPathlength = diagPVstep.BlobDictionary["LongestPedestalPathlength"] as string;
                                     }
                                 }
 
@@ -402,8 +401,7 @@ namespace CalraLio.Client.Core.Domain.Importer
                             // WorkflowArgs.
                             if (measurementSQL.BlobDictionary.ContainsKey("LongestPedestalPathlength"))
                             {
-                                var PedestalPL = measurementSQL.BlobDictionary["LongestPedestalPathlength"] as string;
-                                measurementSQL.LongestPedestalPathlength = PedestalPL;
+                                measurementSQL.LongestPedestalPathlength = measurementSQL.BlobDictionary["LongestPedestalPathlength"] as string;
                             }
 
                             /*  Convert data from old sq3 to specific fields db  */
@@ -526,8 +524,7 @@ namespace CalraLio.Client.Core.Domain.Importer
                                 if (diagIntensitystep.BlobDictionary.ContainsKey("LongestPedestalPathlength"))
                                 {
 
-                                    var PedestalPL = diagIntensitystep.BlobDictionary["LongestPedestalPathlength"] as string;
-                                    combinedmeasurementSample.LongestPedestalPathlength = PedestalPL;
+                                    combinedmeasurementSample.LongestPedestalPathlength = diagIntensitystep.BlobDictionary["LongestPedestalPathlength"] as string;
                                 }
 
                                 /*  Convert data from old sq3 to specific fields db  */
@@ -746,8 +743,7 @@ namespace CalraLio.Client.Core.Domain.Importer
 
                             if (measurementSample.BlobDictionary.ContainsKey("LongestPedestalPathlength"))
                             {
-                                var PedestalPL = measurementSample.BlobDictionary["LongestPedestalPathlength"] as string;
-                                measurementSample.LongestPedestalPathlength = PedestalPL;
+                                measurementSample.LongestPedestalPathlength = measurementSample.BlobDictionary["LongestPedestalPathlength"] as string;
                             }
 
                             // The shared dictionary is still null when no row had a usable quant
@@ -916,7 +912,7 @@ namespace CalraLio.Client.Core.Domain.Importer
                                                 HelpStatus = wbr.HelpStatus
                                             },
                                             MetaDataType = AnalysisMetaDataType.Simple,
-                                            AdditionalResults = (Dictionary<string, object>)wbr.WibResults,
+                                            AdditionalResults = wbr.WibResults,
                                             DeconvolutionResults = new List<DeconvolutionResult> { deconvolutionResults }
                                         };
                                 }
@@ -975,7 +971,7 @@ namespace CalraLio.Client.Core.Domain.Importer
                                                 HelpStatus = wbr.HelpStatus
                                             },
                                             MetaDataType = AnalysisMetaDataType.Simple,
-                                            AdditionalResults = (Dictionary<string, object>)wbr.WibResults,
+                                            AdditionalResults = wbr.WibResults,
                                             DeconvolutionResults = new List<DeconvolutionResult> { deconvolutionResults }
                                         };
                                 }
@@ -1821,7 +1817,7 @@ namespace CalraLio.Client.Core.Domain.Importer
                                                 HelpStatus = wbr.HelpStatus
                                             },
                                             MetaDataType = AnalysisMetaDataType.Simple,
-                                            AdditionalResults = (Dictionary<string, object>)wbr.WibResults,
+                                            AdditionalResults = wbr.WibResults,
                                             DeconvolutionResults = new List<DeconvolutionResult> { deconvolutionResults }
                                         };
                                 }
@@ -1880,7 +1876,7 @@ namespace CalraLio.Client.Core.Domain.Importer
                                                 HelpStatus = wbr.HelpStatus
                                             },
                                             MetaDataType = AnalysisMetaDataType.Simple,
-                                            AdditionalResults = (Dictionary<string, object>)wbr.WibResults,
+                                            AdditionalResults = wbr.WibResults,
                                             DeconvolutionResults = new List<DeconvolutionResult> { deconvolutionResults }
                                         };
 
@@ -2291,7 +2287,7 @@ namespace CalraLio.Client.Core.Domain.Importer
                                                 HelpStatus = wbr.HelpStatus
                                             },
                                             MetaDataType = AnalysisMetaDataType.Simple,
-                                            AdditionalResults = (Dictionary<string, object>)wbr.WibResults,
+                                            AdditionalResults = wbr.WibResults,
                                             DeconvolutionResults = new List<DeconvolutionResult> { deconvolutionResults }
                                         };
                                 }
@@ -2351,7 +2347,7 @@ namespace CalraLio.Client.Core.Domain.Importer
                                                 HelpStatus = wbr.HelpStatus
                                             },
                                             MetaDataType = AnalysisMetaDataType.Simple,
-                                            AdditionalResults = (Dictionary<string, object>)wbr.WibResults,
+                                            AdditionalResults = wbr.WibResults,
                                             DeconvolutionResults = new List<DeconvolutionResult> { deconvolutionResults }
                                         };
 

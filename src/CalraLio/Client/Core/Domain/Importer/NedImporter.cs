@@ -231,8 +231,7 @@ namespace CalraLio.Client.Core.Domain.Importer
                                 // such record in time sets the pathlength on the base.
                                 if (measurementSample.BlobDictionary.ContainsKey("LongestPedestalPathlength"))
                                 {
-                                    var longPedPLSQL = measurementSample.BlobDictionary["LongestPedestalPathlength"] as string;
-                                    combinedDiagnosticsPvSQLMeasurement.LongestPedestalPathlength = longPedPLSQL;
+                                    combinedDiagnosticsPvSQLMeasurement.LongestPedestalPathlength = measurementSample.BlobDictionary["LongestPedestalPathlength"] as string;
                                 }
                             }
 
@@ -365,8 +364,7 @@ namespace CalraLio.Client.Core.Domain.Importer
 
                         if (measurementSample.BlobDictionary.ContainsKey("LongestPedestalPathlength"))
                         {
-                            var longPedPLSQL = measurementSample.BlobDictionary["LongestPedestalPathlength"] as string;
-                            measurementSample.LongestPedestalPathlength = longPedPLSQL;
+                            measurementSample.LongestPedestalPathlength = measurementSample.BlobDictionary["LongestPedestalPathlength"] as string;
                         }
 
                         if (measurementSample.GroupDataBlobStr != null)
@@ -484,8 +482,7 @@ namespace CalraLio.Client.Core.Domain.Importer
                             // so only the base's own value reaches the measurement.
                             if (measurementSampleData.BlobDictionary.ContainsKey("LongestPedestalPathlength"))
                             {
-                                var longPedPLSQL = measurementSampleData.BlobDictionary["LongestPedestalPathlength"] as string;
-                                measurementSampleData.LongestPedestalPathlength = longPedPLSQL;
+                                measurementSampleData.LongestPedestalPathlength = measurementSampleData.BlobDictionary["LongestPedestalPathlength"] as string;
                             }
 
                             if (measurementSampleData.GroupDataBlobStr != null)
@@ -720,8 +717,7 @@ namespace CalraLio.Client.Core.Domain.Importer
 
                         if (measurementSample.BlobDictionary.ContainsKey("LongestPedestalPathlength"))
                         {
-                            var longPedPLSQL = measurementSample.BlobDictionary["LongestPedestalPathlength"] as string;
-                            measurementSample.LongestPedestalPathlength = longPedPLSQL;
+                            measurementSample.LongestPedestalPathlength = measurementSample.BlobDictionary["LongestPedestalPathlength"] as string;
                         }
 
                         // The shared results are copied into each record without replacing the
@@ -810,8 +806,8 @@ namespace CalraLio.Client.Core.Domain.Importer
                                     ComponentName = wibPurityRatioResult.ComponentName,
                                     HelpStatus = wibPurityRatioResult.HelpStatus,
                                     HelpLevels = wibPurityRatioResult.HelpLevels,
-                                    Spectra = (Dictionary<string, object>)wibPurityRatioResult.WibSpectra,
-                                    Results = (Dictionary<string, object>)wibPurityRatioResult.WibResults
+                                    Spectra = wibPurityRatioResult.WibSpectra,
+                                    Results = wibPurityRatioResult.WibResults
                                 };
                                 alertMetaData = new AnalysisAlertMetaData()
                                 {
@@ -824,7 +820,7 @@ namespace CalraLio.Client.Core.Domain.Importer
                                         HelpStatus = wibPurityRatioResult.HelpStatus
                                     },
                                     MetaDataType = AnalysisMetaDataType.Alert,
-                                    AdditionalResults = (Dictionary<string, object>)wibPurityRatioResult.WibResults,
+                                    AdditionalResults = wibPurityRatioResult.WibResults,
                                     DeconvolutionResults = new List<DeconvolutionResult>() { deconvolutionResult }
                                 };
                             }
@@ -860,8 +856,8 @@ namespace CalraLio.Client.Core.Domain.Importer
                                     ComponentName = wibPurityRatioResult.ComponentName,
                                     HelpStatus = wibPurityRatioResult.HelpStatus,
                                     HelpLevels = wibPurityRatioResult.HelpLevels,
-                                    Spectra = (Dictionary<string, object>)wibPurityRatioResult.WibSpectra,
-                                    Results = (Dictionary<string, object>)wibPurityRatioResult.WibResults
+                                    Spectra = wibPurityRatioResult.WibSpectra,
+                                    Results = wibPurityRatioResult.WibResults
                                 };
                                 alertMetaData = new AnalysisAlertMetaData()
                                 {
@@ -874,7 +870,7 @@ namespace CalraLio.Client.Core.Domain.Importer
                                         HelpStatus = wibPurityRatioResult.HelpStatus
                                     },
                                     MetaDataType = AnalysisMetaDataType.Alert,
-                                    AdditionalResults = (Dictionary<string, object>)wibPurityRatioResult.WibResults,
+                                    AdditionalResults = wibPurityRatioResult.WibResults,
                                     DeconvolutionResults = new List<DeconvolutionResult>() { deconvolutionResult }
                                 };
                             }
@@ -911,8 +907,8 @@ namespace CalraLio.Client.Core.Domain.Importer
                                     ComponentName = wibBubblesResult.ComponentName,
                                     HelpStatus = wibBubblesResult.HelpStatus,
                                     HelpLevels = wibBubblesResult.HelpLevels,
-                                    Spectra = (Dictionary<string, object>)wibBubblesResult.WibSpectra,
-                                    Results = (Dictionary<string, object>)wibBubblesResult.WibResults
+                                    Spectra = wibBubblesResult.WibSpectra,
+                                    Results = wibBubblesResult.WibResults
                                 };
                                 alertMetaData = new AnalysisAlertMetaData()
                                 {
@@ -925,7 +921,7 @@ namespace CalraLio.Client.Core.Domain.Importer
                                         HelpStatus = wibBubblesResult.HelpStatus
                                     },
                                     MetaDataType = AnalysisMetaDataType.Alert,
-                                    AdditionalResults = (Dictionary<string, object>)wibBubblesResult.WibResults,
+                                    AdditionalResults = wibBubblesResult.WibResults,
                                     DeconvolutionResults = new List<DeconvolutionResult>() { deconvolutionResult }
                                 };
                             }
@@ -974,8 +970,8 @@ namespace CalraLio.Client.Core.Domain.Importer
                                     ComponentName = wibBlankResult.ComponentName,
                                     HelpStatus = wibBlankResult.HelpStatus,
                                     HelpLevels = wibBlankResult.HelpLevels,
-                                    Spectra = (Dictionary<string, object>)wibBlankResult.WibSpectra,
-                                    Results = (Dictionary<string, object>)wibBlankResult.WibResults
+                                    Spectra = wibBlankResult.WibSpectra,
+                                    Results = wibBlankResult.WibResults
                                 };
                                 alertMetaData = new AnalysisAlertMetaData()
                                 {
@@ -988,7 +984,7 @@ namespace CalraLio.Client.Core.Domain.Importer
                                         HelpStatus = wibBlankResult.HelpStatus
                                     },
                                     MetaDataType = AnalysisMetaDataType.Alert,
-                                    AdditionalResults = (Dictionary<string, object>)wibBlankResult.WibResults,
+                                    AdditionalResults = wibBlankResult.WibResults,
 
                                     DeconvolutionResults = new List<DeconvolutionResult>() { deconvolutionResult }
                                 };
@@ -1046,8 +1042,8 @@ namespace CalraLio.Client.Core.Domain.Importer
                                     ComponentName = wibDeconvolutionResult.ComponentName,
                                     HelpStatus = wibDeconvolutionResult.HelpStatus,
                                     HelpLevels = wibDeconvolutionResult.HelpLevels,
-                                    Spectra = (Dictionary<string, object>)wibDeconvolutionResult.WibSpectra,
-                                    Results = (Dictionary<string, object>)wibDeconvolutionResult.WibResults
+                                    Spectra = wibDeconvolutionResult.WibSpectra,
+                                    Results = wibDeconvolutionResult.WibResults
                                 };
                                 alertMetaData = new AnalysisAlertMetaData()
                                 {
@@ -1060,7 +1056,7 @@ namespace CalraLio.Client.Core.Domain.Importer
                                         HelpStatus = wibDeconvolutionResult.HelpStatus
                                     },
                                     MetaDataType = AnalysisMetaDataType.SpectralOverride,
-                                    AdditionalResults = (Dictionary<string, object>)wibDeconvolutionResult.WibResults,
+                                    AdditionalResults = wibDeconvolutionResult.WibResults,
                                     DeconvolutionResults = new List<DeconvolutionResult> { deconvolutionResult }
                                 };
                             }
@@ -1200,8 +1196,8 @@ namespace CalraLio.Client.Core.Domain.Importer
                                     ComponentName = wibPurityRatioResult.ComponentName,
                                     HelpStatus = wibPurityRatioResult.HelpStatus,
                                     HelpLevels = wibPurityRatioResult.HelpLevels,
-                                    Spectra = (Dictionary<string, object>)wibPurityRatioResult.WibSpectra,
-                                    Results = (Dictionary<string, object>)wibPurityRatioResult.WibResults
+                                    Spectra = wibPurityRatioResult.WibSpectra,
+                                    Results = wibPurityRatioResult.WibResults
                                 };
                                 alertMetaData = new AnalysisAlertMetaData()
                                 {
@@ -1214,7 +1210,7 @@ namespace CalraLio.Client.Core.Domain.Importer
                                         HelpStatus = wibPurityRatioResult.HelpStatus
                                     },
                                     MetaDataType = AnalysisMetaDataType.Alert,
-                                    AdditionalResults = (Dictionary<string, object>)wibPurityRatioResult.WibResults,
+                                    AdditionalResults = wibPurityRatioResult.WibResults,
                                     DeconvolutionResults = new List<DeconvolutionResult>() { deconvolutionResult }
                                 };
                             }
@@ -1251,8 +1247,8 @@ namespace CalraLio.Client.Core.Domain.Importer
                                     ComponentName = wibPurityRatioResult.ComponentName,
                                     HelpStatus = wibPurityRatioResult.HelpStatus,
                                     HelpLevels = wibPurityRatioResult.HelpLevels,
-                                    Spectra = (Dictionary<string, object>)wibPurityRatioResult.WibSpectra,
-                                    Results = (Dictionary<string, object>)wibPurityRatioResult.WibResults
+                                    Spectra = wibPurityRatioResult.WibSpectra,
+                                    Results = wibPurityRatioResult.WibResults
                                 };
                                 alertMetaData = new AnalysisAlertMetaData()
                                 {
@@ -1265,7 +1261,7 @@ namespace CalraLio.Client.Core.Domain.Importer
                                         HelpStatus = wibPurityRatioResult.HelpStatus
                                     },
                                     MetaDataType = AnalysisMetaDataType.Alert,
-                                    AdditionalResults = (Dictionary<string, object>)wibPurityRatioResult.WibResults,
+                                    AdditionalResults = wibPurityRatioResult.WibResults,
                                     DeconvolutionResults = new List<DeconvolutionResult>() { deconvolutionResult }
                                 };
                             }
@@ -1302,8 +1298,8 @@ namespace CalraLio.Client.Core.Domain.Importer
                                     ComponentName = wibBubblesResult.ComponentName,
                                     HelpStatus = wibBubblesResult.HelpStatus,
                                     HelpLevels = wibBubblesResult.HelpLevels,
-                                    Spectra = (Dictionary<string, object>)wibBubblesResult.WibSpectra,
-                                    Results = (Dictionary<string, object>)wibBubblesResult.WibResults
+                                    Spectra = wibBubblesResult.WibSpectra,
+                                    Results = wibBubblesResult.WibResults
                                 };
                                 alertMetaData = new AnalysisAlertMetaData()
                                 {
@@ -1316,7 +1312,7 @@ namespace CalraLio.Client.Core.Domain.Importer
                                         HelpStatus = wibBubblesResult.HelpStatus
                                     },
                                     MetaDataType = AnalysisMetaDataType.Alert,
-                                    AdditionalResults = (Dictionary<string, object>)wibBubblesResult.WibResults,
+                                    AdditionalResults = wibBubblesResult.WibResults,
                                     DeconvolutionResults = new List<DeconvolutionResult>() { deconvolutionResult }
                                 };
                             }
@@ -1363,8 +1359,8 @@ namespace CalraLio.Client.Core.Domain.Importer
                                     ComponentName = wibBlankResult.ComponentName,
                                     HelpStatus = wibBlankResult.HelpStatus,
                                     HelpLevels = wibBlankResult.HelpLevels,
-                                    Spectra = (Dictionary<string, object>)wibBlankResult.WibSpectra,
-                                    Results = (Dictionary<string, object>)wibBlankResult.WibResults
+                                    Spectra = wibBlankResult.WibSpectra,
+                                    Results = wibBlankResult.WibResults
                                 };
                                 alertMetaData = new AnalysisAlertMetaData()
                                 {
@@ -1377,7 +1373,7 @@ namespace CalraLio.Client.Core.Domain.Importer
                                         HelpStatus = wibBlankResult.HelpStatus
                                     },
                                     MetaDataType = AnalysisMetaDataType.Alert,
-                                    AdditionalResults = (Dictionary<string, object>)wibBlankResult.WibResults,
+                                    AdditionalResults = wibBlankResult.WibResults,
 
                                     DeconvolutionResults = new List<DeconvolutionResult>() { deconvolutionResult }
                                 };
@@ -1427,8 +1423,8 @@ namespace CalraLio.Client.Core.Domain.Importer
                                     ComponentName = wibDeconvolutionResult.ComponentName,
                                     HelpStatus = wibDeconvolutionResult.HelpStatus,
                                     HelpLevels = wibDeconvolutionResult.HelpLevels,
-                                    Spectra = (Dictionary<string, object>)wibDeconvolutionResult.WibSpectra,
-                                    Results = (Dictionary<string, object>)wibDeconvolutionResult.WibResults
+                                    Spectra = wibDeconvolutionResult.WibSpectra,
+                                    Results = wibDeconvolutionResult.WibResults
                                 };
                                 alertMetaData = new AnalysisAlertMetaData()
                                 {
@@ -1441,7 +1437,7 @@ namespace CalraLio.Client.Core.Domain.Importer
                                         HelpStatus = wibDeconvolutionResult.HelpStatus
                                     },
                                     MetaDataType = AnalysisMetaDataType.SpectralOverride,
-                                    AdditionalResults = (Dictionary<string, object>)wibDeconvolutionResult.WibResults,
+                                    AdditionalResults = wibDeconvolutionResult.WibResults,
                                     DeconvolutionResults = new List<DeconvolutionResult> { deconvolutionResult }
                                 };
                             }

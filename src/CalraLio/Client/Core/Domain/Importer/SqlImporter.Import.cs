@@ -263,8 +263,7 @@ namespace CalraLio.Client.Core.Domain.Importer
                                 // last such record wins, because the assignment overwrites.
                                 if (sameNamedSamples.BlobDictionary.ContainsKey("LongestPedestalPathlength"))
                                 {
-                                    var pathlengthStr = sameNamedSamples.BlobDictionary["LongestPedestalPathlength"] as string;
-                                    combinedDiagnosticsPvSQLMeasurement.LongestPedestalPathlength = pathlengthStr;
+                                    combinedDiagnosticsPvSQLMeasurement.LongestPedestalPathlength = sameNamedSamples.BlobDictionary["LongestPedestalPathlength"] as string;
                                 }
 
                             }
@@ -305,9 +304,9 @@ namespace CalraLio.Client.Core.Domain.Importer
                                 // data.
                                 foreach (var key in sameNamedSamples.BlobDictionary.Keys)
                                 {
-                                    if (!combinedDiagnosticsPvSQLMeasurement.BlobDictionary.ContainsKey((string)key))
+                                    if (!combinedDiagnosticsPvSQLMeasurement.BlobDictionary.ContainsKey(key))
                                     {
-                                        combinedDiagnosticsPvSQLMeasurement.BlobDictionary.Add((string)key, sameNamedSamples.BlobDictionary[key]);
+                                        combinedDiagnosticsPvSQLMeasurement.BlobDictionary.Add(key, sameNamedSamples.BlobDictionary[key]);
                                     }
                                 }
                             }
@@ -407,8 +406,7 @@ namespace CalraLio.Client.Core.Domain.Importer
 
                         if (sqlMeasurement.BlobDictionary.ContainsKey("LongestPedestalPathlength"))
                         {
-                            var blobStr2 = sqlMeasurement.BlobDictionary["LongestPedestalPathlength"] as string;
-                            sqlMeasurement.LongestPedestalPathlength = blobStr2;
+                            sqlMeasurement.LongestPedestalPathlength = sqlMeasurement.BlobDictionary["LongestPedestalPathlength"] as string;
                         }
 
                         if (sqlMeasurement.GroupDataBlobStr != null)
@@ -425,9 +423,9 @@ namespace CalraLio.Client.Core.Domain.Importer
 
                             foreach (var key in resultDict.Keys)
                             {
-                                if (!sqlMeasurement.BlobDictionary.ContainsKey((string) key))
+                                if (!sqlMeasurement.BlobDictionary.ContainsKey(key))
                                 {
-                                    sqlMeasurement.BlobDictionary.Add((string) key, resultDict[key]);
+                                    sqlMeasurement.BlobDictionary.Add(key, resultDict[key]);
                                 }
                             }
                         }
@@ -529,10 +527,9 @@ namespace CalraLio.Client.Core.Domain.Importer
 
                             if (sameNamedSamples.BlobDictionary.ContainsKey("LongestPedestalPathlength"))
                             {
-                                var blobStr = sameNamedSamples.BlobDictionary["LongestPedestalPathlength"] as string;
                                 // The pathlength goes to the carrier, so the newest same-named
                                 // record that has one decides it.
-                                measurementSample.LongestPedestalPathlength = blobStr;
+                                measurementSample.LongestPedestalPathlength = sameNamedSamples.BlobDictionary["LongestPedestalPathlength"] as string;
                             }
 
                             if (sameNamedSamples.GroupDataBlobStr != null)
@@ -547,9 +544,9 @@ namespace CalraLio.Client.Core.Domain.Importer
 
                                 foreach (var key in resultDict.Keys)
                                 {
-                                    if (!measurementSample.BlobDictionary.ContainsKey((string)key))
+                                    if (!measurementSample.BlobDictionary.ContainsKey(key))
                                     {
-                                        measurementSample.BlobDictionary.Add((string)key, resultDict[key]);
+                                        measurementSample.BlobDictionary.Add(key, resultDict[key]);
                                     }
                                 }
                             }
@@ -755,8 +752,7 @@ namespace CalraLio.Client.Core.Domain.Importer
 
                         if (sqlMeasurement.BlobDictionary.ContainsKey("LongestPedestalPathlength"))
                         {
-                            var blobStr = sqlMeasurement.BlobDictionary["LongestPedestalPathlength"] as string;
-                            sqlMeasurement.LongestPedestalPathlength = blobStr;
+                            sqlMeasurement.LongestPedestalPathlength = sqlMeasurement.BlobDictionary["LongestPedestalPathlength"] as string;
                         }
 
                         // Every measurement gets a copy of each shared result key it does not
@@ -856,8 +852,8 @@ namespace CalraLio.Client.Core.Domain.Importer
                                     ComponentName = purityResult.ComponentName,
                                     HelpStatus = purityResult.HelpStatus,
                                     HelpLevels = purityResult.HelpLevels,
-                                    Spectra = (Dictionary<string, object>)purityResult.WibSpectra,
-                                    Results = (Dictionary<string, object>)purityResult.WibResults
+                                    Spectra = purityResult.WibSpectra,
+                                    Results = purityResult.WibResults
                                 };
 
 
@@ -872,7 +868,7 @@ namespace CalraLio.Client.Core.Domain.Importer
                                         HelpStatus = purityResult.HelpStatus
                                     },
                                     MetaDataType = AnalysisMetaDataType.MeasurementAlert,
-                                    AdditionalResults = (Dictionary<string, object>)purityResult.WibResults,
+                                    AdditionalResults = purityResult.WibResults,
                                     DeconvolutionResults = new List<DeconvolutionResult>
                                             {deconvolutionResult}
                                 };
@@ -921,8 +917,8 @@ namespace CalraLio.Client.Core.Domain.Importer
                                     ComponentName = purityResult.ComponentName,
                                     HelpStatus = purityResult.HelpStatus,
                                     HelpLevels = purityResult.HelpLevels,
-                                    Spectra = (Dictionary<string, object>)purityResult.WibSpectra,
-                                    Results = (Dictionary<string, object>)purityResult.WibResults
+                                    Spectra = purityResult.WibSpectra,
+                                    Results = purityResult.WibResults
                                 };
 
 
@@ -937,7 +933,7 @@ namespace CalraLio.Client.Core.Domain.Importer
                                         HelpStatus = purityResult.HelpStatus
                                     },
                                     MetaDataType = AnalysisMetaDataType.MeasurementAlert,
-                                    AdditionalResults = (Dictionary<string, object>)purityResult.WibResults,
+                                    AdditionalResults = purityResult.WibResults,
                                     DeconvolutionResults = new List<DeconvolutionResult>
                                             {deconvolutionResult}
                                 };
@@ -985,8 +981,8 @@ namespace CalraLio.Client.Core.Domain.Importer
                                     ComponentName = bubblesResult.ComponentName,
                                     HelpStatus = bubblesResult.HelpStatus,
                                     HelpLevels = bubblesResult.HelpLevels,
-                                    Spectra = (Dictionary<string, object>)bubblesResult.WibSpectra,
-                                    Results = (Dictionary<string, object>)bubblesResult.WibResults
+                                    Spectra = bubblesResult.WibSpectra,
+                                    Results = bubblesResult.WibResults
                                 };
 
 
@@ -1001,7 +997,7 @@ namespace CalraLio.Client.Core.Domain.Importer
                                         HelpStatus = bubblesResult.HelpStatus
                                     },
                                     MetaDataType = AnalysisMetaDataType.MeasurementAlert,
-                                    AdditionalResults = (Dictionary<string, object>)bubblesResult.WibResults,
+                                    AdditionalResults = bubblesResult.WibResults,
                                     DeconvolutionResults = new List<DeconvolutionResult>
                                             {deconvolutionResult}
                                 };
@@ -1062,8 +1058,8 @@ namespace CalraLio.Client.Core.Domain.Importer
                                     ComponentName = badBlankResult.ComponentName,
                                     HelpStatus = badBlankResult.HelpStatus,
                                     HelpLevels = badBlankResult.HelpLevels,
-                                    Spectra = (Dictionary<string, object>)badBlankResult.WibSpectra,
-                                    Results = (Dictionary<string, object>)badBlankResult.WibResults
+                                    Spectra = badBlankResult.WibSpectra,
+                                    Results = badBlankResult.WibResults
                                 };
 
 
@@ -1078,7 +1074,7 @@ namespace CalraLio.Client.Core.Domain.Importer
                                         HelpStatus = badBlankResult.HelpStatus
                                     },
                                     MetaDataType = AnalysisMetaDataType.MeasurementAlert,
-                                    AdditionalResults = (Dictionary<string, object>)badBlankResult.WibResults,
+                                    AdditionalResults = badBlankResult.WibResults,
                                     DeconvolutionResults = new List<DeconvolutionResult>
                                             {deconvolutionResult}
                                 };
@@ -1141,8 +1137,8 @@ namespace CalraLio.Client.Core.Domain.Importer
                                     ComponentName = nucleicWibResult.ComponentName,
                                     HelpStatus = nucleicWibResult.HelpStatus,
                                     HelpLevels = nucleicWibResult.HelpLevels,
-                                    Spectra = (Dictionary<string, object>)nucleicWibResult.WibSpectra,
-                                    Results = (Dictionary<string, object>)nucleicWibResult.WibResults
+                                    Spectra = nucleicWibResult.WibSpectra,
+                                    Results = nucleicWibResult.WibResults
                                 };
 
                                 metaData = new AnalysisAlertMetaData()
@@ -1156,7 +1152,7 @@ namespace CalraLio.Client.Core.Domain.Importer
                                         HelpStatus = nucleicWibResult.HelpStatus
                                     },
                                     MetaDataType = AnalysisMetaDataType.MeasurementDeconvolutionResults,
-                                    AdditionalResults = (Dictionary<string, object>)nucleicWibResult.WibResults,
+                                    AdditionalResults = nucleicWibResult.WibResults,
                                     DeconvolutionResults = new List<DeconvolutionResult>
                                             {deconvolutionResult}
                                 };
@@ -1179,9 +1175,9 @@ namespace CalraLio.Client.Core.Domain.Importer
 
                             foreach (var key in resultDict.Keys)
                             {
-                                if (!sqlMeasurement.BlobDictionary.ContainsKey((string)key))
+                                if (!sqlMeasurement.BlobDictionary.ContainsKey(key))
                                 {
-                                    sqlMeasurement.BlobDictionary.Add((string)key, resultDict[key]);
+                                    sqlMeasurement.BlobDictionary.Add(key, resultDict[key]);
                                 }
                             }
 
@@ -1312,8 +1308,8 @@ namespace CalraLio.Client.Core.Domain.Importer
                                     ComponentName = purityResult.ComponentName,
                                     HelpStatus = purityResult.HelpStatus,
                                     HelpLevels = purityResult.HelpLevels,
-                                    Spectra = (Dictionary<string, object>)purityResult.WibSpectra,
-                                    Results = (Dictionary<string, object>)purityResult.WibResults
+                                    Spectra = purityResult.WibSpectra,
+                                    Results = purityResult.WibResults
                                 };
 
 
@@ -1328,7 +1324,7 @@ namespace CalraLio.Client.Core.Domain.Importer
                                         HelpStatus = purityResult.HelpStatus
                                     },
                                     MetaDataType = AnalysisMetaDataType.MeasurementAlert,
-                                    AdditionalResults = (Dictionary<string, object>)purityResult.WibResults,
+                                    AdditionalResults = purityResult.WibResults,
                                     DeconvolutionResults = new List<DeconvolutionResult>
                                             {deconvolutionResult}
                                 };
@@ -1377,8 +1373,8 @@ namespace CalraLio.Client.Core.Domain.Importer
                                     ComponentName = purityResult.ComponentName,
                                     HelpStatus = purityResult.HelpStatus,
                                     HelpLevels = purityResult.HelpLevels,
-                                    Spectra = (Dictionary<string, object>)purityResult.WibSpectra,
-                                    Results = (Dictionary<string, object>)purityResult.WibResults
+                                    Spectra = purityResult.WibSpectra,
+                                    Results = purityResult.WibResults
                                 };
 
 
@@ -1393,7 +1389,7 @@ namespace CalraLio.Client.Core.Domain.Importer
                                         HelpStatus = purityResult.HelpStatus
                                     },
                                     MetaDataType = AnalysisMetaDataType.MeasurementAlert,
-                                    AdditionalResults = (Dictionary<string, object>)purityResult.WibResults,
+                                    AdditionalResults = purityResult.WibResults,
                                     DeconvolutionResults = new List<DeconvolutionResult>
                                             {deconvolutionResult}
                                 };
@@ -1441,8 +1437,8 @@ namespace CalraLio.Client.Core.Domain.Importer
                                     ComponentName = bubblesResult.ComponentName,
                                     HelpStatus = bubblesResult.HelpStatus,
                                     HelpLevels = bubblesResult.HelpLevels,
-                                    Spectra = (Dictionary<string, object>)bubblesResult.WibSpectra,
-                                    Results = (Dictionary<string, object>)bubblesResult.WibResults
+                                    Spectra = bubblesResult.WibSpectra,
+                                    Results = bubblesResult.WibResults
                                 };
 
 
@@ -1457,7 +1453,7 @@ namespace CalraLio.Client.Core.Domain.Importer
                                         HelpStatus = bubblesResult.HelpStatus
                                     },
                                     MetaDataType = AnalysisMetaDataType.MeasurementAlert,
-                                    AdditionalResults = (Dictionary<string, object>)bubblesResult.WibResults,
+                                    AdditionalResults = bubblesResult.WibResults,
                                     DeconvolutionResults = new List<DeconvolutionResult>
                                             {deconvolutionResult}
                                 };
@@ -1515,8 +1511,8 @@ namespace CalraLio.Client.Core.Domain.Importer
                                     ComponentName = badBlankResult.ComponentName,
                                     HelpStatus = badBlankResult.HelpStatus,
                                     HelpLevels = badBlankResult.HelpLevels,
-                                    Spectra = (Dictionary<string, object>)badBlankResult.WibSpectra,
-                                    Results = (Dictionary<string, object>)badBlankResult.WibResults
+                                    Spectra = badBlankResult.WibSpectra,
+                                    Results = badBlankResult.WibResults
                                 };
 
 
@@ -1531,7 +1527,7 @@ namespace CalraLio.Client.Core.Domain.Importer
                                         HelpStatus = badBlankResult.HelpStatus
                                     },
                                     MetaDataType = AnalysisMetaDataType.MeasurementAlert,
-                                    AdditionalResults = (Dictionary<string, object>)badBlankResult.WibResults,
+                                    AdditionalResults = badBlankResult.WibResults,
                                     DeconvolutionResults = new List<DeconvolutionResult>
                                             {deconvolutionResult}
                                 };
@@ -1591,8 +1587,8 @@ namespace CalraLio.Client.Core.Domain.Importer
                                     ComponentName = nucleicWibResult.ComponentName,
                                     HelpStatus = nucleicWibResult.HelpStatus,
                                     HelpLevels = nucleicWibResult.HelpLevels,
-                                    Spectra = (Dictionary<string, object>)nucleicWibResult.WibSpectra,
-                                    Results = (Dictionary<string, object>)nucleicWibResult.WibResults
+                                    Spectra = nucleicWibResult.WibSpectra,
+                                    Results = nucleicWibResult.WibResults
                                 };
 
                                 metaData = new AnalysisAlertMetaData()
@@ -1606,7 +1602,7 @@ namespace CalraLio.Client.Core.Domain.Importer
                                         HelpStatus = nucleicWibResult.HelpStatus
                                     },
                                     MetaDataType = AnalysisMetaDataType.MeasurementDeconvolutionResults,
-                                    AdditionalResults = (Dictionary<string, object>)nucleicWibResult.WibResults,
+                                    AdditionalResults = nucleicWibResult.WibResults,
                                     DeconvolutionResults = new List<DeconvolutionResult>
                                             {deconvolutionResult}
                                 };
@@ -1627,9 +1623,9 @@ namespace CalraLio.Client.Core.Domain.Importer
 
                             foreach (var key in resultDict.Keys)
                             {
-                                if (!sqlMeasurement.BlobDictionary.ContainsKey((string)key))
+                                if (!sqlMeasurement.BlobDictionary.ContainsKey(key))
                                 {
-                                    sqlMeasurement.BlobDictionary.Add((string)key, resultDict[key]);
+                                    sqlMeasurement.BlobDictionary.Add(key, resultDict[key]);
                                 }
                             }
 
@@ -1687,9 +1683,9 @@ namespace CalraLio.Client.Core.Domain.Importer
 
                             foreach (var key in resultDict.Keys)
                             {
-                                if (!sqlMeasurement.BlobDictionary.ContainsKey((string)key))
+                                if (!sqlMeasurement.BlobDictionary.ContainsKey(key))
                                 {
-                                    sqlMeasurement.BlobDictionary.Add((string)key, resultDict[key]);    
+                                    sqlMeasurement.BlobDictionary.Add(key, resultDict[key]);    
                                 }
                             }
                             

@@ -267,8 +267,7 @@ namespace CalraLio.Client.Core.Domain.Importer
                                             // typed property. A non-string value becomes null.
                                             if (sqlMeasurement.BlobDictionary.ContainsKey("LongestPedestalPathlength"))
                                             {
-                                                var blobData = sqlMeasurement.BlobDictionary["LongestPedestalPathlength"] as string;
-                                                sqlMeasurement.LongestPedestalPathlength = blobData;
+                                                sqlMeasurement.LongestPedestalPathlength = sqlMeasurement.BlobDictionary["LongestPedestalPathlength"] as string;
                                             }
                                         }
 
@@ -364,8 +363,7 @@ namespace CalraLio.Client.Core.Domain.Importer
                                         }
                                         if (sqlMeasurement.BlobDictionary.ContainsKey("LongestPedestalPathlength"))
                                         {
-                                            var blobData = sqlMeasurement.BlobDictionary["LongestPedestalPathlength"] as string;
-                                            sqlMeasurement.LongestPedestalPathlength = blobData;
+                                            sqlMeasurement.LongestPedestalPathlength = sqlMeasurement.BlobDictionary["LongestPedestalPathlength"] as string;
                                         }
                                         // Camera records keep their own groups with duplicate
                                         // checks, as in the PV branch, but there is no merging and
@@ -472,8 +470,7 @@ namespace CalraLio.Client.Core.Domain.Importer
 
                                             if (sqlMeasurement.BlobDictionary.ContainsKey("LongestPedestalPathlength"))
                                             {
-                                                var blobData = sqlMeasurement.BlobDictionary["LongestPedestalPathlength"] as string;
-                                                sqlMeasurement.LongestPedestalPathlength = blobData;
+                                                sqlMeasurement.LongestPedestalPathlength = sqlMeasurement.BlobDictionary["LongestPedestalPathlength"] as string;
                                             }
                                         }
 
@@ -726,8 +723,7 @@ namespace CalraLio.Client.Core.Domain.Importer
 
                                         if (sqlMeasurement.BlobDictionary.ContainsKey("LongestPedestalPathlength"))
                                         {
-                                            var blobData = sqlMeasurement.BlobDictionary["LongestPedestalPathlength"] as string;
-                                            sqlMeasurement.LongestPedestalPathlength = blobData;
+                                            sqlMeasurement.LongestPedestalPathlength = sqlMeasurement.BlobDictionary["LongestPedestalPathlength"] as string;
                                         }
 
                                         if (quantDictionary != null)
@@ -2703,8 +2699,7 @@ namespace CalraLio.Client.Core.Domain.Importer
 
                                         if (sqlMeasurement.BlobDictionary.ContainsKey("LongestPedestalPathlength"))
                                         {
-                                            var blobData = sqlMeasurement.BlobDictionary["LongestPedestalPathlength"] as string;
-                                            sqlMeasurement.LongestPedestalPathlength = blobData;
+                                            sqlMeasurement.LongestPedestalPathlength = sqlMeasurement.BlobDictionary["LongestPedestalPathlength"] as string;
                                         }
 
                                         if (alterSampleName && standardId > 0)
