@@ -45,8 +45,7 @@ namespace CalraLio.Client.Core.Domain.Importer
                     case "DiagnosticsPV":
 
                         Measurement combinedDiagnosticsPVSQLMeasurement = null;
-                        var test = "PcMeasureDiagnosticsPV.MeasurePV.PcMeasureDiagnosticsPV.";
-                        string sampleNameDiagnosticsPV = null;
+                        var pvKeyPrefix = "PcMeasureDiagnosticsPV.MeasurePV.PcMeasureDiagnosticsPV.";
                         foreach (var measurement in exp.Measurements)
                         {
                             // Each measurement of the experiment becomes its own carrier and
@@ -62,33 +61,33 @@ namespace CalraLio.Client.Core.Domain.Importer
                             // oldest first. Because each copy below is guarded by ContainsKey, the
                             // earliest Sample that carries a key decides its value, and later
                             // Samples never overwrite it.
-                            foreach (var secondChildMeasurement in exp.Measurements.Where(it => it.MeasurementType == "Sample").OrderBy(x => x.DateTime))
+                            foreach (var sampleMeasurement in exp.Measurements.Where(it => it.MeasurementType == "Sample").OrderBy(x => x.DateTime))
                             {
                                 #region HeaterTemp & HeaterTarget
-                                if (secondChildMeasurement.BlobDictionary.ContainsKey("heatertemp"))
+                                if (sampleMeasurement.BlobDictionary.ContainsKey("heatertemp"))
                                 {
-                                    var heaterTemp = secondChildMeasurement.BlobDictionary["heatertemp"] as string;
-                                    if (!combinedDiagnosticsPVSQLMeasurement.BlobDictionary.ContainsKey(test + "heatertemp"))
+                                    var heaterTemp = sampleMeasurement.BlobDictionary["heatertemp"] as string;
+                                    if (!combinedDiagnosticsPVSQLMeasurement.BlobDictionary.ContainsKey(pvKeyPrefix + "heatertemp"))
                                     {
-                                        combinedDiagnosticsPVSQLMeasurement.BlobDictionary.Add(test + "heatertemp", heaterTemp);
+                                        combinedDiagnosticsPVSQLMeasurement.BlobDictionary.Add(pvKeyPrefix + "heatertemp", heaterTemp);
                                     }
 
                                 }
-                                if (secondChildMeasurement.BlobDictionary.ContainsKey("heatertarget"))
+                                if (sampleMeasurement.BlobDictionary.ContainsKey("heatertarget"))
                                 {
-                                    var heaterTarget = secondChildMeasurement.BlobDictionary["heatertarget"] as string;
-                                    if (!combinedDiagnosticsPVSQLMeasurement.BlobDictionary.ContainsKey(test + "heatertarget"))
+                                    var heaterTarget = sampleMeasurement.BlobDictionary["heatertarget"] as string;
+                                    if (!combinedDiagnosticsPVSQLMeasurement.BlobDictionary.ContainsKey(pvKeyPrefix + "heatertarget"))
                                     {
-                                        combinedDiagnosticsPVSQLMeasurement.BlobDictionary.Add(test + "heatertarget", heaterTarget);
+                                        combinedDiagnosticsPVSQLMeasurement.BlobDictionary.Add(pvKeyPrefix + "heatertarget", heaterTarget);
                                     }
 
                                 }
                                 #endregion
 
                                 #region IDataVector
-                                if (secondChildMeasurement.BlobDictionary.ContainsKey("IDataVector"))
+                                if (sampleMeasurement.BlobDictionary.ContainsKey("IDataVector"))
                                 {
-                                    var dataVector = secondChildMeasurement.BlobDictionary["IDataVector"] as string;
+                                    var dataVector = sampleMeasurement.BlobDictionary["IDataVector"] as string;
 
                                     if (!string.IsNullOrEmpty(dataVector))
                                     {
@@ -180,9 +179,9 @@ namespace CalraLio.Client.Core.Domain.Importer
                                 #endregion
 
                                 #region WorkflowArgs
-                                if (secondChildMeasurement.BlobDictionary.ContainsKey("WorkflowArgs"))
+                                if (sampleMeasurement.BlobDictionary.ContainsKey("WorkflowArgs"))
                                 {
-                                    var workflowArgs = secondChildMeasurement.BlobDictionary["WorkflowArgs"] as string;
+                                    var workflowArgs = sampleMeasurement.BlobDictionary["WorkflowArgs"] as string;
                                     if (!string.IsNullOrEmpty(workflowArgs))
                                     {
                                         // Quotes are stripped before deserializing, and the
@@ -208,7 +207,6 @@ namespace CalraLio.Client.Core.Domain.Importer
                                         if (workflowArgsDict.ContainsKey("samplename"))
                                         {
                                             var sampleNameTemp = workflowArgsDict["samplename"] as string;
-                                            sampleNameDiagnosticsPV = sampleNameTemp;
                                             if (string.IsNullOrEmpty(combinedDiagnosticsPVSQLMeasurement.SampleName))
                                             {
                                                 combinedDiagnosticsPVSQLMeasurement.SampleName = sampleNameTemp;
@@ -224,7 +222,7 @@ namespace CalraLio.Client.Core.Domain.Importer
                         break;
                     case "DiagnosticsCamera":
 
-                        var combinedDiagnosticsImageCheckTest = "PcModeDiagnosticsImageCheck.MeasureDiagCamera.PcModeDiagnosticsImageCheck.";
+                        var imageCheckKeyPrefix = "PcModeDiagnosticsImageCheck.MeasureDiagCamera.PcModeDiagnosticsImageCheck.";
                         foreach (var measurement in exp.Measurements)
                         {
                             // The camera payload is deserialized before the guard below, so a
@@ -262,9 +260,9 @@ namespace CalraLio.Client.Core.Domain.Importer
                             if (measurement.BlobDictionary.ContainsKey("heatertarget"))
                             {
                                 var heaterTarget = measurement.BlobDictionary["heatertarget"] as string;
-                                if (!measurement.BlobDictionary.ContainsKey(combinedDiagnosticsImageCheckTest + "heatertarget"))
+                                if (!measurement.BlobDictionary.ContainsKey(imageCheckKeyPrefix + "heatertarget"))
                                 {
-                                    measurement.BlobDictionary.Add(combinedDiagnosticsImageCheckTest + "heatertarget", heaterTarget);
+                                    measurement.BlobDictionary.Add(imageCheckKeyPrefix + "heatertarget", heaterTarget);
                                 }
 
                             }
@@ -277,7 +275,7 @@ namespace CalraLio.Client.Core.Domain.Importer
                                 if (!string.IsNullOrEmpty(workflowArgs))
                                 {
                                     workflowArgs = SpectralDataHelper.RemoveUnescapedQuotes(workflowArgs);
-                                    var workflowArgsDict = TypeSerializer.DeserializeFromString<Dictionary<string, object>>(workflowArgs);
+                                    TypeSerializer.DeserializeFromString<Dictionary<string, object>>(workflowArgs);
                                     measurement.BlobDictionary["WorkflowArgs"] = workflowArgs;
                                 }
                                 // A camera measurement yields a contract only when it has a
@@ -291,18 +289,18 @@ namespace CalraLio.Client.Core.Domain.Importer
                         break;
                     case "DiagnosticsIntensityCheck":
 
-                        Measurement combinedDiagnosticsIntensityChecktest = null;
-                        var combinedDiagnosticsIntensityCheckVectorKeysTest = "PcMeasureDiagnosticsIntensityCheck.MeasurePV.PcMeasureDiagnosticsPV.";
+                        Measurement combinedDiagnosticsIntensityCheckMeasurement = null;
+                        var intensityCheckKeyPrefix = "PcMeasureDiagnosticsIntensityCheck.MeasurePV.PcMeasureDiagnosticsPV.";
                         // The first measurement of each SampleName group becomes that group's
                         // carrier. Measurements with the same name are then folded into it, so one
                         // contract is produced per distinct sample name. A null SampleName forms
                         // its own group.
                         foreach (var measurementSample in exp.Measurements.GroupBy(a => a.SampleName).Select(it => it.First()).ToList())
                         {
-                            combinedDiagnosticsIntensityChecktest = measurementSample;
-                            if (!combinedDiagnosticsIntensityChecktest.BlobDictionary.ContainsKey("PcMeasureDiagnosticsIntensityCheck.start.MeasurementType"))
+                            combinedDiagnosticsIntensityCheckMeasurement = measurementSample;
+                            if (!combinedDiagnosticsIntensityCheckMeasurement.BlobDictionary.ContainsKey("PcMeasureDiagnosticsIntensityCheck.start.MeasurementType"))
                             {
-                                combinedDiagnosticsIntensityChecktest.BlobDictionary.Add("PcMeasureDiagnosticsIntensityCheck.start.MeasurementType", combinedDiagnosticsIntensityChecktest.MeasurementType);
+                                combinedDiagnosticsIntensityCheckMeasurement.BlobDictionary.Add("PcMeasureDiagnosticsIntensityCheck.start.MeasurementType", combinedDiagnosticsIntensityCheckMeasurement.MeasurementType);
                             }
 
                             // Measurements are visited oldest first, and every copy is guarded, so
@@ -313,18 +311,18 @@ namespace CalraLio.Client.Core.Domain.Importer
                                 if (measurement.BlobDictionary.ContainsKey("heatertemp"))
                                 {
                                     var heaterTemp = measurement.BlobDictionary["heatertemp"] as string;
-                                    if (!combinedDiagnosticsIntensityChecktest.BlobDictionary.ContainsKey(combinedDiagnosticsIntensityCheckVectorKeysTest + "heatertemp"))
+                                    if (!combinedDiagnosticsIntensityCheckMeasurement.BlobDictionary.ContainsKey(intensityCheckKeyPrefix + "heatertemp"))
                                     {
-                                        combinedDiagnosticsIntensityChecktest.BlobDictionary.Add(combinedDiagnosticsIntensityCheckVectorKeysTest + "heatertemp", heaterTemp);
+                                        combinedDiagnosticsIntensityCheckMeasurement.BlobDictionary.Add(intensityCheckKeyPrefix + "heatertemp", heaterTemp);
                                     }
 
                                 }
                                 if (measurement.BlobDictionary.ContainsKey("heatertarget"))
                                 {
                                     var heaterTarget = measurement.BlobDictionary["heatertarget"] as string;
-                                    if (!combinedDiagnosticsIntensityChecktest.BlobDictionary.ContainsKey(combinedDiagnosticsIntensityCheckVectorKeysTest + "heatertarget"))
+                                    if (!combinedDiagnosticsIntensityCheckMeasurement.BlobDictionary.ContainsKey(intensityCheckKeyPrefix + "heatertarget"))
                                     {
-                                        combinedDiagnosticsIntensityChecktest.BlobDictionary.Add(combinedDiagnosticsIntensityCheckVectorKeysTest + "heatertarget", heaterTarget);
+                                        combinedDiagnosticsIntensityCheckMeasurement.BlobDictionary.Add(intensityCheckKeyPrefix + "heatertarget", heaterTarget);
                                     }
 
                                 }
@@ -344,25 +342,25 @@ namespace CalraLio.Client.Core.Domain.Importer
                                         // vector with any other label is not stored.
                                         if (dataVector.Contains(",5:UV,"))
                                         {
-                                            if (!combinedDiagnosticsIntensityChecktest.BlobDictionary.ContainsKey("PcMeasureDiagnosticsIntensityCheck.MeasureIntensity.SampleUV"))
+                                            if (!combinedDiagnosticsIntensityCheckMeasurement.BlobDictionary.ContainsKey("PcMeasureDiagnosticsIntensityCheck.MeasureIntensity.SampleUV"))
                                             {
-                                                combinedDiagnosticsIntensityChecktest.BlobDictionary.Add("PcMeasureDiagnosticsIntensityCheck.MeasureIntensity.SampleUV", dataVector);
+                                                combinedDiagnosticsIntensityCheckMeasurement.BlobDictionary.Add("PcMeasureDiagnosticsIntensityCheck.MeasureIntensity.SampleUV", dataVector);
                                             }
 
                                         }
                                         else if (dataVector.Contains(",5:Vis,"))
                                         {
-                                            if (!combinedDiagnosticsIntensityChecktest.BlobDictionary.ContainsKey("PcMeasureDiagnosticsIntensityCheck.MeasureIntensity.SampleVis"))
+                                            if (!combinedDiagnosticsIntensityCheckMeasurement.BlobDictionary.ContainsKey("PcMeasureDiagnosticsIntensityCheck.MeasureIntensity.SampleVis"))
                                             {
-                                                combinedDiagnosticsIntensityChecktest.BlobDictionary.Add("PcMeasureDiagnosticsIntensityCheck.MeasureIntensity.SampleVis", dataVector);
+                                                combinedDiagnosticsIntensityCheckMeasurement.BlobDictionary.Add("PcMeasureDiagnosticsIntensityCheck.MeasureIntensity.SampleVis", dataVector);
                                             }
 
                                         }
                                         else if (dataVector.Contains(",5:Bias,"))
                                         {
-                                            if (!combinedDiagnosticsIntensityChecktest.BlobDictionary.ContainsKey("PcMeasureDiagnosticsIntensityCheck.MeasureIntensity.SampleBias"))
+                                            if (!combinedDiagnosticsIntensityCheckMeasurement.BlobDictionary.ContainsKey("PcMeasureDiagnosticsIntensityCheck.MeasureIntensity.SampleBias"))
                                             {
-                                                combinedDiagnosticsIntensityChecktest.BlobDictionary.Add("PcMeasureDiagnosticsIntensityCheck.MeasureIntensity.SampleBias", dataVector);
+                                                combinedDiagnosticsIntensityCheckMeasurement.BlobDictionary.Add("PcMeasureDiagnosticsIntensityCheck.MeasureIntensity.SampleBias", dataVector);
                                             }
 
                                         }
@@ -386,11 +384,11 @@ namespace CalraLio.Client.Core.Domain.Importer
                             }
                             // The stored intensity result is exposed as AnalysisResult only when
                             // the carrier has no AnalysisResult of its own.
-                            if (combinedDiagnosticsIntensityChecktest.BlobDictionary.ContainsKey("DIAGNOSTICSINTENSITY") && !combinedDiagnosticsIntensityChecktest.BlobDictionary.ContainsKey("AnalysisResult"))
+                            if (combinedDiagnosticsIntensityCheckMeasurement.BlobDictionary.ContainsKey("DIAGNOSTICSINTENSITY") && !combinedDiagnosticsIntensityCheckMeasurement.BlobDictionary.ContainsKey("AnalysisResult"))
                             {
-                                combinedDiagnosticsIntensityChecktest.BlobDictionary.Add("AnalysisResult", combinedDiagnosticsIntensityChecktest.BlobDictionary["DIAGNOSTICSINTENSITY"]);
+                                combinedDiagnosticsIntensityCheckMeasurement.BlobDictionary.Add("AnalysisResult", combinedDiagnosticsIntensityCheckMeasurement.BlobDictionary["DIAGNOSTICSINTENSITY"]);
                             }
-                            var contract = Transformer.MeasurementTOFromMeasurement(combinedDiagnosticsIntensityChecktest);
+                            var contract = Transformer.MeasurementTOFromMeasurement(combinedDiagnosticsIntensityCheckMeasurement);
                             measurements.Add(contract);
                         }
                         break;
@@ -620,7 +618,7 @@ namespace CalraLio.Client.Core.Domain.Importer
                     case "CustomNucleic":
                         if (exp.ApplicationType == "NucleicAcid")
                         {
-                            var analysisResults = new List<AnalysisAlertMetaData>();
+                            var alerts = new List<AnalysisAlertMetaData>();
                             foreach (var measurement in exp.Measurements)
                             {
                                 // isCustom and coeffValue are reset for each measurement, so a
@@ -742,7 +740,7 @@ namespace CalraLio.Client.Core.Domain.Importer
                                             DeconvolutionResults = new List<DeconvolutionResult>() { deconvolutionResult }
                                         };
                                     }
-                                    analysisResults.Add(purityAlert);
+                                    alerts.Add(purityAlert);
                                 }
                                 if (measurement.BlobDictionary.ContainsKey("WibAnalysisResults_Purity_260_280"))
                                 {
@@ -792,7 +790,7 @@ namespace CalraLio.Client.Core.Domain.Importer
                                             DeconvolutionResults = new List<DeconvolutionResult>() { deconvolutionResult }
                                         };
                                     }
-                                    analysisResults.Add(purity280Alert);
+                                    alerts.Add(purity280Alert);
                                 }
                                 if (measurement.BlobDictionary.ContainsKey("WibAnalysisResults_Bubbles"))
                                 {
@@ -842,7 +840,7 @@ namespace CalraLio.Client.Core.Domain.Importer
                                             DeconvolutionResults = new List<DeconvolutionResult>() { deconvolutionResult }
                                         };
                                     }
-                                    analysisResults.Add(bubblesAlert);
+                                    alerts.Add(bubblesAlert);
                                 }
                                 if (measurement.BlobDictionary.ContainsKey("WibAnalysisResults_BadBlank"))
                                 {
@@ -879,7 +877,7 @@ namespace CalraLio.Client.Core.Domain.Importer
                                     catch (System.IndexOutOfRangeException)
                                     {
                                         var badBlankData = (WibBlankResult)measurement.BlobDictionary["WibAnalysisResults_BadBlank"];
-                                        var deconvolutionResult1 = new DeconvolutionResult()
+                                        var deconvolutionResult = new DeconvolutionResult()
                                         {
                                             AnalysisType = badBlankData.AnalysisType,
                                             MeasurementId = badBlankData.MeasurementId,
@@ -901,10 +899,10 @@ namespace CalraLio.Client.Core.Domain.Importer
                                             },
                                             MetaDataType = AnalysisMetaDataType.Alert,
                                             AdditionalResults = badBlankData.WibResults,
-                                            DeconvolutionResults = new List<DeconvolutionResult>() { deconvolutionResult1 }
+                                            DeconvolutionResults = new List<DeconvolutionResult>() { deconvolutionResult }
                                         };
                                     }
-                                    analysisResults.Add(badBlankAlert);
+                                    alerts.Add(badBlankAlert);
                                 }
                                 if (measurement.BlobDictionary.ContainsKey("WibAnalysisResults_Deconvolution"))
                                 {
@@ -1159,7 +1157,7 @@ namespace CalraLio.Client.Core.Domain.Importer
                                             }
                                         }
 
-                                        var deconvolutionResult1 = new DeconvolutionResult()
+                                        var deconvolutionResult = new DeconvolutionResult()
                                         {
                                             AnalysisType = "WibDeconvolutionResult",
                                             MeasurementId = deconvolutionData.MeasurementId,
@@ -1181,29 +1179,29 @@ namespace CalraLio.Client.Core.Domain.Importer
                                             },
                                             MetaDataType = AnalysisMetaDataType.Deconvolution,
                                             AdditionalResults = wibResults,
-                                            DeconvolutionResults = new List<DeconvolutionResult>() { deconvolutionResult1 }
+                                            DeconvolutionResults = new List<DeconvolutionResult>() { deconvolutionResult }
                                         };
                                         if (wibSpectra != null && wibSpectra.TryGetValue("DnaOrRnaSpectrum", out var contaminantSpectrum) && contaminantSpectrum != null)
                                         {
                                             deconvolutionAlert.MetaDataType = AnalysisMetaDataType.Contaminant;
                                         }
                                     }
-                                    analysisResults.Add(deconvolutionAlert);
+                                    alerts.Add(deconvolutionAlert);
                                 }
                                 #endregion
                                 // The alert list is serialized before being cleared, so the stored
                                 // string is a snapshot. An existing AlertMetaDataList is kept, and
                                 // a measurement without alerts gets no entry.
-                                if (!measurement.BlobDictionary.ContainsKey("AlertMetaDataList") && analysisResults.Count > 0)
+                                if (!measurement.BlobDictionary.ContainsKey("AlertMetaDataList") && alerts.Count > 0)
                                 {
-                                    measurement.BlobDictionary.Add("AlertMetaDataList", TypeSerializer.SerializeToString(analysisResults));
+                                    measurement.BlobDictionary.Add("AlertMetaDataList", TypeSerializer.SerializeToString(alerts));
                                 }
                                 
                                 var contract = Transformer.MeasurementTOFromMeasurement(measurement);
                                 measurements.Add(contract);
                                 // The list is reused for the next measurement. Clearing it keeps
                                 // one measurement's alerts off the next one.
-                                analysisResults.Clear();
+                                alerts.Clear();
                             }
                         }
                         else if (exp.ApplicationType == "MicroArray")
@@ -1306,7 +1304,7 @@ namespace CalraLio.Client.Core.Domain.Importer
                         {
                             ProteinMethodData proteinMethodData = null;
                             var customProteinsList = new Dictionary<string, ProteinMethodData>();
-                            var analysisResults = new List<AnalysisAlertMetaData>();
+                            var alerts = new List<AnalysisAlertMetaData>();
                             foreach (var measurement in exp.Measurements)
                             {
                                 #region AlertMetaData
@@ -1413,7 +1411,7 @@ namespace CalraLio.Client.Core.Domain.Importer
                                             DeconvolutionResults = new List<DeconvolutionResult>() { deconvolutionResult }
                                         };
                                     }
-                                    analysisResults.Add(purityAlert);
+                                    alerts.Add(purityAlert);
                                 }
                                 if (measurement.BlobDictionary.ContainsKey("WibAnalysisResults_Purity_260_280"))
                                 {
@@ -1463,7 +1461,7 @@ namespace CalraLio.Client.Core.Domain.Importer
                                             DeconvolutionResults = new List<DeconvolutionResult>() { deconvolutionResult }
                                         };
                                     }
-                                    analysisResults.Add(purity280Alert);
+                                    alerts.Add(purity280Alert);
                                 }
                                 if (measurement.BlobDictionary.ContainsKey("WibAnalysisResults_Bubbles"))
                                 {
@@ -1513,7 +1511,7 @@ namespace CalraLio.Client.Core.Domain.Importer
                                             DeconvolutionResults = new List<DeconvolutionResult>() { deconvolutionResult }
                                         };
                                     }
-                                    analysisResults.Add(bubblesAlert);
+                                    alerts.Add(bubblesAlert);
                                 }
                                 if (measurement.BlobDictionary.ContainsKey("WibAnalysisResults_BadBlank"))
                                 {
@@ -1547,7 +1545,7 @@ namespace CalraLio.Client.Core.Domain.Importer
                                     catch (System.IndexOutOfRangeException)
                                     {
                                         var badBlankData = (WibBlankResult)measurement.BlobDictionary["WibAnalysisResults_BadBlank"];
-                                        var deconvolutionResult1 = new DeconvolutionResult()
+                                        var deconvolutionResult = new DeconvolutionResult()
                                         {
                                             AnalysisType = badBlankData.AnalysisType,
                                             MeasurementId = badBlankData.MeasurementId,
@@ -1569,10 +1567,10 @@ namespace CalraLio.Client.Core.Domain.Importer
                                             },
                                             MetaDataType = AnalysisMetaDataType.Alert,
                                             AdditionalResults = badBlankData.WibResults,
-                                            DeconvolutionResults = new List<DeconvolutionResult>() { deconvolutionResult1 }
+                                            DeconvolutionResults = new List<DeconvolutionResult>() { deconvolutionResult }
                                         };
                                     }
-                                    analysisResults.Add(badBlankAlert);
+                                    alerts.Add(badBlankAlert);
                                 }
                                 if (measurement.BlobDictionary.ContainsKey("WibAnalysisResults_Deconvolution"))
                                 {
@@ -1612,7 +1610,7 @@ namespace CalraLio.Client.Core.Domain.Importer
                                     catch (System.IndexOutOfRangeException)
                                     {
                                         var deconvolutionData = (WibDeconvolutionResult)measurement.BlobDictionary["WibAnalysisResults_Deconvolution"];
-                                        var deconvolutionResult1 = new DeconvolutionResult()
+                                        var deconvolutionResult = new DeconvolutionResult()
                                         {
                                             AnalysisType = "WibDeconvolutionResult",
                                             MeasurementId = deconvolutionData.MeasurementId,
@@ -1634,20 +1632,20 @@ namespace CalraLio.Client.Core.Domain.Importer
                                             },
                                             MetaDataType = AnalysisMetaDataType.Deconvolution,
                                             AdditionalResults = deconvolutionData.WibResults,
-                                            DeconvolutionResults = new List<DeconvolutionResult>() { deconvolutionResult1 }
+                                            DeconvolutionResults = new List<DeconvolutionResult>() { deconvolutionResult }
                                         };
                                     }
-                                    analysisResults.Add(deconvolutionAlert);
+                                    alerts.Add(deconvolutionAlert);
                                 }
                                 #endregion
-                                if (!measurement.BlobDictionary.ContainsKey("AlertMetaDataList") && analysisResults.Count > 0)
+                                if (!measurement.BlobDictionary.ContainsKey("AlertMetaDataList") && alerts.Count > 0)
                                 {
-                                    measurement.BlobDictionary.Add("AlertMetaDataList", TypeSerializer.SerializeToString(analysisResults));
+                                    measurement.BlobDictionary.Add("AlertMetaDataList", TypeSerializer.SerializeToString(alerts));
                                 }
 
                                 var contract = Transformer.MeasurementTOFromMeasurement(measurement);
                                 measurements.Add(contract);
-                                analysisResults.Clear();
+                                alerts.Clear();
                             }
                             if (customProteinsList.Count > 0)
                             {
@@ -1671,7 +1669,7 @@ namespace CalraLio.Client.Core.Domain.Importer
                         {
                             ProteinMethodData proteinMethodData = null;
                             var customProteinsList = new Dictionary<string, ProteinMethodData>();
-                            var analysisResults = new List<AnalysisAlertMetaData>();
+                            var alerts = new List<AnalysisAlertMetaData>();
                             foreach (var measurement in exp.Measurements)
                             {
                                 #region WorkflowArgs
@@ -1843,7 +1841,7 @@ namespace CalraLio.Client.Core.Domain.Importer
                                             DeconvolutionResults = new List<DeconvolutionResult>() { deconvolutionResult }
                                         };
                                     }
-                                    analysisResults.Add(purityAlert);
+                                    alerts.Add(purityAlert);
                                 }
                                 if (measurement.BlobDictionary.ContainsKey("WibAnalysisResults_Purity_260_280"))
                                 {
@@ -1893,7 +1891,7 @@ namespace CalraLio.Client.Core.Domain.Importer
                                             DeconvolutionResults = new List<DeconvolutionResult>() { deconvolutionResult }
                                         };
                                     }
-                                    analysisResults.Add(purity280Alert);
+                                    alerts.Add(purity280Alert);
                                 }
                                 if (measurement.BlobDictionary.ContainsKey("WibAnalysisResults_Bubbles"))
                                 {
@@ -1943,7 +1941,7 @@ namespace CalraLio.Client.Core.Domain.Importer
                                             DeconvolutionResults = new List<DeconvolutionResult>() { deconvolutionResult }
                                         };
                                     }
-                                    analysisResults.Add(bubblesAlert);
+                                    alerts.Add(bubblesAlert);
                                 }
                                 if (measurement.BlobDictionary.ContainsKey("WibAnalysisResults_BadBlank"))
                                 {
@@ -1977,7 +1975,7 @@ namespace CalraLio.Client.Core.Domain.Importer
                                     catch (System.IndexOutOfRangeException)
                                     {
                                         var badBlankData = (WibBlankResult)measurement.BlobDictionary["WibAnalysisResults_BadBlank"];
-                                        var deconvolutionResult1 = new DeconvolutionResult()
+                                        var deconvolutionResult = new DeconvolutionResult()
                                         {
                                             AnalysisType = badBlankData.AnalysisType,
                                             MeasurementId = badBlankData.MeasurementId,
@@ -1999,10 +1997,10 @@ namespace CalraLio.Client.Core.Domain.Importer
                                             },
                                             MetaDataType = AnalysisMetaDataType.Alert,
                                             AdditionalResults = badBlankData.WibResults,
-                                            DeconvolutionResults = new List<DeconvolutionResult>() { deconvolutionResult1 }
+                                            DeconvolutionResults = new List<DeconvolutionResult>() { deconvolutionResult }
                                         };
                                     }
-                                    analysisResults.Add(badBlankAlert);
+                                    alerts.Add(badBlankAlert);
                                 }
                                 if (measurement.BlobDictionary.ContainsKey("WibAnalysisResults_Deconvolution"))
                                 {
@@ -2039,7 +2037,7 @@ namespace CalraLio.Client.Core.Domain.Importer
                                     catch (System.IndexOutOfRangeException)
                                     {
                                         var deconvolutionData = (WibDeconvolutionResult)measurement.BlobDictionary["WibAnalysisResults_Deconvolution"];
-                                        var deconvolutionResult1 = new DeconvolutionResult()
+                                        var deconvolutionResult = new DeconvolutionResult()
                                         {
                                             AnalysisType = "WibDeconvolutionResult",
                                             MeasurementId = deconvolutionData.MeasurementId,
@@ -2061,20 +2059,20 @@ namespace CalraLio.Client.Core.Domain.Importer
                                             },
                                             MetaDataType = AnalysisMetaDataType.Deconvolution,
                                             AdditionalResults = deconvolutionData.WibResults,
-                                            DeconvolutionResults = new List<DeconvolutionResult>() { deconvolutionResult1 }
+                                            DeconvolutionResults = new List<DeconvolutionResult>() { deconvolutionResult }
                                         };
                                     }
-                                    analysisResults.Add(deconvolutionAlert);
+                                    alerts.Add(deconvolutionAlert);
                                 }
                                 #endregion
-                                if (!measurement.BlobDictionary.ContainsKey("AlertMetaDataList") && analysisResults.Count > 0)
+                                if (!measurement.BlobDictionary.ContainsKey("AlertMetaDataList") && alerts.Count > 0)
                                 {
-                                    measurement.BlobDictionary.Add("AlertMetaDataList", TypeSerializer.SerializeToString(analysisResults));
+                                    measurement.BlobDictionary.Add("AlertMetaDataList", TypeSerializer.SerializeToString(alerts));
                                 }
 
                                 var contract = Transformer.MeasurementTOFromMeasurement(measurement);
                                 measurements.Add(contract);
-                                analysisResults.Clear();
+                                alerts.Clear();
                             }
                             if (customProteinsList.Count > 0)
                             {

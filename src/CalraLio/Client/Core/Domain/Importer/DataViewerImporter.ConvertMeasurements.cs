@@ -30,17 +30,17 @@ namespace CalraLio.Client.Core.Domain.Importer
             // Set by every branch that rebuilds blobs; only then are the converted records saved
             // through ImportData. The pass-through branches leave it false, so those records are
             // returned but never saved here.
-            var importUV = false;
+            var shouldImport = false;
             // A null or empty list is returned as given. Nothing is converted and nothing is
             // saved.
             if (measurementTOs == null || measurementTOs.Count == 0)
                 return measurementTOs;
 
-            var storedValue = new List<MeasurementTO>();
+            var convertedMeasurements = new List<MeasurementTO>();
             // The whole batch is routed by the first record's AppTypeSearchable. Callers must pass
             // records of a single app type, because later records are never checked.
-            var measurementType = measurementTOs[0].AppTypeSearchable;
-            switch (measurementType)
+            var appType = measurementTOs[0].AppTypeSearchable;
+            switch (appType)
             {
                 case "DiagnosticsPV":
                     {
@@ -237,8 +237,8 @@ namespace CalraLio.Client.Core.Domain.Importer
                             // were merged into another record. Records are not dropped here for
                             // sharing an Id.
                             combinedDiagnosticsPvSQLMeasurement.Blob = newBlob.SerializeToBytes();
-                            storedValue.Add(combinedDiagnosticsPvSQLMeasurement);
-                            importUV = true;
+                            convertedMeasurements.Add(combinedDiagnosticsPvSQLMeasurement);
+                            shouldImport = true;
                         }
                         break;
                     }
@@ -306,8 +306,8 @@ namespace CalraLio.Client.Core.Domain.Importer
                                 }
                             }
                             diagnosticsCameraSQLMeasurement.Blob = newBlob.SerializeToBytes();
-                            storedValue.Add(diagnosticsCameraSQLMeasurement);
-                            importUV = true;
+                            convertedMeasurements.Add(diagnosticsCameraSQLMeasurement);
+                            shouldImport = true;
                         }
                         break;
                     }
@@ -362,7 +362,7 @@ namespace CalraLio.Client.Core.Domain.Importer
                                     {
                                         // The deserialized vector is not used afterwards. A vector
                                         // that cannot be parsed still throws here.
-                                        var dv = extractedValue.DeserializeDVFromString();
+                                        extractedValue.DeserializeDVFromString();
                                         // The UV, Vis and Bias tags pick the target key. A vector
                                         // matching none of them is dropped from the merged blob.
                                         if (extractedValue.Contains(",5:UV,"))
@@ -416,8 +416,8 @@ namespace CalraLio.Client.Core.Domain.Importer
                                 }
                             }
                             firstIntensityChk.Blob = newBlob.SerializeToBytes();
-                            storedValue.Add(firstIntensityChk);
-                            importUV = true;
+                            convertedMeasurements.Add(firstIntensityChk);
+                            shouldImport = true;
                         }
 
                         break;
@@ -545,8 +545,6 @@ namespace CalraLio.Client.Core.Domain.Importer
                                                     .DeserializeFromString<CustomMethodParametersInfo>(customMethodParams
                                                         .ToString());
 
-                                            List<string> tags = null;
-                                          
                                             // Creation date is the import time, and the author is
                                             // the importing user. The original authorship is not
                                             // carried over.
@@ -555,7 +553,7 @@ namespace CalraLio.Client.Core.Domain.Importer
                                                 Method = custMethodInfo,
                                                 CreationDate = DateTime.Now,
                                                 Author = _importedUser,
-                                                Tags = tags
+                                                Tags = null
                                             };
                                         }
                                     newBlob["WorkflowArgs"] = extractedData;
@@ -578,8 +576,8 @@ namespace CalraLio.Client.Core.Domain.Importer
                                 newBlob.Add("AnalysisResult",quantResult);
 
                             data.Blob = newBlob.SerializeToBytes();
-                            storedValue.Add(data);
-                            importUV = true;
+                            convertedMeasurements.Add(data);
+                            shouldImport = true;
                         }
 
                         // The custom method is registered once per batch. This runs after the
@@ -595,7 +593,7 @@ namespace CalraLio.Client.Core.Domain.Importer
                  case "Chemometrics":
                     // Chemometric records are returned unchanged. The flag stays false, so they
                     // are not saved by this method.
-                    storedValue.AddRange(measurementTOs);
+                    convertedMeasurements.AddRange(measurementTOs);
                     break;
                 case "dsDNA":
                 case "ssDNA":
@@ -885,7 +883,7 @@ namespace CalraLio.Client.Core.Domain.Importer
                                 {
                                     var oldResult = (WibDeconvolutionResult)newBlob["WibAnalysisResults_Deconvolution"];
 
-                                    var oldDeconvolution = new DeconvolutionResult()
+                                    var newDeconvolution = new DeconvolutionResult()
                                     {
                                         AnalysisType = "WibDeconvolutionResult",
                                         MeasurementId = oldResult.MeasurementId,
@@ -908,7 +906,7 @@ namespace CalraLio.Client.Core.Domain.Importer
                                         },
                                         MetaDataType = AnalysisMetaDataType.Spectral,
                                         AdditionalResults = oldResult.WibResults,
-                                        DeconvolutionResults = new List<DeconvolutionResult> { oldDeconvolution }
+                                        DeconvolutionResults = new List<DeconvolutionResult> { newDeconvolution }
                                     };
                                 }
                                 alerts.Add(analysisAlertMetaData);
@@ -922,8 +920,8 @@ namespace CalraLio.Client.Core.Domain.Importer
                                     TypeSerializer.SerializeToString(alerts));
                             }
                             data.Blob = newBlob.SerializeToBytes();
-                            storedValue.Add(data);
-                            importUV = true;
+                            convertedMeasurements.Add(data);
+                            shouldImport = true;
                             // The list is cleared only after serialization, so each record's
                             // alerts are complete and nothing carries over to the next record.
                             alerts.Clear();
@@ -954,44 +952,44 @@ namespace CalraLio.Client.Core.Domain.Importer
                                 if (!string.IsNullOrEmpty(extractedData))
                                 {
                                     extractedData = extractedData.RemoveUnescapedQuotes();
-                                    var full = TypeSerializer.DeserializeFromString<Dictionary<string, object>>(extractedData);
+                                    var workflowArgs = TypeSerializer.DeserializeFromString<Dictionary<string, object>>(extractedData);
                                  
-                                    if (full.ContainsKey("customproteinname"))
+                                    if (workflowArgs.ContainsKey("customproteinname"))
                                     {
-                                        var custom_name = full["customproteinname"].ToString();
+                                        var customProteinName = workflowArgs["customproteinname"].ToString();
                                         proteinMethodData = new ProteinMethodData()
                                         {
-                                            Name = custom_name,
+                                            Name = customProteinName,
                                             Author = _importedUser
                                         };
                                         // A record that names a custom protein must also give
                                         // sampletype. A missing key throws KeyNotFoundException.
-                                        var sample_type = full["sampletype"].ToString();
+                                        var sampleType = workflowArgs["sampletype"].ToString();
 
                                         // E1 proteins take a mass extinction coefficient. Emw
                                         // proteins take e1000 and a molecular weight. A value that
                                         // does not parse is left at its default. Any other sample
                                         // type registers the name only.
-                                        if (sample_type == "OtherProteinE1")
+                                        if (sampleType == "OtherProteinE1")
                                         {
                                             //ext coef            
-                                            if (double.TryParse(full["extcoef"].ToString(), NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out var extCoef))
+                                            if (double.TryParse(workflowArgs["extcoef"].ToString(), NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out var extCoef))
                                                 proteinMethodData.ExtCoeff = extCoef;
 
                                             //ProteinSubType => Mass, Molar, Measured
                                             proteinMethodData.ProteinSubType = nameof(CustomProteinType.Mass);
                                         }
-                                        else if (sample_type == "OtherProteinEmw")
+                                        else if (sampleType == "OtherProteinEmw")
                                         {
                                             //measured e1000
-                                            if (double.TryParse(full["e1000"].ToString(), NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out var e1000))
+                                            if (double.TryParse(workflowArgs["e1000"].ToString(), NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out var e1000))
                                                 proteinMethodData.ExtCoeff1000 = e1000;
 
                                             //ProteinSubType => Mass, Molar, Measured
                                             proteinMethodData.ProteinSubType = nameof(CustomProteinType.Molar);
                                             
                                             //MW determined ?
-                                            if (double.TryParse(full["mw"].ToString(), NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out var mw))
+                                            if (double.TryParse(workflowArgs["mw"].ToString(), NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out var mw))
                                                 proteinMethodData.MolWeight = mw;
                                         }
 
@@ -999,8 +997,8 @@ namespace CalraLio.Client.Core.Domain.Importer
                                         // proteinMethodData was assigned just above.
                                         if (proteinMethodData != null)
                                         {
-                                            if (!proteinCustom.ContainsKey(custom_name))
-                                                proteinCustom.Add(custom_name, proteinMethodData);
+                                            if (!proteinCustom.ContainsKey(customProteinName))
+                                                proteinCustom.Add(customProteinName, proteinMethodData);
                                         }
 
                                     }
@@ -1271,7 +1269,7 @@ namespace CalraLio.Client.Core.Domain.Importer
                                 {
                                     var oldResult = (WibDeconvolutionResult)newBlob["WibAnalysisResults_Deconvolution"];
 
-                                    var oldDeconvolution = new DeconvolutionResult()
+                                    var newDeconvolution = new DeconvolutionResult()
                                     {
                                         AnalysisType = "WibDeconvolutionResult",
                                         MeasurementId = oldResult.MeasurementId,
@@ -1294,7 +1292,7 @@ namespace CalraLio.Client.Core.Domain.Importer
                                         },
                                         MetaDataType = AnalysisMetaDataType.Spectral,
                                         AdditionalResults = oldResult.WibResults,
-                                        DeconvolutionResults = new List<DeconvolutionResult> { oldDeconvolution }
+                                        DeconvolutionResults = new List<DeconvolutionResult> { newDeconvolution }
                                     };
                                 }
                                 alerts.Add(analysisAlertMetaData);
@@ -1305,8 +1303,8 @@ namespace CalraLio.Client.Core.Domain.Importer
                                     TypeSerializer.SerializeToString(alerts));
                             }
                             data.Blob = newBlob.SerializeToBytes();
-                            storedValue.Add(data);
-                            importUV = true;
+                            convertedMeasurements.Add(data);
+                            shouldImport = true;
                             alerts.Clear();
                         }
 
@@ -1328,17 +1326,17 @@ namespace CalraLio.Client.Core.Domain.Importer
                 default:
                     // Unknown app types are returned as the same list instance, unconverted and
                     // not saved.
-                    storedValue = measurementTOs;
+                    convertedMeasurements = measurementTOs;
                     break;
             }
 
-            if (importUV){
-                ImportData(storedValue);
+            if (shouldImport){
+                ImportData(convertedMeasurements);
                 // A fixed pause follows each save, before control returns to the caller.
                 Thread.Sleep(200);
             }
 
-            return storedValue;
+            return convertedMeasurements;
 
         }
 

@@ -58,7 +58,7 @@ namespace CalraLio.Client.Core.Domain.Importer
                         // row. It must match the key names the PV measurement expects, character
                         // for character.
                         string measureDiagPvDllName = "PcMeasureDiagnosticsPV.MeasurePV.PcMeasureDiagnosticsPV.";
-                        string quantMethodParameters = null;
+                        string sampleName = null;
                         // Sorting newest first and then taking the first row of each SampleName
                         // group makes the latest row of each sample the merged record. With rows
                         // at 10:00, 10:05 and 10:10 for one sample, the 10:10 row becomes the
@@ -245,10 +245,10 @@ namespace CalraLio.Client.Core.Domain.Importer
                                         // whose name was null or empty.
                                         if (argDic.ContainsKey("samplename"))
                                         {
-                                            quantMethodParameters = argDic["samplename"] as string;
+                                            sampleName = argDic["samplename"] as string;
                                             if (string.IsNullOrEmpty(combinedDiagnosticsPvSQLMeasurement.SampleName))
                                             {
-                                                combinedDiagnosticsPvSQLMeasurement.SampleName = quantMethodParameters;
+                                                combinedDiagnosticsPvSQLMeasurement.SampleName = sampleName;
                                             }
                                         }
                                     }
@@ -437,7 +437,7 @@ namespace CalraLio.Client.Core.Domain.Importer
                     {
                         // Heater keys for the intensity check are stored under this prefix, and it
                         // must match what that measurement reads.
-                        string measureDiagnosticsIntensityCheckDlllName = "PcMeasureDiagnosticsIntensityCheck.MeasurePV.PcMeasureDiagnosticsPV.";
+                        string intensityCheckKeyPrefix = "PcMeasureDiagnosticsIntensityCheck.MeasurePV.PcMeasureDiagnosticsPV.";
                         SqlExperimentDetails combinedmeasurementSample = null;
 
                         // The groups keep input order here, with no sort by date, so the first
@@ -456,18 +456,18 @@ namespace CalraLio.Client.Core.Domain.Importer
                                 if (diagIntensitystep.BlobDictionary.ContainsKey("heatertemp"))
                                 {
                                     var heatertempBlob = diagIntensitystep.BlobDictionary["heatertemp"] as string;
-                                    if (!combinedmeasurementSample.BlobDictionary.ContainsKey(measureDiagnosticsIntensityCheckDlllName + "heatertemp"))
+                                    if (!combinedmeasurementSample.BlobDictionary.ContainsKey(intensityCheckKeyPrefix + "heatertemp"))
                                     {
-                                        combinedmeasurementSample.BlobDictionary.Add(measureDiagnosticsIntensityCheckDlllName + "heatertemp", heatertempBlob);
+                                        combinedmeasurementSample.BlobDictionary.Add(intensityCheckKeyPrefix + "heatertemp", heatertempBlob);
                                     }
                                 }
 
                                 if (diagIntensitystep.BlobDictionary.ContainsKey("heatertarget"))
                                 {
                                     var heatertargetBlob = diagIntensitystep.BlobDictionary["heatertarget"] as string;
-                                    if (!combinedmeasurementSample.BlobDictionary.ContainsKey(measureDiagnosticsIntensityCheckDlllName + "heatertarget"))
+                                    if (!combinedmeasurementSample.BlobDictionary.ContainsKey(intensityCheckKeyPrefix + "heatertarget"))
                                     {
-                                        combinedmeasurementSample.BlobDictionary.Add(measureDiagnosticsIntensityCheckDlllName + "heatertarget", heatertargetBlob);
+                                        combinedmeasurementSample.BlobDictionary.Add(intensityCheckKeyPrefix + "heatertarget", heatertargetBlob);
                                     }
                                 }
 
@@ -476,7 +476,7 @@ namespace CalraLio.Client.Core.Domain.Importer
                                     var sampleRawData = diagIntensitystep.BlobDictionary["IDataVector"] as string;
                                     if (!string.IsNullOrEmpty(sampleRawData))
                                     {
-                                        var dVector = sampleRawData.DeserializeDVFromString();
+                                        sampleRawData.DeserializeDVFromString();
 
                                         // The UV, Vis and Bias markers are tested in order and
                                         // only the first match is used. A spectrum with none of
@@ -647,34 +647,34 @@ namespace CalraLio.Client.Core.Domain.Importer
                                 {
                                     combinedQuantcMeasurementDic.Add("StandardsCurveStatus", true);
                                 }
-                                object outVariable;
+                                object curveType;
                                 // Older lower-case curve names are mapped to the current names.
                                 // For example, "2ndorderthroughzero" becomes
                                 // "SecondOrderPolyThruZero". A name not in this list is left
                                 // unchanged.
-                                if (combinedQuantcMeasurementDic.TryGetValue("Curvetype", out outVariable))
+                                if (combinedQuantcMeasurementDic.TryGetValue("Curvetype", out curveType))
                                 {
-                                    if (outVariable.ToString() == "linear")
+                                    if (curveType.ToString() == "linear")
                                     {
                                         combinedQuantcMeasurementDic["Curvetype"] = "Linear";
                                     }
-                                    else if (outVariable.ToString() == "2ndorderpolynomial")
+                                    else if (curveType.ToString() == "2ndorderpolynomial")
                                     {
                                         combinedQuantcMeasurementDic["Curvetype"] = "SecondOrderPoly";
                                     }
-                                    else if (outVariable.ToString() == "3rdorderpolynomial")
+                                    else if (curveType.ToString() == "3rdorderpolynomial")
                                     {
                                         combinedQuantcMeasurementDic["Curvetype"] = "ThirdOrderPoly";
                                     }
-                                    else if (outVariable.ToString() == "2ndorderthroughzero")
+                                    else if (curveType.ToString() == "2ndorderthroughzero")
                                     {
                                         combinedQuantcMeasurementDic["Curvetype"] = "SecondOrderPolyThruZero";
                                     }
-                                    else if (outVariable.ToString() == "linearthroughzero")
+                                    else if (curveType.ToString() == "linearthroughzero")
                                     {
                                         combinedQuantcMeasurementDic["Curvetype"] = "LinearThruZero";
                                     }
-                                    else if (outVariable.ToString() == "3rdorderthroughzero")
+                                    else if (curveType.ToString() == "3rdorderthroughzero")
                                     {
                                         combinedQuantcMeasurementDic["Curvetype"] = "ThirdOrderPolyThruZero";
                                         
@@ -798,10 +798,10 @@ namespace CalraLio.Client.Core.Domain.Importer
                         List<AnalysisAlertMetaData> metaDataList = new List<AnalysisAlertMetaData>();
                         foreach (var measurementSample in sqlExperimentDetailList)
                         {
-                            // isStandardFound and faktor are reset for every row, so a factor
+                            // hasNucleicAcidFactor and nucleicAcidFactor are reset for every row, so a factor
                             // found in one row is never applied to another.
-                            var isStandardFound = false;
-                            double faktor = 0;
+                            var hasNucleicAcidFactor = false;
+                            double nucleicAcidFactor = 0;
                             if (measurementSample.BlobDictionary.ContainsKey("WorkflowArgs"))
                             {
                                 var argBlob = measurementSample.BlobDictionary["WorkflowArgs"] as string;
@@ -832,20 +832,20 @@ namespace CalraLio.Client.Core.Domain.Importer
                                     // deserialized before that check.
                                     if (quantBlobData.IndexOf(@"PARAM") > 0)
                                     {
-                                        var factor = "Nucleic AcidFactor";
+                                        var factorKey = "Nucleic AcidFactor";
                                         var quantDic = SpectralDataHelper.GetQuantResultDictionary(resultInfo);
-                                        if (quantDic.ContainsKey(factor))
+                                        if (quantDic.ContainsKey(factorKey))
                                         {
-                                            var fak = quantDic[factor];
-                                            if (fak != null)
+                                            var factorValue = quantDic[factorKey];
+                                            if (factorValue != null)
                                             {
                                                 // Only a numeric factor turns on scaling. A null or
                                                 // non-numeric factor leaves the concentration
                                                 // unscaled.
-                                                if (double.TryParse(fak.ToString(), out var s))
+                                                if (double.TryParse(factorValue.ToString(), out var parsedFactor))
                                                 {
-                                                    isStandardFound = true;
-                                                    faktor = s;
+                                                    hasNucleicAcidFactor = true;
+                                                    nucleicAcidFactor = parsedFactor;
                                                 }
                                             }
                                         }
@@ -983,50 +983,50 @@ namespace CalraLio.Client.Core.Domain.Importer
                                 AnalysisAlertMetaData alertMetaData = null;
                                 try
                                 {
-                                    var wait = TypeSerializer.DeserializeFromString<Dictionary<string, object>>(measurementSample.BlobDictionary["WibAnalysisResults_Bubbles"].ToString());
+                                    var wibResultDic = TypeSerializer.DeserializeFromString<Dictionary<string, object>>(measurementSample.BlobDictionary["WibAnalysisResults_Bubbles"].ToString());
                                     alertMetaData =
                                            new AnalysisAlertMetaData
                                            {
-                                               MeasurementId = new Guid(wait["MeasurementId"].ToString()),
+                                               MeasurementId = new Guid(wibResultDic["MeasurementId"].ToString()),
                                                WibMetaData =
                                                {
-                                                    MeasurementId = new Guid(wait["MeasurementId"].ToString()),
+                                                    MeasurementId = new Guid(wibResultDic["MeasurementId"].ToString()),
                                                     AnalysisType = "Bubbles",
                                                     ComponentName = "Bubbles",
-                                                    HelpStatus = wait["HelpStatus"].ToString()
+                                                    HelpStatus = wibResultDic["HelpStatus"].ToString()
                                                },
                                                MetaDataType = AnalysisMetaDataType.Simple,
-                                               AdditionalResults = wait
+                                               AdditionalResults = wibResultDic
                                            };
                                 }
                                 catch (IndexOutOfRangeException)
                                 {
-                                    var wait = (WibBubblesResult)measurementSample.BlobDictionary["WibAnalysisResults_Bubbles"];
+                                    var wibResult = (WibBubblesResult)measurementSample.BlobDictionary["WibAnalysisResults_Bubbles"];
                                     var deconvolutionResults = new DeconvolutionResult
                                     {
-                                        AnalysisType = wait.AnalysisType,
-                                        MeasurementId = wait.MeasurementId,
-                                        ComponentName = wait.ComponentName,
-                                        HelpStatus = wait.HelpStatus,
-                                        HelpLevels = wait.HelpLevels,
-                                        Spectra = wait.WibSpectra,
-                                        Results = wait.WibResults
+                                        AnalysisType = wibResult.AnalysisType,
+                                        MeasurementId = wibResult.MeasurementId,
+                                        ComponentName = wibResult.ComponentName,
+                                        HelpStatus = wibResult.HelpStatus,
+                                        HelpLevels = wibResult.HelpLevels,
+                                        Spectra = wibResult.WibSpectra,
+                                        Results = wibResult.WibResults
 
                                     };
                                     alertMetaData =
 
                                         new AnalysisAlertMetaData
                                         {
-                                            MeasurementId = wait.MeasurementId,
+                                            MeasurementId = wibResult.MeasurementId,
                                             WibMetaData =
                                             {
-                                                AnalysisType = wait.AnalysisType,
-                                                MeasurementId = wait.MeasurementId,
-                                                ComponentName = wait.ComponentName,
-                                                HelpStatus = wait.HelpStatus
+                                                AnalysisType = wibResult.AnalysisType,
+                                                MeasurementId = wibResult.MeasurementId,
+                                                ComponentName = wibResult.ComponentName,
+                                                HelpStatus = wibResult.HelpStatus
                                             },
                                             MetaDataType = AnalysisMetaDataType.Simple,
-                                            AdditionalResults = wait.WibResults,
+                                            AdditionalResults = wibResult.WibResults,
                                             DeconvolutionResults = new List<DeconvolutionResult> { deconvolutionResults }
                                         };
                                 }
@@ -1039,17 +1039,17 @@ namespace CalraLio.Client.Core.Domain.Importer
                                 AnalysisAlertMetaData alertMetaData = null;
                                 try
                                 {
-                                    var wait = TypeSerializer.DeserializeFromString<Dictionary<string, object>>(measurementSample.BlobDictionary["WibAnalysisResults_BadBlank"].ToString());
-                                    var measurementId = new Guid(wait["MeasurementId"].ToString());
+                                    var wibResultDic = TypeSerializer.DeserializeFromString<Dictionary<string, object>>(measurementSample.BlobDictionary["WibAnalysisResults_BadBlank"].ToString());
+                                    var measurementId = new Guid(wibResultDic["MeasurementId"].ToString());
                                     // The blank alert keeps only the ID and help status from the
                                     // text form, with no results dictionary attached.
-                                    var howTo = wait["HelpStatus"].ToString();                                 
+                                    var helpStatus = wibResultDic["HelpStatus"].ToString();                                 
                                     var deconvolutionResults = new DeconvolutionResult
                                     {
                                         AnalysisType = "WIBBlank",
                                         MeasurementId = measurementId,
                                         ComponentName = "Blank",
-                                        HelpStatus = howTo,
+                                        HelpStatus = helpStatus,
                                      };
                                     alertMetaData =
 
@@ -1061,7 +1061,7 @@ namespace CalraLio.Client.Core.Domain.Importer
                                                 AnalysisType = "WIBBlank",
                                                 MeasurementId = measurementId,
                                                 ComponentName = "Blank",
-                                                HelpStatus = howTo
+                                                HelpStatus = helpStatus
                                             },
                                               MetaDataType = AnalysisMetaDataType.Simple,
                                               DeconvolutionResults = new List<DeconvolutionResult> { deconvolutionResults },
@@ -1069,32 +1069,32 @@ namespace CalraLio.Client.Core.Domain.Importer
                                 }
                                 catch (IndexOutOfRangeException)
                                 {
-                                    var wait = (WibBlankResult)measurementSample.BlobDictionary["WibAnalysisResults_BadBlank"];
+                                    var wibResult = (WibBlankResult)measurementSample.BlobDictionary["WibAnalysisResults_BadBlank"];
                                     var deconvolutionResults = new DeconvolutionResult
                                     {
-                                        AnalysisType = wait.AnalysisType,
-                                        MeasurementId = wait.MeasurementId,
-                                        ComponentName = wait.ComponentName,
-                                        HelpStatus = wait.HelpStatus,
-                                        HelpLevels = wait.HelpLevels,
-                                        Spectra = wait.WibSpectra,
-                                        Results = wait.WibResults
+                                        AnalysisType = wibResult.AnalysisType,
+                                        MeasurementId = wibResult.MeasurementId,
+                                        ComponentName = wibResult.ComponentName,
+                                        HelpStatus = wibResult.HelpStatus,
+                                        HelpLevels = wibResult.HelpLevels,
+                                        Spectra = wibResult.WibSpectra,
+                                        Results = wibResult.WibResults
 
                                     };
                                     alertMetaData =
 
                                         new AnalysisAlertMetaData
                                         {
-                                            MeasurementId = wait.MeasurementId,
+                                            MeasurementId = wibResult.MeasurementId,
                                             WibMetaData =
                                             {
-                                                AnalysisType = wait.AnalysisType,
-                                                MeasurementId = wait.MeasurementId,
-                                                ComponentName = wait.ComponentName,
-                                                HelpStatus = wait.HelpStatus
+                                                AnalysisType = wibResult.AnalysisType,
+                                                MeasurementId = wibResult.MeasurementId,
+                                                ComponentName = wibResult.ComponentName,
+                                                HelpStatus = wibResult.HelpStatus
                                             },
                                             MetaDataType = AnalysisMetaDataType.Simple,
-                                            AdditionalResults = wait.WibResults,
+                                            AdditionalResults = wibResult.WibResults,
                                             DeconvolutionResults = new List<DeconvolutionResult> { deconvolutionResults }
                                         };
                                 }
@@ -1106,14 +1106,14 @@ namespace CalraLio.Client.Core.Domain.Importer
                                 AnalysisAlertMetaData alertMetaData = null;
                                 try
                                 {
-                                    var wait = TypeSerializer.DeserializeFromString<Dictionary<string, object>>(measurementSample.BlobDictionary["WibAnalysisResults_Deconvolution"].ToString());
-                                    var measurementId = new Guid(wait["MeasurementId"].ToString());
-                                    var howTo = wait["HelpStatus"].ToString();
+                                    var wibResultDic = TypeSerializer.DeserializeFromString<Dictionary<string, object>>(measurementSample.BlobDictionary["WibAnalysisResults_Deconvolution"].ToString());
+                                    var measurementId = new Guid(wibResultDic["MeasurementId"].ToString());
+                                    var helpStatus = wibResultDic["HelpStatus"].ToString();
                                     // WibSpectra and WibResults are parsed from their own text, so
                                     // both keys must be present. The changes below go to these
                                     // parsed copies and to the outer dictionary.
-                                    var wibspectrum = TypeSerializer.DeserializeFromString<Dictionary<string, object>>(wait["WibSpectra"].ToString());
-                                    var wibresults = TypeSerializer.DeserializeFromString<Dictionary<string, object>>(wait["WibResults"].ToString());
+                                    var wibspectrum = TypeSerializer.DeserializeFromString<Dictionary<string, object>>(wibResultDic["WibSpectra"].ToString());
+                                    var wibresults = TypeSerializer.DeserializeFromString<Dictionary<string, object>>(wibResultDic["WibResults"].ToString());
 
                                     // PureSpectrum is also stored under the name for each sub
                                     // type. Keys are only added for "dsDNA" and "RNA"; other sub
@@ -1128,13 +1128,13 @@ namespace CalraLio.Client.Core.Domain.Importer
                                         {
                                             wibspectrum.Add("RanCorrectedSpectrum", value);
                                         }
-                                        if ((measurementSample.AppSubType == "dsDNA") && !wait.ContainsKey("DnaCorrectedSpectrum"))
+                                        if ((measurementSample.AppSubType == "dsDNA") && !wibResultDic.ContainsKey("DnaCorrectedSpectrum"))
                                         {
-                                            wait.Add("DnaCorrectedSpectrum", value);
+                                            wibResultDic.Add("DnaCorrectedSpectrum", value);
                                         }
-                                        if ((measurementSample.AppSubType == "RNA") && !wait.ContainsKey("RanCorrectedSpectrum"))
+                                        if ((measurementSample.AppSubType == "RNA") && !wibResultDic.ContainsKey("RanCorrectedSpectrum"))
                                         {
-                                            wait.Add("RanCorrectedSpectrum", value);
+                                            wibResultDic.Add("RanCorrectedSpectrum", value);
                                         }
                                     }
 
@@ -1151,13 +1151,13 @@ namespace CalraLio.Client.Core.Domain.Importer
                                         {
                                             wibspectrum.Add("ContaminantRnaSpectrum", contaminant);
                                         }
-                                        if ((measurementSample.AppSubType == "dsDNA") && !wait.ContainsKey("ContaminantDnaSpectrum"))
+                                        if ((measurementSample.AppSubType == "dsDNA") && !wibResultDic.ContainsKey("ContaminantDnaSpectrum"))
                                         {
-                                            wait.Add("ContaminantDnaSpectrum", contaminant);
+                                            wibResultDic.Add("ContaminantDnaSpectrum", contaminant);
                                         }
-                                        if ((measurementSample.AppSubType == "RNA") && !wait.ContainsKey("ContaminantRnaSpectrum"))
+                                        if ((measurementSample.AppSubType == "RNA") && !wibResultDic.ContainsKey("ContaminantRnaSpectrum"))
                                         {
-                                            wait.Add("ContaminantRnaSpectrum", contaminant);
+                                            wibResultDic.Add("ContaminantRnaSpectrum", contaminant);
                                         }
                                     }
 
@@ -1168,9 +1168,9 @@ namespace CalraLio.Client.Core.Domain.Importer
                                         {
                                             wibresults.Add("ContaminantDnaAbs", absorbanceValue);
                                         }
-                                        if (!wait.ContainsKey("ContaminantDnaAbs"))
+                                        if (!wibResultDic.ContainsKey("ContaminantDnaAbs"))
                                         {
-                                            wait.Add("ContaminantDnaAbs", absorbanceValue);
+                                            wibResultDic.Add("ContaminantDnaAbs", absorbanceValue);
                                         }
                                     }
                                     if (wibresults != null && wibresults.TryGetValue("RnaYhat", out var absorbanceValueRan))
@@ -1179,9 +1179,9 @@ namespace CalraLio.Client.Core.Domain.Importer
                                         {
                                             wibresults.Add("ContaminantRnaAbs", absorbanceValueRan);
                                         }
-                                        if (!wait.ContainsKey("ContaminantRnaAbs"))
+                                        if (!wibResultDic.ContainsKey("ContaminantRnaAbs"))
                                         {
-                                            wait.Add("ContaminantRnaAbs", absorbanceValueRan);
+                                            wibResultDic.Add("ContaminantRnaAbs", absorbanceValueRan);
                                         }
                                     }
                                     if (wibresults != null && wibresults.TryGetValue("PureAvrConc", out var concValue))
@@ -1190,7 +1190,7 @@ namespace CalraLio.Client.Core.Domain.Importer
                                         // concentration is PureAvrConc times the factor. For
                                         // example, 50 × 0.5 = 25. Without a factor, PureAvrConc is
                                         // stored unchanged.
-                                        if (isStandardFound)
+                                        if (hasNucleicAcidFactor)
                                         {
                                             // A PureAvrConc that is not numeric is skipped
                                             // entirely when a factor exists, so no corrected
@@ -1199,19 +1199,19 @@ namespace CalraLio.Client.Core.Domain.Importer
                                             {
                                                 if ((measurementSample.AppSubType == "dsDNA") && !wibresults.ContainsKey("DnaCorrectedCon"))
                                                 {
-                                                    wibresults.Add("DnaCorrectedCon", (convConc * faktor));
+                                                    wibresults.Add("DnaCorrectedCon", (convConc * nucleicAcidFactor));
                                                 }
                                                 if ((measurementSample.AppSubType == "RNA") && !wibresults.ContainsKey("RanCorrectedCon"))
                                                 {
-                                                    wibresults.Add("RanCorrectedCon", (convConc * faktor));
+                                                    wibresults.Add("RanCorrectedCon", (convConc * nucleicAcidFactor));
                                                 }
-                                                if ((measurementSample.AppSubType == "dsDNA") && !wait.ContainsKey("DnaCorrectedCon"))
+                                                if ((measurementSample.AppSubType == "dsDNA") && !wibResultDic.ContainsKey("DnaCorrectedCon"))
                                                 {
-                                                    wait.Add("DnaCorrectedCon", (convConc * faktor));
+                                                    wibResultDic.Add("DnaCorrectedCon", (convConc * nucleicAcidFactor));
                                                 }
-                                                if ((measurementSample.AppSubType == "RNA") && !wait.ContainsKey("RanCorrectedCon"))
+                                                if ((measurementSample.AppSubType == "RNA") && !wibResultDic.ContainsKey("RanCorrectedCon"))
                                                 {
-                                                    wait.Add("RanCorrectedCon", (convConc * faktor));
+                                                    wibResultDic.Add("RanCorrectedCon", (convConc * nucleicAcidFactor));
                                                 }
                                             }
 
@@ -1226,13 +1226,13 @@ namespace CalraLio.Client.Core.Domain.Importer
                                             {
                                                 wibresults.Add("RanCorrectedCon", concValue);
                                             }
-                                            if ((measurementSample.AppSubType == "dsDNA") && !wait.ContainsKey("DnaCorrectedCon"))
+                                            if ((measurementSample.AppSubType == "dsDNA") && !wibResultDic.ContainsKey("DnaCorrectedCon"))
                                             {
-                                                wait.Add("DnaCorrectedCon", concValue);
+                                                wibResultDic.Add("DnaCorrectedCon", concValue);
                                             }
-                                            if ((measurementSample.AppSubType == "RNA") && !wait.ContainsKey("RanCorrectedCon"))
+                                            if ((measurementSample.AppSubType == "RNA") && !wibResultDic.ContainsKey("RanCorrectedCon"))
                                             {
-                                                wait.Add("RanCorrectedCon", concValue);
+                                                wibResultDic.Add("RanCorrectedCon", concValue);
                                             }
                                         }
                                     }
@@ -1244,7 +1244,7 @@ namespace CalraLio.Client.Core.Domain.Importer
                                         AnalysisType = "WibDeconvolutionResult",
                                         MeasurementId = measurementId,
                                         ComponentName = "WibDeconvolutionResult",
-                                        HelpStatus = howTo,
+                                        HelpStatus = helpStatus,
                                         Spectra = wibspectrum,
                                         Results = wibresults
                                     };
@@ -1258,10 +1258,10 @@ namespace CalraLio.Client.Core.Domain.Importer
                                                 MeasurementId = measurementId,
                                                 AnalysisType = "WibDeconvolutionResult",
                                                 ComponentName = "NucleicAcidSpectrum",
-                                                HelpStatus = howTo
+                                                HelpStatus = helpStatus
                                             },
                                             MetaDataType = AnalysisMetaDataType.Deconvolution,
-                                            AdditionalResults = wait,
+                                            AdditionalResults = wibResultDic,
                                             DeconvolutionResults = new List<DeconvolutionResult> { deconvolutionResults }
 
                                         };
@@ -1278,9 +1278,9 @@ namespace CalraLio.Client.Core.Domain.Importer
                                     // In the typed path, the dictionaries are changed in place on
                                     // the stored result object, and only the spectra and results
                                     // are extended, not the outer object.
-                                    var wait = (WibDeconvolutionResult)measurementSample.BlobDictionary["WibAnalysisResults_Deconvolution"];
-                                    var wibspectrum = wait.WibSpectra;
-                                    var wibresults = wait.WibResults;
+                                    var wibResult = (WibDeconvolutionResult)measurementSample.BlobDictionary["WibAnalysisResults_Deconvolution"];
+                                    var wibspectrum = wibResult.WibSpectra;
+                                    var wibresults = wibResult.WibResults;
 
                                     if (wibspectrum != null && wibspectrum.TryGetValue("PureSpectrum", out var value))
                                     {
@@ -1324,17 +1324,17 @@ namespace CalraLio.Client.Core.Domain.Importer
 
                                     if (wibresults != null && wibresults.TryGetValue("PureAvrConc", out var concValue))
                                     {
-                                        if (isStandardFound)
+                                        if (hasNucleicAcidFactor)
                                         {
                                             if (double.TryParse(concValue.ToString(), out var convConc))
                                             {
                                                 if ((measurementSample.AppSubType == "dsDNA") && !wibresults.ContainsKey("DnaCorrectedCon"))
                                                 {
-                                                    wibresults.Add("DnaCorrectedCon", (convConc * faktor));
+                                                    wibresults.Add("DnaCorrectedCon", (convConc * nucleicAcidFactor));
                                                 }
                                                 if ((measurementSample.AppSubType == "RNA") && !wibresults.ContainsKey("RanCorrectedCon"))
                                                 {
-                                                    wibresults.Add("RanCorrectedCon", (convConc * faktor));
+                                                    wibresults.Add("RanCorrectedCon", (convConc * nucleicAcidFactor));
                                                 }
                                             }
 
@@ -1356,10 +1356,10 @@ namespace CalraLio.Client.Core.Domain.Importer
                                     var deconvolutionResults = new DeconvolutionResult
                                     {
                                         AnalysisType = "WibDeconvolutionResult",
-                                        MeasurementId = wait.MeasurementId,
-                                        ComponentName = wait.ComponentName,
-                                        HelpStatus = wait.HelpStatus,
-                                        HelpLevels = wait.HelpLevels,
+                                        MeasurementId = wibResult.MeasurementId,
+                                        ComponentName = wibResult.ComponentName,
+                                        HelpStatus = wibResult.HelpStatus,
+                                        HelpLevels = wibResult.HelpLevels,
                                         Spectra = wibspectrum,
                                         Results = wibresults
                                     };
@@ -1367,16 +1367,16 @@ namespace CalraLio.Client.Core.Domain.Importer
 
                                         new AnalysisAlertMetaData
                                         {
-                                            MeasurementId = wait.MeasurementId,
+                                            MeasurementId = wibResult.MeasurementId,
                                             WibMetaData =
                                             {
-                                                AnalysisType = wait.AnalysisType,
-                                                MeasurementId = wait.MeasurementId,
-                                                ComponentName = wait.ComponentName,
-                                                HelpStatus = wait.HelpStatus
+                                                AnalysisType = wibResult.AnalysisType,
+                                                MeasurementId = wibResult.MeasurementId,
+                                                ComponentName = wibResult.ComponentName,
+                                                HelpStatus = wibResult.HelpStatus
                                             },
                                             MetaDataType = AnalysisMetaDataType.Deconvolution,
-                                            AdditionalResults = wait.WibResults,
+                                            AdditionalResults = wibResult.WibResults,
                                             DeconvolutionResults = new List<DeconvolutionResult> { deconvolutionResults }
                                         };
                                     if (wibspectrum != null && wibspectrum.TryGetValue("DnaOrRnaSpectrum", out var contaminantSpectrum) && contaminantSpectrum != null)
@@ -1546,8 +1546,8 @@ namespace CalraLio.Client.Core.Domain.Importer
                                 AnalysisAlertMetaData alertMetaData = null;
                                 try
                                 {
-                                    var wait = TypeSerializer.DeserializeFromString<Dictionary<string, object>>(measurementSample.BlobDictionary["WibAnalysisResults_Bubbles"].ToString());
-                                    var measurementId = new Guid(wait["MeasurementId"].ToString());
+                                    var wibResultDic = TypeSerializer.DeserializeFromString<Dictionary<string, object>>(measurementSample.BlobDictionary["WibAnalysisResults_Bubbles"].ToString());
+                                    var measurementId = new Guid(wibResultDic["MeasurementId"].ToString());
                                     alertMetaData =
                                             new AnalysisAlertMetaData
                                             {
@@ -1557,40 +1557,40 @@ namespace CalraLio.Client.Core.Domain.Importer
                                                     MeasurementId = measurementId,
                                                     AnalysisType = "Bubbles",
                                                     ComponentName = "Bubbles",
-                                                    HelpStatus = wait["HelpStatus"].ToString()
+                                                    HelpStatus = wibResultDic["HelpStatus"].ToString()
                                                 },
                                                 MetaDataType = AnalysisMetaDataType.Simple,
-                                                AdditionalResults = wait
+                                                AdditionalResults = wibResultDic
                                             };
                                 }
                                 catch (IndexOutOfRangeException)
                                 {
-                                    var wait = (WibBubblesResult)measurementSample.BlobDictionary["WibAnalysisResults_Bubbles"];
+                                    var wibResult = (WibBubblesResult)measurementSample.BlobDictionary["WibAnalysisResults_Bubbles"];
                                     var deconvolutionResults = new DeconvolutionResult
                                     {
-                                        AnalysisType = wait.AnalysisType,
-                                        MeasurementId = wait.MeasurementId,
-                                        ComponentName = wait.ComponentName,
-                                        HelpStatus = wait.HelpStatus,
-                                        HelpLevels = wait.HelpLevels,
-                                        Spectra = wait.WibSpectra,
-                                        Results = wait.WibResults
+                                        AnalysisType = wibResult.AnalysisType,
+                                        MeasurementId = wibResult.MeasurementId,
+                                        ComponentName = wibResult.ComponentName,
+                                        HelpStatus = wibResult.HelpStatus,
+                                        HelpLevels = wibResult.HelpLevels,
+                                        Spectra = wibResult.WibSpectra,
+                                        Results = wibResult.WibResults
 
                                 };
                                     alertMetaData =
 
                                         new AnalysisAlertMetaData
                                         {
-                                            MeasurementId = wait.MeasurementId,
+                                            MeasurementId = wibResult.MeasurementId,
                                             WibMetaData =
                                             {
-                                                AnalysisType = wait.AnalysisType,
-                                                MeasurementId = wait.MeasurementId,
-                                                ComponentName = wait.ComponentName,
-                                                HelpStatus = wait.HelpStatus
+                                                AnalysisType = wibResult.AnalysisType,
+                                                MeasurementId = wibResult.MeasurementId,
+                                                ComponentName = wibResult.ComponentName,
+                                                HelpStatus = wibResult.HelpStatus
                                             },
                                             MetaDataType = AnalysisMetaDataType.Simple,
-                                            AdditionalResults = wait.WibResults,
+                                            AdditionalResults = wibResult.WibResults,
                                             DeconvolutionResults = new List<DeconvolutionResult> { deconvolutionResults }
                                         };
                                 }
@@ -1601,15 +1601,15 @@ namespace CalraLio.Client.Core.Domain.Importer
                                 AnalysisAlertMetaData alertMetaData = null;
                                 try
                                 {
-                                    var wait = TypeSerializer.DeserializeFromString<Dictionary<string, object>>(measurementSample.BlobDictionary["WibAnalysisResults_BadBlank"].ToString());
-                                    var measurementId = new Guid(wait["MeasurementId"].ToString());
-                                    var howTo = wait["HelpStatus"].ToString();
+                                    var wibResultDic = TypeSerializer.DeserializeFromString<Dictionary<string, object>>(measurementSample.BlobDictionary["WibAnalysisResults_BadBlank"].ToString());
+                                    var measurementId = new Guid(wibResultDic["MeasurementId"].ToString());
+                                    var helpStatus = wibResultDic["HelpStatus"].ToString();
                                     var deconvolutionResults = new DeconvolutionResult
                                     {
                                         MeasurementId = measurementId,
                                         AnalysisType = "WIBBlank",
                                         ComponentName = "Blank",
-                                        HelpStatus = howTo,
+                                        HelpStatus = helpStatus,
                                     };
                                     alertMetaData =
 
@@ -1621,7 +1621,7 @@ namespace CalraLio.Client.Core.Domain.Importer
                                                 AnalysisType = "WIBBlank",
                                                 MeasurementId = measurementId,
                                                 ComponentName = "Blank",
-                                                HelpStatus = howTo
+                                                HelpStatus = helpStatus
                                             },
                                             MetaDataType = AnalysisMetaDataType.Simple,
                                             DeconvolutionResults = new List<DeconvolutionResult> { deconvolutionResults },
@@ -1629,32 +1629,32 @@ namespace CalraLio.Client.Core.Domain.Importer
                                 }
                                 catch (IndexOutOfRangeException)
                                 {
-                                    var wait = (WibBlankResult)measurementSample.BlobDictionary["WibAnalysisResults_BadBlank"];
+                                    var wibResult = (WibBlankResult)measurementSample.BlobDictionary["WibAnalysisResults_BadBlank"];
                                     var deconvolutionResults = new DeconvolutionResult
                                     {
-                                        AnalysisType = wait.AnalysisType,
-                                        MeasurementId = wait.MeasurementId,
-                                        ComponentName = wait.ComponentName,
-                                        HelpStatus = wait.HelpStatus,
-                                        HelpLevels = wait.HelpLevels,
-                                        Spectra = wait.WibSpectra,
-                                        Results = wait.WibResults
+                                        AnalysisType = wibResult.AnalysisType,
+                                        MeasurementId = wibResult.MeasurementId,
+                                        ComponentName = wibResult.ComponentName,
+                                        HelpStatus = wibResult.HelpStatus,
+                                        HelpLevels = wibResult.HelpLevels,
+                                        Spectra = wibResult.WibSpectra,
+                                        Results = wibResult.WibResults
 
                                     };
                                     alertMetaData =
 
                                         new AnalysisAlertMetaData
                                         {
-                                            MeasurementId = wait.MeasurementId,
+                                            MeasurementId = wibResult.MeasurementId,
                                             WibMetaData =
                                             {
-                                                AnalysisType = wait.AnalysisType,
-                                                MeasurementId = wait.MeasurementId,
-                                                ComponentName = wait.ComponentName,
-                                                HelpStatus = wait.HelpStatus
+                                                AnalysisType = wibResult.AnalysisType,
+                                                MeasurementId = wibResult.MeasurementId,
+                                                ComponentName = wibResult.ComponentName,
+                                                HelpStatus = wibResult.HelpStatus
                                             },
                                             MetaDataType = AnalysisMetaDataType.Simple,
-                                            AdditionalResults = wait.WibResults,
+                                            AdditionalResults = wibResult.WibResults,
                                             DeconvolutionResults = new List<DeconvolutionResult> { deconvolutionResults }
                                         };
                                 }
@@ -1889,49 +1889,49 @@ namespace CalraLio.Client.Core.Domain.Importer
                                 AnalysisAlertMetaData alertMetaData = null;
                                 try
                                 {
-                                    var wait = TypeSerializer.DeserializeFromString<Dictionary<string, object>>(measurementSample.BlobDictionary["WibAnalysisResults_Bubbles"].ToString());
+                                    var wibResultDic = TypeSerializer.DeserializeFromString<Dictionary<string, object>>(measurementSample.BlobDictionary["WibAnalysisResults_Bubbles"].ToString());
                                     alertMetaData =
                                         new AnalysisAlertMetaData
                                         {
-                                            MeasurementId = new Guid(wait["MeasurementId"].ToString()),
+                                            MeasurementId = new Guid(wibResultDic["MeasurementId"].ToString()),
                                             WibMetaData =
                                             {
-                                                MeasurementId = new Guid(wait["MeasurementId"].ToString()),
+                                                MeasurementId = new Guid(wibResultDic["MeasurementId"].ToString()),
                                                 AnalysisType = "PurityRatio",
                                                 ComponentName = "Bubbles",
-                                                HelpStatus = wait["HelpStatus"].ToString()
+                                                HelpStatus = wibResultDic["HelpStatus"].ToString()
                                             },
                                             MetaDataType = AnalysisMetaDataType.Simple,
-                                            AdditionalResults = wait
+                                            AdditionalResults = wibResultDic
                                         };
                                 }
                                 catch (IndexOutOfRangeException)
                                 {
-                                    var wait = (WibBubblesResult)measurementSample.BlobDictionary["WibAnalysisResults_Bubbles"];
+                                    var wibResult = (WibBubblesResult)measurementSample.BlobDictionary["WibAnalysisResults_Bubbles"];
                                     var deconvolutionResults = new DeconvolutionResult
                                     {
-                                        AnalysisType = wait.AnalysisType,
-                                        MeasurementId = wait.MeasurementId,
-                                        ComponentName = wait.ComponentName,
-                                        HelpStatus = wait.HelpStatus,
-                                        HelpLevels = wait.HelpLevels,
-                                        Spectra = wait.WibSpectra,
-                                        Results = wait.WibResults
+                                        AnalysisType = wibResult.AnalysisType,
+                                        MeasurementId = wibResult.MeasurementId,
+                                        ComponentName = wibResult.ComponentName,
+                                        HelpStatus = wibResult.HelpStatus,
+                                        HelpLevels = wibResult.HelpLevels,
+                                        Spectra = wibResult.WibSpectra,
+                                        Results = wibResult.WibResults
                                     };
                                     alertMetaData =
 
                                         new AnalysisAlertMetaData
                                         {
-                                            MeasurementId = wait.MeasurementId,
+                                            MeasurementId = wibResult.MeasurementId,
                                             WibMetaData =
                                             {
-                                                AnalysisType = wait.AnalysisType,
-                                                MeasurementId =wait.MeasurementId,
-                                                ComponentName = wait.ComponentName,
-                                                HelpStatus = wait.HelpStatus
+                                                AnalysisType = wibResult.AnalysisType,
+                                                MeasurementId =wibResult.MeasurementId,
+                                                ComponentName = wibResult.ComponentName,
+                                                HelpStatus = wibResult.HelpStatus
                                             },
                                             MetaDataType = AnalysisMetaDataType.Simple,
-                                            AdditionalResults = wait.WibResults,
+                                            AdditionalResults = wibResult.WibResults,
                                             DeconvolutionResults = new List<DeconvolutionResult> { deconvolutionResults }
                                         };
                                 }
@@ -1942,15 +1942,15 @@ namespace CalraLio.Client.Core.Domain.Importer
                                 AnalysisAlertMetaData alertMetaData = null;
                                 try
                                 {
-                                    var wait = TypeSerializer.DeserializeFromString<Dictionary<string, object>>(measurementSample.BlobDictionary["WibAnalysisResults_BadBlank"].ToString());
-                                    var measurementId = new Guid(wait["MeasurementId"].ToString());
-                                    var howTo = wait["HelpStatus"].ToString();
+                                    var wibResultDic = TypeSerializer.DeserializeFromString<Dictionary<string, object>>(measurementSample.BlobDictionary["WibAnalysisResults_BadBlank"].ToString());
+                                    var measurementId = new Guid(wibResultDic["MeasurementId"].ToString());
+                                    var helpStatus = wibResultDic["HelpStatus"].ToString();
                                     var deconvolutionResults = new DeconvolutionResult
                                     {
                                         AnalysisType = "WIBBlank",
                                         MeasurementId = measurementId,
                                         ComponentName = "Blank",
-                                        HelpStatus = howTo,
+                                        HelpStatus = helpStatus,
                                     };
 
                                     alertMetaData =
@@ -1963,7 +1963,7 @@ namespace CalraLio.Client.Core.Domain.Importer
                                                 AnalysisType = "WIBBlank",
                                                 MeasurementId = measurementId,
                                                 ComponentName = "Blank",
-                                                HelpStatus = howTo
+                                                HelpStatus = helpStatus
                                             },
                                             MetaDataType = AnalysisMetaDataType.Simple,
                                             DeconvolutionResults = new List<DeconvolutionResult> { deconvolutionResults },
@@ -1971,32 +1971,32 @@ namespace CalraLio.Client.Core.Domain.Importer
                                 }
                                 catch (IndexOutOfRangeException)
                                 {
-                                    var wait = (WibBlankResult)measurementSample.BlobDictionary["WibAnalysisResults_BadBlank"];
+                                    var wibResult = (WibBlankResult)measurementSample.BlobDictionary["WibAnalysisResults_BadBlank"];
                                     var deconvolutionResults = new DeconvolutionResult
                                     {
-                                        AnalysisType = wait.AnalysisType,
-                                        MeasurementId = wait.MeasurementId,
-                                        ComponentName = wait.ComponentName,
-                                        HelpStatus = wait.HelpStatus,
-                                        HelpLevels = wait.HelpLevels,
-                                        Spectra = wait.WibSpectra,
-                                        Results = wait.WibResults
+                                        AnalysisType = wibResult.AnalysisType,
+                                        MeasurementId = wibResult.MeasurementId,
+                                        ComponentName = wibResult.ComponentName,
+                                        HelpStatus = wibResult.HelpStatus,
+                                        HelpLevels = wibResult.HelpLevels,
+                                        Spectra = wibResult.WibSpectra,
+                                        Results = wibResult.WibResults
 
                                     };
                                     alertMetaData =
 
                                         new AnalysisAlertMetaData
                                         {
-                                            MeasurementId = wait.MeasurementId,
+                                            MeasurementId = wibResult.MeasurementId,
                                             WibMetaData =
                                             {
-                                                AnalysisType = wait.AnalysisType,
-                                                MeasurementId = wait.MeasurementId,
-                                                ComponentName = wait.ComponentName,
-                                                HelpStatus = wait.HelpStatus
+                                                AnalysisType = wibResult.AnalysisType,
+                                                MeasurementId = wibResult.MeasurementId,
+                                                ComponentName = wibResult.ComponentName,
+                                                HelpStatus = wibResult.HelpStatus
                                             },
                                             MetaDataType = AnalysisMetaDataType.Simple,
-                                            AdditionalResults = wait.WibResults,
+                                            AdditionalResults = wibResult.WibResults,
                                             DeconvolutionResults = new List<DeconvolutionResult> { deconvolutionResults }
                                         };
                                 }
@@ -2009,17 +2009,17 @@ namespace CalraLio.Client.Core.Domain.Importer
                                 AnalysisAlertMetaData alertMetaData = null;
                                 try
                                 {
-                                    var wait = TypeSerializer.DeserializeFromString<Dictionary<string, object>>(measurementSample.BlobDictionary["WibAnalysisResults_Deconvolution"].ToString());
-                                    var measurementId = new Guid(wait["MeasurementId"].ToString());
-                                    var howTo = wait["HelpStatus"].ToString();
+                                    var wibResultDic = TypeSerializer.DeserializeFromString<Dictionary<string, object>>(measurementSample.BlobDictionary["WibAnalysisResults_Deconvolution"].ToString());
+                                    var measurementId = new Guid(wibResultDic["MeasurementId"].ToString());
+                                    var helpStatus = wibResultDic["HelpStatus"].ToString();
                                     var deconvolutionResults = new DeconvolutionResult
                                     {
                                         AnalysisType = "WibDeconvolutionResult",
                                         MeasurementId = measurementId,
                                         ComponentName = "WibDeconvolutionResult",
-                                        HelpStatus = howTo,
-                                        Spectra = TypeSerializer.DeserializeFromString<Dictionary<string, object>>(wait["WibSpectra"].ToString()),
-                                        Results = TypeSerializer.DeserializeFromString<Dictionary<string, object>>(wait["WibResults"].ToString()),
+                                        HelpStatus = helpStatus,
+                                        Spectra = TypeSerializer.DeserializeFromString<Dictionary<string, object>>(wibResultDic["WibSpectra"].ToString()),
+                                        Results = TypeSerializer.DeserializeFromString<Dictionary<string, object>>(wibResultDic["WibResults"].ToString()),
                                     };
 
                                     alertMetaData =
@@ -2032,42 +2032,42 @@ namespace CalraLio.Client.Core.Domain.Importer
                                                 MeasurementId = measurementId,
                                                 AnalysisType = "WibDeconvolutionResult",
                                                 ComponentName = "NucleicAcidSpectrum",
-                                                HelpStatus = howTo
+                                                HelpStatus = helpStatus
                                             },
                                             MetaDataType = AnalysisMetaDataType.Deconvolution,
-                                            AdditionalResults = wait,
+                                            AdditionalResults = wibResultDic,
                                             DeconvolutionResults = new List<DeconvolutionResult> { deconvolutionResults }
 
                                         };
                                 }
                                 catch (IndexOutOfRangeException)
                                 {
-                                    var wait = (WibDeconvolutionResult)
+                                    var wibResult = (WibDeconvolutionResult)
                                         measurementSample.BlobDictionary["WibAnalysisResults_Deconvolution"];
                                     var deconvolutionResults = new DeconvolutionResult
                                     {
                                         AnalysisType = "WibDeconvolutionResult",
-                                        MeasurementId = wait.MeasurementId,
-                                        ComponentName = wait.ComponentName,
-                                        HelpStatus = wait.HelpStatus,
-                                        HelpLevels = wait.HelpLevels,
-                                        Spectra = wait.WibSpectra,
-                                        Results = wait.WibResults
+                                        MeasurementId = wibResult.MeasurementId,
+                                        ComponentName = wibResult.ComponentName,
+                                        HelpStatus = wibResult.HelpStatus,
+                                        HelpLevels = wibResult.HelpLevels,
+                                        Spectra = wibResult.WibSpectra,
+                                        Results = wibResult.WibResults
                                     };
                                     alertMetaData =
 
                                         new AnalysisAlertMetaData
                                         {
-                                            MeasurementId = wait.MeasurementId,
+                                            MeasurementId = wibResult.MeasurementId,
                                             WibMetaData =
                                             {
-                                                AnalysisType = wait.AnalysisType,
-                                                MeasurementId = wait.MeasurementId,
-                                                ComponentName = wait.ComponentName,
-                                                HelpStatus = wait.HelpStatus
+                                                AnalysisType = wibResult.AnalysisType,
+                                                MeasurementId = wibResult.MeasurementId,
+                                                ComponentName = wibResult.ComponentName,
+                                                HelpStatus = wibResult.HelpStatus
                                             },
                                             MetaDataType = AnalysisMetaDataType.Deconvolution,
-                                            AdditionalResults = wait.WibResults,
+                                            AdditionalResults = wibResult.WibResults,
                                             DeconvolutionResults = new List<DeconvolutionResult> { deconvolutionResults }
                                         };
 
@@ -2110,8 +2110,8 @@ namespace CalraLio.Client.Core.Domain.Importer
                         {
                             foreach (var prot in customProteins)
                             {
-                                var newID = prot.Value.MethodId;
-                                if (newID.Equals(Guid.Empty))
+                                var methodId = prot.Value.MethodId;
+                                if (methodId.Equals(Guid.Empty))
                                 {
                                     prot.Value.MethodId = Guid.NewGuid();
                                 }
@@ -2360,49 +2360,49 @@ namespace CalraLio.Client.Core.Domain.Importer
                                 AnalysisAlertMetaData alertMetaData = null;
                                 try
                                 {
-                                    var wait = TypeSerializer.DeserializeFromString<Dictionary<string, object>>(measurementSample.BlobDictionary["WibAnalysisResults_Bubbles"].ToString());
+                                    var wibResultDic = TypeSerializer.DeserializeFromString<Dictionary<string, object>>(measurementSample.BlobDictionary["WibAnalysisResults_Bubbles"].ToString());
                                     alertMetaData =
                                         new AnalysisAlertMetaData
                                         {
-                                            MeasurementId = new Guid(wait["MeasurementId"].ToString()),
+                                            MeasurementId = new Guid(wibResultDic["MeasurementId"].ToString()),
                                             WibMetaData =
                                             {
-                                                MeasurementId = new Guid(wait["MeasurementId"].ToString()),
+                                                MeasurementId = new Guid(wibResultDic["MeasurementId"].ToString()),
                                                 AnalysisType = "PurityRatio",
                                                 ComponentName = "Bubbles",
-                                                HelpStatus = wait["HelpStatus"].ToString()
+                                                HelpStatus = wibResultDic["HelpStatus"].ToString()
                                             },
                                             MetaDataType = AnalysisMetaDataType.Simple,
-                                            AdditionalResults = wait
+                                            AdditionalResults = wibResultDic
                                         };
                                 }
                                 catch (IndexOutOfRangeException)
                                 {
-                                    var wait = (WibBubblesResult)measurementSample.BlobDictionary["WibAnalysisResults_Bubbles"];
+                                    var wibResult = (WibBubblesResult)measurementSample.BlobDictionary["WibAnalysisResults_Bubbles"];
                                     var deconvolutionResults = new DeconvolutionResult
                                     {
-                                        AnalysisType = wait.AnalysisType,
-                                        MeasurementId = wait.MeasurementId,
-                                        ComponentName = wait.ComponentName,
-                                        HelpStatus = wait.HelpStatus,
-                                        HelpLevels = wait.HelpLevels,
-                                        Spectra = wait.WibSpectra,
-                                        Results = wait.WibResults
+                                        AnalysisType = wibResult.AnalysisType,
+                                        MeasurementId = wibResult.MeasurementId,
+                                        ComponentName = wibResult.ComponentName,
+                                        HelpStatus = wibResult.HelpStatus,
+                                        HelpLevels = wibResult.HelpLevels,
+                                        Spectra = wibResult.WibSpectra,
+                                        Results = wibResult.WibResults
                                     };
                                     alertMetaData =
 
                                         new AnalysisAlertMetaData
                                         {
-                                            MeasurementId = wait.MeasurementId,
+                                            MeasurementId = wibResult.MeasurementId,
                                             WibMetaData =
                                             {
-                                                AnalysisType = wait.AnalysisType,
-                                                MeasurementId =wait.MeasurementId,
-                                                ComponentName = wait.ComponentName,
-                                                HelpStatus = wait.HelpStatus
+                                                AnalysisType = wibResult.AnalysisType,
+                                                MeasurementId =wibResult.MeasurementId,
+                                                ComponentName = wibResult.ComponentName,
+                                                HelpStatus = wibResult.HelpStatus
                                             },
                                             MetaDataType = AnalysisMetaDataType.Simple,
-                                            AdditionalResults = wait.WibResults,
+                                            AdditionalResults = wibResult.WibResults,
                                             DeconvolutionResults = new List<DeconvolutionResult> { deconvolutionResults }
                                         };
                                 }
@@ -2413,16 +2413,16 @@ namespace CalraLio.Client.Core.Domain.Importer
                                 AnalysisAlertMetaData alertMetaData = null;
                                 try
                                 {
-                                    var wait = TypeSerializer.DeserializeFromString<Dictionary<string, object>>(measurementSample.BlobDictionary["WibAnalysisResults_BadBlank"].ToString());
-                                    var measurementId = new Guid(wait["MeasurementId"].ToString());
-                                    var howTo = wait["HelpStatus"].ToString();
+                                    var wibResultDic = TypeSerializer.DeserializeFromString<Dictionary<string, object>>(measurementSample.BlobDictionary["WibAnalysisResults_BadBlank"].ToString());
+                                    var measurementId = new Guid(wibResultDic["MeasurementId"].ToString());
+                                    var helpStatus = wibResultDic["HelpStatus"].ToString();
 
                                     var deconvolutionResults = new DeconvolutionResult
                                     {
                                         AnalysisType = "WIBBlank",
                                         MeasurementId = measurementId,
                                         ComponentName = "Blank",
-                                        HelpStatus = howTo,
+                                        HelpStatus = helpStatus,
                                     };
                                     alertMetaData =
 
@@ -2434,7 +2434,7 @@ namespace CalraLio.Client.Core.Domain.Importer
                                                 AnalysisType = "WIBBlank",
                                                 MeasurementId = measurementId,
                                                 ComponentName = "Blank",
-                                                HelpStatus = howTo
+                                                HelpStatus = helpStatus
                                             },
                                             MetaDataType = AnalysisMetaDataType.Simple,
                                             DeconvolutionResults = new List<DeconvolutionResult> { deconvolutionResults },
@@ -2442,32 +2442,32 @@ namespace CalraLio.Client.Core.Domain.Importer
                                 }
                                 catch (IndexOutOfRangeException)
                                 {
-                                    var wait = (WibBlankResult)measurementSample.BlobDictionary["WibAnalysisResults_BadBlank"];
+                                    var wibResult = (WibBlankResult)measurementSample.BlobDictionary["WibAnalysisResults_BadBlank"];
                                     var deconvolutionResults = new DeconvolutionResult
                                     {
-                                        AnalysisType = wait.AnalysisType,
-                                        MeasurementId = wait.MeasurementId,
-                                        ComponentName = wait.ComponentName,
-                                        HelpStatus = wait.HelpStatus,
-                                        HelpLevels = wait.HelpLevels,
-                                        Spectra = wait.WibSpectra,
-                                        Results = wait.WibResults
+                                        AnalysisType = wibResult.AnalysisType,
+                                        MeasurementId = wibResult.MeasurementId,
+                                        ComponentName = wibResult.ComponentName,
+                                        HelpStatus = wibResult.HelpStatus,
+                                        HelpLevels = wibResult.HelpLevels,
+                                        Spectra = wibResult.WibSpectra,
+                                        Results = wibResult.WibResults
 
                                     };
                                     alertMetaData =
 
                                         new AnalysisAlertMetaData
                                         {
-                                            MeasurementId = wait.MeasurementId,
+                                            MeasurementId = wibResult.MeasurementId,
                                             WibMetaData =
                                             {
-                                                AnalysisType = wait.AnalysisType,
-                                                MeasurementId = wait.MeasurementId,
-                                                ComponentName = wait.ComponentName,
-                                                HelpStatus = wait.HelpStatus
+                                                AnalysisType = wibResult.AnalysisType,
+                                                MeasurementId = wibResult.MeasurementId,
+                                                ComponentName = wibResult.ComponentName,
+                                                HelpStatus = wibResult.HelpStatus
                                             },
                                             MetaDataType = AnalysisMetaDataType.Simple,
-                                            AdditionalResults = wait.WibResults,
+                                            AdditionalResults = wibResult.WibResults,
                                             DeconvolutionResults = new List<DeconvolutionResult> { deconvolutionResults }
                                         };
                                 }
@@ -2480,17 +2480,17 @@ namespace CalraLio.Client.Core.Domain.Importer
                                 AnalysisAlertMetaData alertMetaData = null;
                                 try
                                 {
-                                    var wait = TypeSerializer.DeserializeFromString<Dictionary<string, object>>(measurementSample.BlobDictionary["WibAnalysisResults_Deconvolution"].ToString());
-                                    var measurementId = new Guid(wait["MeasurementId"].ToString());
-                                    var howTo = wait["HelpStatus"].ToString();
+                                    var wibResultDic = TypeSerializer.DeserializeFromString<Dictionary<string, object>>(measurementSample.BlobDictionary["WibAnalysisResults_Deconvolution"].ToString());
+                                    var measurementId = new Guid(wibResultDic["MeasurementId"].ToString());
+                                    var helpStatus = wibResultDic["HelpStatus"].ToString();
                                     var deconvolutionResults = new DeconvolutionResult
                                     {
                                         AnalysisType = "WibDeconvolutionResult",
                                         MeasurementId = measurementId,
                                         ComponentName = "WibDeconvolutionResult",
-                                        HelpStatus = howTo,
-                                        Spectra = TypeSerializer.DeserializeFromString<Dictionary<string, object>>(wait["WibSpectra"].ToString()),
-                                        Results = TypeSerializer.DeserializeFromString<Dictionary<string, object>>(wait["WibResults"].ToString()),
+                                        HelpStatus = helpStatus,
+                                        Spectra = TypeSerializer.DeserializeFromString<Dictionary<string, object>>(wibResultDic["WibSpectra"].ToString()),
+                                        Results = TypeSerializer.DeserializeFromString<Dictionary<string, object>>(wibResultDic["WibResults"].ToString()),
                                     };
                                     alertMetaData =
 
@@ -2502,42 +2502,42 @@ namespace CalraLio.Client.Core.Domain.Importer
                                                 MeasurementId = measurementId,
                                                 AnalysisType = "WibDeconvolutionResult",
                                                 ComponentName = "NucleicAcidSpectrum",
-                                                HelpStatus = howTo
+                                                HelpStatus = helpStatus
                                             },
                                             MetaDataType = AnalysisMetaDataType.Deconvolution,
-                                            AdditionalResults = wait,
+                                            AdditionalResults = wibResultDic,
                                             DeconvolutionResults = new List<DeconvolutionResult> { deconvolutionResults }
 
                                         };
                                 }
                                 catch (IndexOutOfRangeException)
                                 {
-                                    var wait = (WibDeconvolutionResult)
+                                    var wibResult = (WibDeconvolutionResult)
                                         measurementSample.BlobDictionary["WibAnalysisResults_Deconvolution"];
                                     var deconvolutionResults = new DeconvolutionResult
                                     {
                                         AnalysisType = "WibDeconvolutionResult",
-                                        MeasurementId = wait.MeasurementId,
-                                        ComponentName = wait.ComponentName,
-                                        HelpStatus = wait.HelpStatus,
-                                        HelpLevels = wait.HelpLevels,
-                                        Spectra = wait.WibSpectra,
-                                        Results = wait.WibResults
+                                        MeasurementId = wibResult.MeasurementId,
+                                        ComponentName = wibResult.ComponentName,
+                                        HelpStatus = wibResult.HelpStatus,
+                                        HelpLevels = wibResult.HelpLevels,
+                                        Spectra = wibResult.WibSpectra,
+                                        Results = wibResult.WibResults
                                     };
                                     alertMetaData =
 
                                         new AnalysisAlertMetaData
                                         {
-                                            MeasurementId = wait.MeasurementId,
+                                            MeasurementId = wibResult.MeasurementId,
                                             WibMetaData =
                                             {
-                                                AnalysisType = wait.AnalysisType,
-                                                MeasurementId = wait.MeasurementId,
-                                                ComponentName = wait.ComponentName,
-                                                HelpStatus = wait.HelpStatus
+                                                AnalysisType = wibResult.AnalysisType,
+                                                MeasurementId = wibResult.MeasurementId,
+                                                ComponentName = wibResult.ComponentName,
+                                                HelpStatus = wibResult.HelpStatus
                                             },
                                             MetaDataType = AnalysisMetaDataType.Deconvolution,
-                                            AdditionalResults = wait.WibResults,
+                                            AdditionalResults = wibResult.WibResults,
                                             DeconvolutionResults = new List<DeconvolutionResult> { deconvolutionResults }
                                         };
 
@@ -2559,8 +2559,8 @@ namespace CalraLio.Client.Core.Domain.Importer
                         {
                             foreach (var prot in customProteins)
                             {
-                                var newID = prot.Value.MethodId;
-                                if (newID.Equals(Guid.Empty))
+                                var methodId = prot.Value.MethodId;
+                                if (methodId.Equals(Guid.Empty))
                                 {
                                     prot.Value.MethodId = Guid.NewGuid();
                                 }

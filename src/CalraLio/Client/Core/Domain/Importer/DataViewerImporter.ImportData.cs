@@ -32,23 +32,23 @@ namespace CalraLio.Client.Core.Domain.Importer
                     // Serializing the first blob is only a cheap text check for the key before the
                     // full dictionary deserialization. Only the first measurement's settings
                     // supply the versions.
-                    var xx = new CustomOrmSerializer().SerializeToString(lstMeasurements.First().Blob);
-                    if (xx.Contains("softwareversion"))
+                    var blobText = new CustomOrmSerializer().SerializeToString(lstMeasurements.First().Blob);
+                    if (blobText.Contains("softwareversion"))
                     {
                         var dict = lstMeasurements[0].Blob.DeserializeDictionaryFromBytes();
                         if (dict.ContainsKey("WorkflowArgs"))
                         {
                             // WorkflowArgs holds a nested serialized string dictionary, so it is
                             // deserialized a second time to reach the version keys.
-                            var dict2 = (dict["WorkflowArgs"] as string)!.DeserializeFromString<Dictionary<string, string>>();
-                            if (dict2!.ContainsKey("softwareversion"))
+                            var workflowArgs = (dict["WorkflowArgs"] as string)!.DeserializeFromString<Dictionary<string, string>>();
+                            if (workflowArgs!.ContainsKey("softwareversion"))
                             {
-                                exp.SoftwareVersion = dict2!["softwareversion"];
+                                exp.SoftwareVersion = workflowArgs!["softwareversion"];
                             }
 
-                            if (dict2!.ContainsKey("firmwareversion"))
+                            if (workflowArgs!.ContainsKey("firmwareversion"))
                             {
-                                exp.FirmwareVersion = dict2!["firmwareversion"];
+                                exp.FirmwareVersion = workflowArgs!["firmwareversion"];
                             }
                         }
                     }
