@@ -243,12 +243,12 @@ namespace CalraLio.Client.Core.Domain.Importer
                                 // The string is cleaned twice: unescaped quotes are removed, then
                                 // escaped quotes become plain quotes. Both the stored string and
                                 // the parsed dictionary use this normalized form.
-                                var longestPathIntensityCheckStr = SpectralDataHelper.RemoveUnescapedQuotes(measurementSample.GroupDataBlobStr).Replace("\\\"", "\"");
-                                var longestPathIntensityCheckDict = longestPathIntensityCheckStr.DeserializeFromString<Dictionary<string, string>>();
+                                var groupDataStr = SpectralDataHelper.RemoveUnescapedQuotes(measurementSample.GroupDataBlobStr).Replace("\\\"", "\"");
+                                groupDataStr.DeserializeFromString<Dictionary<string, string>>();
 
                                 if (!combinedDiagnosticsPvSQLMeasurement.BlobDictionary.ContainsKey(measurementSample.GroupKey))
                                 {
-                                    combinedDiagnosticsPvSQLMeasurement.BlobDictionary.Add(measurementSample.GroupKey, longestPathIntensityCheckStr.Replace("\\\"", "\""));
+                                    combinedDiagnosticsPvSQLMeasurement.BlobDictionary.Add(measurementSample.GroupKey, groupDataStr.Replace("\\\"", "\""));
                                 }
                                 else
                                 {
@@ -637,22 +637,22 @@ namespace CalraLio.Client.Core.Domain.Importer
                             // The group blob is unescaped again here on its own, so the group key
                             // stores the unescaped text even when the step above skipped
                             // unescaping.
-                            var diagnosticIntensityCheckStr = Regex.Unescape(SpectralDataHelper.RemoveUnescapedQuotes(measurementSample.GroupDataBlobStr));
-                            var diagnosticIntensityCheckDict = diagnosticIntensityCheckStr.DeserializeFromString<Dictionary<string, string>>();
+                            var groupDataStr = Regex.Unescape(SpectralDataHelper.RemoveUnescapedQuotes(measurementSample.GroupDataBlobStr));
+                            var groupDataDict = groupDataStr.DeserializeFromString<Dictionary<string, string>>();
 
                             if (!measurementSample.BlobDictionary.ContainsKey(measurementSample.GroupKey))
                             {
-                                measurementSample.BlobDictionary.Add(measurementSample.GroupKey, diagnosticIntensityCheckStr);
+                                measurementSample.BlobDictionary.Add(measurementSample.GroupKey, groupDataStr);
                             }
                             if (!customResultsDict.ContainsKey(measurementSample.GroupKey))
                             {
-                                customResultsDict.Add(measurementSample.GroupKey, diagnosticIntensityCheckStr);
+                                customResultsDict.Add(measurementSample.GroupKey, groupDataStr);
                             }
-                            foreach (var itemKey in diagnosticIntensityCheckDict.Keys)
+                            foreach (var itemKey in groupDataDict.Keys)
                             {
                                 if (!customResultsDict.ContainsKey(itemKey))
                                 {
-                                    customResultsDict.Add(itemKey, diagnosticIntensityCheckDict[itemKey]);
+                                    customResultsDict.Add(itemKey, groupDataDict[itemKey]);
                                 }
                             }
                         }
@@ -1569,29 +1569,29 @@ namespace CalraLio.Client.Core.Domain.Importer
             // One command carries the experiment, its measurements and its signatures in a single
             // call to the data service. The tag update is attached only when the experiment has
             // tags.
-            ExperimentImportCommand exportCommand = SqlExperiment.ExperimentImportCommand(exp, lstMeasurements);
+            ExperimentImportCommand importCommand = SqlExperiment.ExperimentImportCommand(exp, lstMeasurements);
             if (exp.Tags != null && exp.Tags.Count > 0)
             {
-                exportCommand.tagCmd = SqlExperiment.GetExperimentNameTagsUpdateCommand(exp);
+                importCommand.tagCmd = SqlExperiment.GetExperimentNameTagsUpdateCommand(exp);
             }
 
             var list = GetMeasurementImportCommands(lstMeasurements);
 
-            exportCommand.MeasurementCmds = new List<MeasurementImportCommand>();
-            exportCommand.MeasurementCmds.AddRange(list);
+            importCommand.MeasurementCmds = new List<MeasurementImportCommand>();
+            importCommand.MeasurementCmds.AddRange(list);
 
             // The signature list is always set, and left empty when there is nothing to sign, so
             // the command never carries a null list.
-            exportCommand.SignatureImportCmds = new List<SignatureImportCommand>();
+            importCommand.SignatureImportCmds = new List<SignatureImportCommand>();
             if (lstSignatureEntries != null
                 && lstSignatureEntries.Count > 0)
             {
                 List<SignatureImportCommand> signatureImportCmds = GetSignatureImportCommands(exp, lstSignatureEntries);
 
-                exportCommand.SignatureImportCmds.AddRange(signatureImportCmds);
+                importCommand.SignatureImportCmds.AddRange(signatureImportCmds);
             }
 
-            _dataEngineClient.ImportExperiment(exportCommand);
+            _dataEngineClient.ImportExperiment(importCommand);
 
             string description = string.Format("Experiment {0}", exp.ExperimentName);
             // The audit tags are, in order: the description, an empty entry, and the experiment
@@ -1623,7 +1623,7 @@ namespace CalraLio.Client.Core.Domain.Importer
         {
             List<MeasurementImportCommand> list = new List<MeasurementImportCommand>();
 
-            int totalMeasurementCurveMeasurementAndBlankCount = 0;
+            int sampleCount = 0;
             // Every command asks the service to remove old measurements, not only the first one.
             bool RemoveOldMeasurementsRequired = true;
             foreach (var measurement in lstMeasurements)
@@ -1636,8 +1636,8 @@ namespace CalraLio.Client.Core.Domain.Importer
                 // Each command carries the count of "Sample" measurements in the whole list, not
                 // its own position. For example, 3 samples and 1 blank give 4 commands that each
                 // have MeasurementCount 3.
-                totalMeasurementCurveMeasurementAndBlankCount = lstMeasurements.Where(x => x.MeasurementType == "Sample").Count();
-                measurementImportCommand.MeasurementCount = totalMeasurementCurveMeasurementAndBlankCount;
+                sampleCount = lstMeasurements.Where(x => x.MeasurementType == "Sample").Count();
+                measurementImportCommand.MeasurementCount = sampleCount;
                 list.Add(measurementImportCommand);
             }
             return list;
@@ -1651,7 +1651,7 @@ namespace CalraLio.Client.Core.Domain.Importer
             {
                 // Each signature is tied to the experiment: its correlation id and parent id are
                 // both the experiment id, and it asks the service to remove old signatures.
-                var obj =
+                var signatureImportCmd =
                         new SignatureImportCommand
                         {
                             CorrelationId = exp.Id,
@@ -1667,8 +1667,8 @@ namespace CalraLio.Client.Core.Domain.Importer
 
                 // Every command carries the total number of signatures. For example, 2 entries
                 // give 2 commands that each have SignatureCount 2.
-                obj.SignatureCount = lstSignatureEntries.Count();
-                list.Add(obj);
+                signatureImportCmd.SignatureCount = lstSignatureEntries.Count();
+                list.Add(signatureImportCmd);
             }
             return list;
         }

@@ -442,9 +442,9 @@ namespace CalraLio.Client.Core.Domain.Importer
                     // fields are kept.
                     var diagnosticsIntensityCheckResult = sqlExperimentDetailList.GroupBy(a => a.SampleName).Select(it => it.First()).ToList();
 
-                    foreach (var measurementSample1 in diagnosticsIntensityCheckResult)
+                    foreach (var intensityCheckSample in diagnosticsIntensityCheckResult)
                     {
-                        measurementSample = measurementSample1;
+                        measurementSample = intensityCheckSample;
 
                         if (!measurementSample.BlobDictionary.ContainsKey("PcMeasureDiagnosticsIntensityCheck.start.MeasurementType"))
                         {
@@ -583,15 +583,15 @@ namespace CalraLio.Client.Core.Domain.Importer
                             // because IndexOf returns 0 there.
                             if (!string.IsNullOrEmpty(blobStr) && blobStr.IndexOf("PARAM") > 0)
                             {
-                                var tuple = SpectralDataHelper.GetQuantResultDictionary(blobStr.DeSerializeSpectrumResults());
+                                var quantResults = SpectralDataHelper.GetQuantResultDictionary(blobStr.DeSerializeSpectrumResults());
                                 // The first parsed result creates the shared result dictionary
                                 // that all measurements of the experiment later receive. Later
                                 // results only add keys that are missing.
                                 if (sampleSpectrumAnalysisResultDict == null)
                                 {
-                                    sampleSpectrumAnalysisResultDict = new Dictionary<string, object>(tuple);
+                                    sampleSpectrumAnalysisResultDict = new Dictionary<string, object>(quantResults);
                                 }
-                                foreach (var value in tuple.Where(a => !sampleSpectrumAnalysisResultDict.ContainsKey(a.Key)))
+                                foreach (var value in quantResults.Where(a => !sampleSpectrumAnalysisResultDict.ContainsKey(a.Key)))
                                 {
                                     sampleSpectrumAnalysisResultDict.Add(value.Key, value.Value);
                                 }
@@ -721,10 +721,10 @@ namespace CalraLio.Client.Core.Domain.Importer
                                 if (blobDict.TryGetValue("MethodParams", out methodParams))
                                 {
                                     var dict = TypeSerializer.DeserializeFromString<Dictionary<string, object>>(methodParams.ToString());
-                                    object methodParms;
-                                    if (dict.TryGetValue("CustomMethod_Params", out methodParms))
+                                    object customMethodParams;
+                                    if (dict.TryGetValue("CustomMethod_Params", out customMethodParams))
                                     {
-                                        var cmp = TypeSerializer.DeserializeFromString<CustomMethodParametersInfo>(methodParms.ToString());
+                                        var customMethodParametersInfo = TypeSerializer.DeserializeFromString<CustomMethodParametersInfo>(customMethodParams.ToString());
                                         List<string> tags = null;
                                         if (experiment.Tags != null)
                                         {
@@ -736,7 +736,7 @@ namespace CalraLio.Client.Core.Domain.Importer
                                         // creation date is the experiment end time.
                                         custMethod = new CustomMethodData()
                                         {
-                                            Method = cmp,
+                                            Method = customMethodParametersInfo,
                                             CreationDate = experiment.EndTime,
                                             Author = _importedUser, //not in db
                                             Tags = tags

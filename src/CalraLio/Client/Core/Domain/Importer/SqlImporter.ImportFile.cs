@@ -59,7 +59,7 @@ namespace CalraLio.Client.Core.Domain.Importer
             _dataEngineClient.ImportExperiment(cmd);
 
             var action = $"Experiment {exp.ExperimentName}.";
-            var getDetailsResult = new List<string>
+            var auditTags = new List<string>
             {
                 action,
                 string.Empty,
@@ -72,7 +72,7 @@ namespace CalraLio.Client.Core.Domain.Importer
                 AuditEventId.ExperimentImportAudited,
                 AuditEventCategory.Experiment,
                 AuditEventSeverity.Info,
-                getDetailsResult,
+                auditTags,
                 details,
                 Guid.NewGuid(), "Experiment");
             return true;

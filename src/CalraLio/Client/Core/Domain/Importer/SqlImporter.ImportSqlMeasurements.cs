@@ -71,7 +71,7 @@ namespace CalraLio.Client.Core.Domain.Importer
                                     SqlMeasurement combinedDiagnosticsPvSQLMeasurement = null;
                                     string measureKeyPrefix = "PcMeasureDiagnosticsPV.MeasurePV.PcMeasureDiagnosticsPV.";
                                     string currentHeaterTemp = null;
-                                    string nameGuid = null;
+                                    string sampleName = null;
 
                                     // Keeps one row per sample name, the newest by Datetime,
                                     // because the list is sorted descending before grouping. Each
@@ -211,11 +211,11 @@ namespace CalraLio.Client.Core.Domain.Importer
 
                                                     if (dicWorkflowArgs.ContainsKey("samplename"))
                                                     {
-                                                        // nameGuid is overwritten by each heater row that
+                                                        // sampleName is overwritten by each heater row that
                                                         // carries a samplename, so it ends up holding the
                                                         // value of the newest such row.
-                                                        nameGuid = dicWorkflowArgs["samplename"] as string;
-                                                        sqlMeasurement.SampleName = nameGuid;
+                                                        sampleName = dicWorkflowArgs["samplename"] as string;
+                                                        sqlMeasurement.SampleName = sampleName;
                                                     }
                                                     if (dicWorkflowArgs.ContainsKey("replicategroupid"))
                                                     {
@@ -308,7 +308,7 @@ namespace CalraLio.Client.Core.Domain.Importer
                                 break;
                             case "DiagnosticsCamera":
                                 {
-                                    string cameraMode = "PcModeDiagnosticsImageCheck.MeasureDiagCamera.PcModeDiagnosticsImageCheck.";
+                                    string cameraKeyPrefix = "PcModeDiagnosticsImageCheck.MeasureDiagCamera.PcModeDiagnosticsImageCheck.";
                                     // Distinct() relies on the equality of SqlMeasurement, so by
                                     // default it removes only repeated references to the same
                                     // object.
@@ -338,9 +338,9 @@ namespace CalraLio.Client.Core.Domain.Importer
                                         if (sqlMeasurement.BlobDictionary.ContainsKey("heatertarget"))
                                         {
                                             var heaterTargetTemp = sqlMeasurement.BlobDictionary["heatertarget"] as string;
-                                            if (!sqlMeasurement.BlobDictionary.ContainsKey(cameraMode + "heatertarget"))
+                                            if (!sqlMeasurement.BlobDictionary.ContainsKey(cameraKeyPrefix + "heatertarget"))
                                             {
-                                                sqlMeasurement.BlobDictionary.Add(cameraMode + "heatertarget", heaterTargetTemp);
+                                                sqlMeasurement.BlobDictionary.Add(cameraKeyPrefix + "heatertarget", heaterTargetTemp);
                                             }
                                         }
                                         if (sqlMeasurement.BlobDictionary.ContainsKey("WorkflowArgs"))
@@ -544,14 +544,14 @@ namespace CalraLio.Client.Core.Domain.Importer
                                                     {
                                                         blobData = Regex.Unescape(SpectralDataHelper.RemoveUnescapedQuotes(blobData));
                                                     }
-                                                    var dicCressultCurve = TypeSerializer.DeserializeFromString<Dictionary<string, object>>(blobData);
+                                                    var dicCurveResult = TypeSerializer.DeserializeFromString<Dictionary<string, object>>(blobData);
                                                     // The first standard blob seeds quantDictionary as a
                                                     // copy. Later blobs only add keys that are still
                                                     // missing, so the first value for each key wins.
                                                     if (quantDictionary == null)
-                                                        quantDictionary = new Dictionary<string, object>(dicCressultCurve);
+                                                        quantDictionary = new Dictionary<string, object>(dicCurveResult);
 
-                                                    foreach (KeyValuePair<string, object> keyValuePair in dicCressultCurve)
+                                                    foreach (KeyValuePair<string, object> keyValuePair in dicCurveResult)
                                                     {
                                                         //to add new key values
                                                         if (!quantDictionary.ContainsKey(keyValuePair.Key))
@@ -587,29 +587,29 @@ namespace CalraLio.Client.Core.Domain.Importer
                                                 // names. Values that are not listed stay unchanged.
                                                 // For example, "linear" becomes "Linear" and
                                                 // "linearthroughzero" becomes "LinearThruZero".
-                                                if (quantDictionary != null && quantDictionary.TryGetValue("Curvetype", out object metricValue))
+                                                if (quantDictionary != null && quantDictionary.TryGetValue("Curvetype", out object curveType))
                                                 {
-                                                    if (metricValue.ToString() == "linear")
+                                                    if (curveType.ToString() == "linear")
                                                     {
                                                         quantDictionary["Curvetype"] = "Linear";
                                                     }
-                                                    else if (metricValue.ToString() == "2ndorderpolynomial")
+                                                    else if (curveType.ToString() == "2ndorderpolynomial")
                                                     {
                                                         quantDictionary["Curvetype"] = "SecondOrderPoly";
                                                     }
-                                                    else if (metricValue.ToString() == "3rdorderpolynomial")
+                                                    else if (curveType.ToString() == "3rdorderpolynomial")
                                                     {
                                                         quantDictionary["Curvetype"] = "ThirdOrderPoly";
                                                     }
-                                                    else if (metricValue.ToString() == "2ndorderthroughzero")
+                                                    else if (curveType.ToString() == "2ndorderthroughzero")
                                                     {
                                                         quantDictionary["Curvetype"] = "SecondOrderPolyThruZero";
                                                     }
-                                                    else if (metricValue.ToString() == "linearthroughzero")
+                                                    else if (curveType.ToString() == "linearthroughzero")
                                                     {
                                                         quantDictionary["Curvetype"] = "LinearThruZero";
                                                     }
-                                                    else if (metricValue.ToString() == "3rdorderthroughzero")
+                                                    else if (curveType.ToString() == "3rdorderthroughzero")
                                                     {
                                                         quantDictionary["Curvetype"] = "ThirdOrderPolyThruZero";
                                                     }
@@ -1008,30 +1008,30 @@ namespace CalraLio.Client.Core.Domain.Importer
                                                 }
                                                 catch (System.IndexOutOfRangeException ex)
                                                 {
-                                                    var wibNucleicAcidResult = (WibBubblesResult)measurement.BlobDictionary["WibAnalysisResults_Bubbles"];
+                                                    var bubblesResult = (WibBubblesResult)measurement.BlobDictionary["WibAnalysisResults_Bubbles"];
                                                     DeconvolutionResult deconvolutionResult = new DeconvolutionResult
                                                     {
-                                                        AnalysisType = wibNucleicAcidResult.AnalysisType,
-                                                        MeasurementId = wibNucleicAcidResult.MeasurementId,
-                                                        ComponentName = wibNucleicAcidResult.ComponentName,
-                                                        HelpStatus = wibNucleicAcidResult.HelpStatus,
-                                                        HelpLevels = wibNucleicAcidResult.HelpLevels,
-                                                        Spectra = wibNucleicAcidResult.WibSpectra,
-                                                        Results = wibNucleicAcidResult.WibResults
+                                                        AnalysisType = bubblesResult.AnalysisType,
+                                                        MeasurementId = bubblesResult.MeasurementId,
+                                                        ComponentName = bubblesResult.ComponentName,
+                                                        HelpStatus = bubblesResult.HelpStatus,
+                                                        HelpLevels = bubblesResult.HelpLevels,
+                                                        Spectra = bubblesResult.WibSpectra,
+                                                        Results = bubblesResult.WibResults
                                                     };
 
                                                     alertMsg = new AnalysisAlertMetaData
                                                     {
-                                                        MeasurementId = wibNucleicAcidResult.MeasurementId,
+                                                        MeasurementId = bubblesResult.MeasurementId,
                                                         WibMetaData =
                                                         {
-                                                            AnalysisType = wibNucleicAcidResult.AnalysisType ,
-                                                            MeasurementId = wibNucleicAcidResult.MeasurementId,
-                                                            ComponentName = wibNucleicAcidResult.ComponentName,
-                                                            HelpStatus = wibNucleicAcidResult.HelpStatus,
+                                                            AnalysisType = bubblesResult.AnalysisType ,
+                                                            MeasurementId = bubblesResult.MeasurementId,
+                                                            ComponentName = bubblesResult.ComponentName,
+                                                            HelpStatus = bubblesResult.HelpStatus,
                                                         },
                                                         MetaDataType = AnalysisMetaDataType.XmlData,
-                                                        AdditionalResults = wibNucleicAcidResult.WibResults,
+                                                        AdditionalResults = bubblesResult.WibResults,
                                                         DeconvolutionResults =
                                                             new List<DeconvolutionResult> { deconvolutionResult }
                                                     };
@@ -1596,12 +1596,12 @@ namespace CalraLio.Client.Core.Domain.Importer
                                                     }
                                                     if (dicWorkflowArgs.ContainsKey("backgroundcorrectionwl"))
                                                     {
-                                                        if (Double.TryParse(dicWorkflowArgs["backgroundcorrectionwl"].ToString(), out double isbgcorrwl))
+                                                        if (Double.TryParse(dicWorkflowArgs["backgroundcorrectionwl"].ToString(), out double backgroundCorrectionWl))
                                                         {
                                                             dicWorkflowArgs.Remove("backgroundcorrectionwl");
                                                             if (!dicWorkflowArgs.ContainsKey("analyticalwavelength"))
                                                             {
-                                                                dicWorkflowArgs.Add("analyticalwavelength", isbgcorrwl);
+                                                                dicWorkflowArgs.Add("analyticalwavelength", backgroundCorrectionWl);
                                                             }
                                                         }
                                                     }
@@ -1647,30 +1647,30 @@ namespace CalraLio.Client.Core.Domain.Importer
                                                 }
                                                 catch (System.IndexOutOfRangeException ex)
                                                 {
-                                                    var wibNucleicAcidResult = (WibBubblesResult)measurement.BlobDictionary["WibAnalysisResults_Bubbles"];
+                                                    var bubblesResult = (WibBubblesResult)measurement.BlobDictionary["WibAnalysisResults_Bubbles"];
                                                     DeconvolutionResult deconvolutionResult = new DeconvolutionResult
                                                     {
-                                                        AnalysisType = wibNucleicAcidResult.AnalysisType,
-                                                        MeasurementId = wibNucleicAcidResult.MeasurementId,
-                                                        ComponentName = wibNucleicAcidResult.ComponentName,
-                                                        HelpStatus = wibNucleicAcidResult.HelpStatus,
-                                                        HelpLevels = wibNucleicAcidResult.HelpLevels,
-                                                        Spectra = wibNucleicAcidResult.WibSpectra,
-                                                        Results = wibNucleicAcidResult.WibResults
+                                                        AnalysisType = bubblesResult.AnalysisType,
+                                                        MeasurementId = bubblesResult.MeasurementId,
+                                                        ComponentName = bubblesResult.ComponentName,
+                                                        HelpStatus = bubblesResult.HelpStatus,
+                                                        HelpLevels = bubblesResult.HelpLevels,
+                                                        Spectra = bubblesResult.WibSpectra,
+                                                        Results = bubblesResult.WibResults
                                                     };
 
                                                     alertMsg = new AnalysisAlertMetaData
                                                     {
-                                                        MeasurementId = wibNucleicAcidResult.MeasurementId,
+                                                        MeasurementId = bubblesResult.MeasurementId,
                                                         WibMetaData =
                                                         {
-                                                            AnalysisType = wibNucleicAcidResult.AnalysisType ,
-                                                            MeasurementId = wibNucleicAcidResult.MeasurementId,
-                                                            ComponentName = wibNucleicAcidResult.ComponentName,
-                                                            HelpStatus = wibNucleicAcidResult.HelpStatus,
+                                                            AnalysisType = bubblesResult.AnalysisType ,
+                                                            MeasurementId = bubblesResult.MeasurementId,
+                                                            ComponentName = bubblesResult.ComponentName,
+                                                            HelpStatus = bubblesResult.HelpStatus,
                                                         },
                                                         MetaDataType = AnalysisMetaDataType.XmlData,
-                                                        AdditionalResults = wibNucleicAcidResult.WibResults,
+                                                        AdditionalResults = bubblesResult.WibResults,
                                                         DeconvolutionResults =
                                                             new List<DeconvolutionResult> { deconvolutionResult }
                                                     };
@@ -1935,29 +1935,29 @@ namespace CalraLio.Client.Core.Domain.Importer
                                                 }
                                                 catch (IndexOutOfRangeException ex)
                                                 {
-                                                    var purity260230 = (WibPurityRatioResult)measurement.BlobDictionary["WibAnalysisResults_Purity_260_280"];
+                                                    var purity260280 = (WibPurityRatioResult)measurement.BlobDictionary["WibAnalysisResults_Purity_260_280"];
                                                     DeconvolutionResult deconvolutionResult = new DeconvolutionResult
                                                     {
-                                                        AnalysisType = purity260230.AnalysisType,
-                                                        MeasurementId = purity260230.MeasurementId,
-                                                        ComponentName = purity260230.ComponentName,
-                                                        HelpStatus = purity260230.HelpStatus,
-                                                        HelpLevels = purity260230.HelpLevels,
-                                                        Spectra = purity260230.WibSpectra,
-                                                        Results = purity260230.WibResults
+                                                        AnalysisType = purity260280.AnalysisType,
+                                                        MeasurementId = purity260280.MeasurementId,
+                                                        ComponentName = purity260280.ComponentName,
+                                                        HelpStatus = purity260280.HelpStatus,
+                                                        HelpLevels = purity260280.HelpLevels,
+                                                        Spectra = purity260280.WibSpectra,
+                                                        Results = purity260280.WibResults
                                                     };
                                                     alertMsg = new AnalysisAlertMetaData
                                                     {
-                                                        MeasurementId = purity260230.MeasurementId,
+                                                        MeasurementId = purity260280.MeasurementId,
                                                         WibMetaData =
                                                         {
-                                                            AnalysisType = purity260230.AnalysisType,
-                                                            MeasurementId = purity260230.MeasurementId,
-                                                            ComponentName = purity260230.ComponentName,
-                                                            HelpStatus = purity260230.HelpStatus,
+                                                            AnalysisType = purity260280.AnalysisType,
+                                                            MeasurementId = purity260280.MeasurementId,
+                                                            ComponentName = purity260280.ComponentName,
+                                                            HelpStatus = purity260280.HelpStatus,
                                                         },
                                                         MetaDataType = AnalysisMetaDataType.XmlData,
-                                                        AdditionalResults = purity260230.WibResults,
+                                                        AdditionalResults = purity260280.WibResults,
                                                         DeconvolutionResults =
                                                             new List<DeconvolutionResult> { deconvolutionResult }
                                                     };
@@ -1994,30 +1994,30 @@ namespace CalraLio.Client.Core.Domain.Importer
                                                 }
                                                 catch (IndexOutOfRangeException ex)
                                                 {
-                                                    var wibNucleicAcidResult = (WibBubblesResult)measurement.BlobDictionary["WibAnalysisResults_Bubbles"];
+                                                    var bubblesResult = (WibBubblesResult)measurement.BlobDictionary["WibAnalysisResults_Bubbles"];
                                                     DeconvolutionResult deconvolutionResult = new DeconvolutionResult
                                                     {
-                                                        AnalysisType = wibNucleicAcidResult.AnalysisType,
-                                                        MeasurementId = wibNucleicAcidResult.MeasurementId,
-                                                        ComponentName = wibNucleicAcidResult.ComponentName,
-                                                        HelpStatus = wibNucleicAcidResult.HelpStatus,
-                                                        HelpLevels = wibNucleicAcidResult.HelpLevels,
-                                                        Spectra = wibNucleicAcidResult.WibSpectra,
-                                                        Results = wibNucleicAcidResult.WibResults
+                                                        AnalysisType = bubblesResult.AnalysisType,
+                                                        MeasurementId = bubblesResult.MeasurementId,
+                                                        ComponentName = bubblesResult.ComponentName,
+                                                        HelpStatus = bubblesResult.HelpStatus,
+                                                        HelpLevels = bubblesResult.HelpLevels,
+                                                        Spectra = bubblesResult.WibSpectra,
+                                                        Results = bubblesResult.WibResults
                                                     };
 
                                                     alertMsg = new AnalysisAlertMetaData
                                                     {
-                                                        MeasurementId = wibNucleicAcidResult.MeasurementId,
+                                                        MeasurementId = bubblesResult.MeasurementId,
                                                         WibMetaData =
                                                         {
-                                                            AnalysisType = wibNucleicAcidResult.AnalysisType ,
-                                                            MeasurementId = wibNucleicAcidResult.MeasurementId,
-                                                            ComponentName = wibNucleicAcidResult.ComponentName,
-                                                            HelpStatus = wibNucleicAcidResult.HelpStatus,
+                                                            AnalysisType = bubblesResult.AnalysisType ,
+                                                            MeasurementId = bubblesResult.MeasurementId,
+                                                            ComponentName = bubblesResult.ComponentName,
+                                                            HelpStatus = bubblesResult.HelpStatus,
                                                         },
                                                         MetaDataType = AnalysisMetaDataType.XmlData,
-                                                        AdditionalResults = wibNucleicAcidResult.WibResults,
+                                                        AdditionalResults = bubblesResult.WibResults,
                                                         DeconvolutionResults =
                                                             new List<DeconvolutionResult> { deconvolutionResult }
                                                     };
@@ -2289,12 +2289,12 @@ namespace CalraLio.Client.Core.Domain.Importer
                                                     }
                                                     if (dicWorkflowArgs.ContainsKey("backgroundcorrectionwl"))
                                                     {
-                                                        if (Double.TryParse(dicWorkflowArgs["backgroundcorrectionwl"].ToString(), out double isbgcorrwl))
+                                                        if (Double.TryParse(dicWorkflowArgs["backgroundcorrectionwl"].ToString(), out double backgroundCorrectionWl))
                                                         {
                                                             dicWorkflowArgs.Remove("backgroundcorrectionwl");
                                                             if (!dicWorkflowArgs.ContainsKey("analyticalwavelength"))
                                                             {
-                                                                dicWorkflowArgs.Add("analyticalwavelength", isbgcorrwl);
+                                                                dicWorkflowArgs.Add("analyticalwavelength", backgroundCorrectionWl);
                                                             }
                                                         }
                                                     }
@@ -2369,30 +2369,30 @@ namespace CalraLio.Client.Core.Domain.Importer
                                                 }
                                                 catch (System.IndexOutOfRangeException ex)
                                                 {
-                                                    var wibNucleicAcidResult = (WibBubblesResult)measurement.BlobDictionary["WibAnalysisResults_Bubbles"];
+                                                    var bubblesResult = (WibBubblesResult)measurement.BlobDictionary["WibAnalysisResults_Bubbles"];
                                                     DeconvolutionResult deconvolutionResult = new DeconvolutionResult
                                                     {
-                                                        AnalysisType = wibNucleicAcidResult.AnalysisType,
-                                                        MeasurementId = wibNucleicAcidResult.MeasurementId,
-                                                        ComponentName = wibNucleicAcidResult.ComponentName,
-                                                        HelpStatus = wibNucleicAcidResult.HelpStatus,
-                                                        HelpLevels = wibNucleicAcidResult.HelpLevels,
-                                                        Spectra = wibNucleicAcidResult.WibSpectra,
-                                                        Results = wibNucleicAcidResult.WibResults
+                                                        AnalysisType = bubblesResult.AnalysisType,
+                                                        MeasurementId = bubblesResult.MeasurementId,
+                                                        ComponentName = bubblesResult.ComponentName,
+                                                        HelpStatus = bubblesResult.HelpStatus,
+                                                        HelpLevels = bubblesResult.HelpLevels,
+                                                        Spectra = bubblesResult.WibSpectra,
+                                                        Results = bubblesResult.WibResults
                                                     };
 
                                                     alertMsg = new AnalysisAlertMetaData
                                                     {
-                                                        MeasurementId = wibNucleicAcidResult.MeasurementId,
+                                                        MeasurementId = bubblesResult.MeasurementId,
                                                         WibMetaData =
                                                         {
-                                                            AnalysisType = wibNucleicAcidResult.AnalysisType ,
-                                                            MeasurementId = wibNucleicAcidResult.MeasurementId,
-                                                            ComponentName = wibNucleicAcidResult.ComponentName,
-                                                            HelpStatus = wibNucleicAcidResult.HelpStatus,
+                                                            AnalysisType = bubblesResult.AnalysisType ,
+                                                            MeasurementId = bubblesResult.MeasurementId,
+                                                            ComponentName = bubblesResult.ComponentName,
+                                                            HelpStatus = bubblesResult.HelpStatus,
                                                         },
                                                         MetaDataType = AnalysisMetaDataType.XmlData,
-                                                        AdditionalResults = wibNucleicAcidResult.WibResults,
+                                                        AdditionalResults = bubblesResult.WibResults,
                                                         DeconvolutionResults =
                                                             new List<DeconvolutionResult> { deconvolutionResult }
                                                     };
@@ -2523,10 +2523,10 @@ namespace CalraLio.Client.Core.Domain.Importer
                                     // index in the order the groups appear. For example, three
                                     // groups get 0, 1 and 2.
                                     Dictionary<string, int> standardReplicateIdDictionary = new Dictionary<string, int>();
-                                    var dictionary = lstSqlGroups.Where(x => x.GroupKey == Globals.Standard && measurementInExpInDb.Any(m => m.ID == x.MeasurementId)).GroupBy(x => x.GroupId);
+                                    var standardGroups = lstSqlGroups.Where(x => x.GroupKey == Globals.Standard && measurementInExpInDb.Any(m => m.ID == x.MeasurementId)).GroupBy(x => x.GroupId);
                                     int standardId = -1;
 
-                                    foreach (var group in dictionary)
+                                    foreach (var group in standardGroups)
                                     {
                                         if (!standardReplicateIdDictionary.ContainsKey(group.Key.ToString()))
                                             standardReplicateIdDictionary.Add(group.Key.ToString(), ++standardId);
@@ -2553,11 +2553,11 @@ namespace CalraLio.Client.Core.Domain.Importer
                                                     {
                                                         blobData = Regex.Unescape(SpectralDataHelper.RemoveUnescapedQuotes(blobData));
                                                     }
-                                                    var dicCressultCurve = TypeSerializer.DeserializeFromString<Dictionary<string, object>>(blobData);
+                                                    var dicCurveResult = TypeSerializer.DeserializeFromString<Dictionary<string, object>>(blobData);
                                                     if (quantDictionary == null)
-                                                        quantDictionary = new Dictionary<string, object>(dicCressultCurve);
+                                                        quantDictionary = new Dictionary<string, object>(dicCurveResult);
 
-                                                    foreach (KeyValuePair<string, object> keyValuePair in dicCressultCurve)
+                                                    foreach (KeyValuePair<string, object> keyValuePair in dicCurveResult)
                                                     {
                                                         //to add new key values
                                                         if (!quantDictionary.ContainsKey(keyValuePair.Key))
@@ -2590,11 +2590,11 @@ namespace CalraLio.Client.Core.Domain.Importer
                                                     }
                                                 }
 
-                                                if (quantDictionary != null && quantDictionary.TryGetValue("Curvetype", out object metricValue))
+                                                if (quantDictionary != null && quantDictionary.TryGetValue("Curvetype", out object curveType))
                                                 {
                                                     // The curve type name is converted by
                                                     // Transformer.ConvertCurveType.
-                                                    quantDictionary["Curvetype"] = Transformer.ConvertCurveType(metricValue.ToString());
+                                                    quantDictionary["Curvetype"] = Transformer.ConvertCurveType(curveType.ToString());
                                                 }
                                             }
 
@@ -2657,15 +2657,15 @@ namespace CalraLio.Client.Core.Domain.Importer
                                                     dicWorkflowArgs["fittype"] = Transformer.ConvertCurveType(fitType.ToString());
                                                 }
 
-                                                var sampleId = string.Empty;
+                                                var replicateGroupId = string.Empty;
                                                 if (dicWorkflowArgs.ContainsKey("replicategroupid"))
                                                 {
-                                                    sampleId = dicWorkflowArgs["replicategroupid"].ToString();
+                                                    replicateGroupId = dicWorkflowArgs["replicategroupid"].ToString();
                                                 }
                                                 // replicategroupid is matched against the group-id
                                                 // string keys, so it must use the same Guid string
                                                 // format. An existing StandardId is kept.
-                                                if (!dicWorkflowArgs.ContainsKey("StandardId") && !string.IsNullOrEmpty(sampleId) && standardReplicateIdDictionary.TryGetValue(sampleId, out standardReplicatId))
+                                                if (!dicWorkflowArgs.ContainsKey("StandardId") && !string.IsNullOrEmpty(replicateGroupId) && standardReplicateIdDictionary.TryGetValue(replicateGroupId, out standardReplicatId))
                                                 {
                                                     dicWorkflowArgs.Add("StandardId", standardReplicatId);
                                                     // standardId is reused as the index of the current
