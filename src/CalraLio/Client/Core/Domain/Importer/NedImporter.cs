@@ -1492,18 +1492,18 @@ namespace CalraLio.Client.Core.Domain.Importer
                     {
                         if (measurementSample.GroupDataBlobStr != null)
                         {
-                            var nucleicRegExStr = Regex.Unescape(SpectralDataHelper.RemoveUnescapedQuotes(measurementSample.GroupDataBlobStr));
-                            measurementSample.GroupDataBlobStr = nucleicRegExStr;
-                            Dictionary<string, string> nucleicDict = nucleicRegExStr.DeserializeFromString<Dictionary<string, string>>();
+                            var groupDataStr = Regex.Unescape(SpectralDataHelper.RemoveUnescapedQuotes(measurementSample.GroupDataBlobStr));
+                            measurementSample.GroupDataBlobStr = groupDataStr;
+                            Dictionary<string, string> groupDataDict = groupDataStr.DeserializeFromString<Dictionary<string, string>>();
                             if (!measurementSample.BlobDictionary.ContainsKey(measurementSample.GroupKey))
                             {
-                                measurementSample.BlobDictionary.Add(measurementSample.GroupKey, nucleicRegExStr);
+                                measurementSample.BlobDictionary.Add(measurementSample.GroupKey, groupDataStr);
                             }
-                            foreach (var itemKey in nucleicDict.Keys)
+                            foreach (var itemKey in groupDataDict.Keys)
                             {
                                 if (!measurementSample.BlobDictionary.ContainsKey(itemKey))
                                 {
-                                    measurementSample.BlobDictionary.Add(itemKey, nucleicDict[itemKey]);
+                                    measurementSample.BlobDictionary.Add(itemKey, groupDataDict[itemKey]);
                                 }
                             }
                         }

@@ -1276,22 +1276,22 @@ namespace CalraLio.Client.Core.Domain.Importer
                             AnalysisAlertMetaData metaData = null;
                             try
                             {
-                                var nucleicPurityWibResultDictionary =
+                                var purityWibResultDictionary =
                                     TypeSerializer.DeserializeFromString<Dictionary<string, object>>(
                                         sqlMeasurement.BlobDictionary["WibAnalysisResults_Purity_260_230"].ToString());
 
                                 metaData = new AnalysisAlertMetaData()
                                 {
-                                    MeasurementId = new Guid(nucleicPurityWibResultDictionary["MeasurementId"].ToString()),
+                                    MeasurementId = new Guid(purityWibResultDictionary["MeasurementId"].ToString()),
                                     WibMetaData =
                                     {
-                                        MeasurementId = new Guid(nucleicPurityWibResultDictionary["MeasurementId"].ToString()),
+                                        MeasurementId = new Guid(purityWibResultDictionary["MeasurementId"].ToString()),
                                         AnalysisType = "PurityRatio",
                                         ComponentName = "A260A230",
-                                        HelpStatus = nucleicPurityWibResultDictionary["HelpStatus"].ToString()
+                                        HelpStatus = purityWibResultDictionary["HelpStatus"].ToString()
                                     },
                                     MetaDataType = AnalysisMetaDataType.MeasurementAlert,
-                                    AdditionalResults = nucleicPurityWibResultDictionary
+                                    AdditionalResults = purityWibResultDictionary
                                 };
                             }
                             catch (IndexOutOfRangeException)
@@ -1341,22 +1341,22 @@ namespace CalraLio.Client.Core.Domain.Importer
                             AnalysisAlertMetaData metaData = null;
                             try
                             {
-                                var nucleicPurityWibResultDictionary =
+                                var purityWibResultDictionary =
                                     TypeSerializer.DeserializeFromString<Dictionary<string, object>>(
                                         sqlMeasurement.BlobDictionary["WibAnalysisResults_Purity_260_280"].ToString());
 
                                 metaData = new AnalysisAlertMetaData()
                                 {
-                                    MeasurementId = new Guid(nucleicPurityWibResultDictionary["MeasurementId"].ToString()),
+                                    MeasurementId = new Guid(purityWibResultDictionary["MeasurementId"].ToString()),
                                     WibMetaData =
                                     {
-                                        MeasurementId = new Guid(nucleicPurityWibResultDictionary["MeasurementId"].ToString()),
+                                        MeasurementId = new Guid(purityWibResultDictionary["MeasurementId"].ToString()),
                                         AnalysisType = "PurityRatio",
                                         ComponentName = "A260A280",
-                                        HelpStatus = nucleicPurityWibResultDictionary["HelpStatus"].ToString()
+                                        HelpStatus = purityWibResultDictionary["HelpStatus"].ToString()
                                     },
                                     MetaDataType = AnalysisMetaDataType.MeasurementAlert,
-                                    AdditionalResults = nucleicPurityWibResultDictionary
+                                    AdditionalResults = purityWibResultDictionary
                                 };
                             }
                             catch (IndexOutOfRangeException)
@@ -1405,22 +1405,22 @@ namespace CalraLio.Client.Core.Domain.Importer
                             AnalysisAlertMetaData metaData = null;
                             try
                             {
-                                var nucleicWibResultDictionary =
+                                var wibResultDictionary =
                                     TypeSerializer.DeserializeFromString<Dictionary<string, object>>(
                                         sqlMeasurement.BlobDictionary["WibAnalysisResults_Bubbles"].ToString());
 
                                 metaData = new AnalysisAlertMetaData()
                                 {
-                                    MeasurementId = new Guid(nucleicWibResultDictionary["MeasurementId"].ToString()),
+                                    MeasurementId = new Guid(wibResultDictionary["MeasurementId"].ToString()),
                                     WibMetaData =
                                     {
-                                        MeasurementId = new Guid(nucleicWibResultDictionary["MeasurementId"].ToString()),
+                                        MeasurementId = new Guid(wibResultDictionary["MeasurementId"].ToString()),
                                         AnalysisType = "PurityRatio",
                                         ComponentName = "Bubbles",
-                                        HelpStatus = nucleicWibResultDictionary["HelpStatus"].ToString()
+                                        HelpStatus = wibResultDictionary["HelpStatus"].ToString()
                                     },
                                     MetaDataType = AnalysisMetaDataType.MeasurementAlert,
-                                    AdditionalResults = nucleicWibResultDictionary
+                                    AdditionalResults = wibResultDictionary
                                 };
                             }
                             catch (IndexOutOfRangeException)
@@ -1469,27 +1469,27 @@ namespace CalraLio.Client.Core.Domain.Importer
                             AnalysisAlertMetaData metaData = null;
                             try
                             {
-                                var nucleicWibResultDictionary =
+                                var wibResultDictionary =
                                     TypeSerializer.DeserializeFromString<Dictionary<string, object>>(
                                         sqlMeasurement.BlobDictionary["WibAnalysisResults_BadBlank"].ToString());
 
                                 var deconvolutionResult = new DeconvolutionResult()
                                 {
                                     AnalysisType = "WIBBlank",
-                                    MeasurementId = new Guid(nucleicWibResultDictionary["MeasurementId"].ToString()),
+                                    MeasurementId = new Guid(wibResultDictionary["MeasurementId"].ToString()),
                                     ComponentName = "Blank",
-                                    HelpStatus = nucleicWibResultDictionary["HelpStatus"].ToString()
+                                    HelpStatus = wibResultDictionary["HelpStatus"].ToString()
                                 };
 
                                 metaData = new AnalysisAlertMetaData()
                                 {
-                                    MeasurementId = new Guid(nucleicWibResultDictionary["MeasurementId"].ToString()),
+                                    MeasurementId = new Guid(wibResultDictionary["MeasurementId"].ToString()),
                                     WibMetaData =
                                     {
                                         AnalysisType = "WIBBlank",
-                                        MeasurementId = new Guid(nucleicWibResultDictionary["MeasurementId"].ToString()),
+                                        MeasurementId = new Guid(wibResultDictionary["MeasurementId"].ToString()),
                                         ComponentName = "Blank",
-                                        HelpStatus = nucleicWibResultDictionary["HelpStatus"].ToString()
+                                        HelpStatus = wibResultDictionary["HelpStatus"].ToString()
                                     },
                                     MetaDataType = AnalysisMetaDataType.MeasurementAlert,
                                     DeconvolutionResults = new List<DeconvolutionResult>
@@ -1576,33 +1576,33 @@ namespace CalraLio.Client.Core.Domain.Importer
                             }
                             catch (IndexOutOfRangeException)
                             {
-                                var nucleicWibResult =
+                                var wibResult =
                                     (WibDeconvolutionResult)
                                         sqlMeasurement.BlobDictionary["WibAnalysisResults_Deconvolution"];
 
                                 var deconvolutionResult = new DeconvolutionResult
                                 {
                                     AnalysisType = "WibDeconvolutionResult",
-                                    MeasurementId = nucleicWibResult.MeasurementId,
-                                    ComponentName = nucleicWibResult.ComponentName,
-                                    HelpStatus = nucleicWibResult.HelpStatus,
-                                    HelpLevels = nucleicWibResult.HelpLevels,
-                                    Spectra = nucleicWibResult.WibSpectra,
-                                    Results = nucleicWibResult.WibResults
+                                    MeasurementId = wibResult.MeasurementId,
+                                    ComponentName = wibResult.ComponentName,
+                                    HelpStatus = wibResult.HelpStatus,
+                                    HelpLevels = wibResult.HelpLevels,
+                                    Spectra = wibResult.WibSpectra,
+                                    Results = wibResult.WibResults
                                 };
 
                                 metaData = new AnalysisAlertMetaData()
                                 {
-                                    MeasurementId = nucleicWibResult.MeasurementId,
+                                    MeasurementId = wibResult.MeasurementId,
                                     WibMetaData =
                                     {
-                                        AnalysisType = nucleicWibResult.AnalysisType,
-                                        MeasurementId = nucleicWibResult.MeasurementId,
-                                        ComponentName = nucleicWibResult.ComponentName,
-                                        HelpStatus = nucleicWibResult.HelpStatus
+                                        AnalysisType = wibResult.AnalysisType,
+                                        MeasurementId = wibResult.MeasurementId,
+                                        ComponentName = wibResult.ComponentName,
+                                        HelpStatus = wibResult.HelpStatus
                                     },
                                     MetaDataType = AnalysisMetaDataType.MeasurementDeconvolutionResults,
-                                    AdditionalResults = nucleicWibResult.WibResults,
+                                    AdditionalResults = wibResult.WibResults,
                                     DeconvolutionResults = new List<DeconvolutionResult>
                                             {deconvolutionResult}
                                 };
