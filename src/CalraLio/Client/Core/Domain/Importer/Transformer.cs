@@ -131,36 +131,34 @@ namespace CalraLio.Client.Core.Domain.Importer
         /// <summary>
         /// Creates a measurement TO from a measurement domain object
         /// </summary>
-        /// <param name="sqlMeasurement">measurement</param>
+        /// <param name="measurement">measurement</param>
         /// <returns>if success, a measurement TO object</returns>
-        public static MeasurementTO MeasurementTOFromMeasurement(Measurement sqlMeasurement)
+        public static MeasurementTO MeasurementTOFromMeasurement(Measurement measurement)
         {
             MeasurementTO m = new MeasurementTO
             {
-                Id = sqlMeasurement.Id,
-                ExperimentId = sqlMeasurement.ExperimentId,
-                BlankId = sqlMeasurement.BlankId,
-                AppType = sqlMeasurement.AppType,
-                AppTypeSearchable = sqlMeasurement.AppTypeSearchable,
-                DateTime = sqlMeasurement.DateTime,
-                MeasurementType = sqlMeasurement.MeasurementType,
-                WibStatus = sqlMeasurement.WibStatus,
-                ExperimentSetupId = sqlMeasurement.ExperimentSetupId,
-                Concentration = (float)sqlMeasurement.Concentration,
-                ExperimentName = sqlMeasurement.ExperimentName,
-                SampleName = sqlMeasurement.SampleName,
-                BenchSerialNumber = sqlMeasurement.BenchSerialNumber,
+                Id = measurement.Id,
+                ExperimentId = measurement.ExperimentId,
+                BlankId = measurement.BlankId,
+                AppType = measurement.AppType,
+                AppTypeSearchable = measurement.AppTypeSearchable,
+                DateTime = measurement.DateTime,
+                MeasurementType = measurement.MeasurementType,
+                WibStatus = measurement.WibStatus,
+                ExperimentSetupId = measurement.ExperimentSetupId,
+                Concentration = (float)measurement.Concentration,
+                ExperimentName = measurement.ExperimentName,
+                SampleName = measurement.SampleName,
+                BenchSerialNumber = measurement.BenchSerialNumber,
                 LongestPedestalPathlength = -1,
-                WibTypes = sqlMeasurement.WibTypes
+                WibTypes = measurement.WibTypes
             };
 
-            // The cast to Dictionary<string, object> lets this throw when the blob is another
-            // dictionary type.
-            if ((Dictionary<string, object>)sqlMeasurement.BlobDictionary != null)
+            if (measurement.BlobDictionary != null)
             {
-                m.Blob = ((Dictionary<string, object>)sqlMeasurement.BlobDictionary).SerializeToBytes();
+                m.Blob = measurement.BlobDictionary.SerializeToBytes();
                 object value;
-                if (((Dictionary<string, object>)sqlMeasurement.BlobDictionary).TryGetValue("LongestPedestalPathlength", out value))
+                if (measurement.BlobDictionary.TryGetValue("LongestPedestalPathlength", out value))
                 {
                     // The blob's value overrides the -1 default. int.Parse throws on a non-integer
                     // value.
@@ -575,36 +573,36 @@ namespace CalraLio.Client.Core.Domain.Importer
             {
                 // Each line is unescaped before classification, but the checksum test uses the raw
                 // line while the version test uses the unescaped one.
-                var unescapedformula = System.Text.RegularExpressions.Regex.Unescape(SpectralDataHelper.RemoveUnescapedQuotes(strEntry));
+                var unescapedLine = System.Text.RegularExpressions.Regex.Unescape(SpectralDataHelper.RemoveUnescapedQuotes(strEntry));
 
                 // Checksum and version header lines are skipped. The prefix comparisons are
                 // case-insensitive.
                 if (!string.IsNullOrEmpty(strEntry) && !strEntry.ToUpperInvariant().StartsWith("#Checksum:".ToUpperInvariant())
-                    && !unescapedformula.ToUpperInvariant().StartsWith("#Version:".ToUpperInvariant()))
+                    && !unescapedLine.ToUpperInvariant().StartsWith("#Version:".ToUpperInvariant()))
                 {
-                    if (unescapedformula.ToUpperInvariant().StartsWith("INSERT OR REPLACE INTO Measurement".ToUpperInvariant()))
+                    if (unescapedLine.ToUpperInvariant().StartsWith("INSERT OR REPLACE INTO Measurement".ToUpperInvariant()))
                     {
-                        lstSqlMeasurements.Add(Transformer.SQLtoSQLMeasurement(unescapedformula));
+                        lstSqlMeasurements.Add(Transformer.SQLtoSQLMeasurement(unescapedLine));
                     }
-                    else if (unescapedformula.ToUpperInvariant().StartsWith("INSERT OR REPLACE INTO Tags".ToUpperInvariant()))
+                    else if (unescapedLine.ToUpperInvariant().StartsWith("INSERT OR REPLACE INTO Tags".ToUpperInvariant()))
                     {
-                        var tags = Transformer.SQLToTags(unescapedformula);
+                        var tags = Transformer.SQLToTags(unescapedLine);
                         if (tags != null)
                         {
                             lstSqlTags.Add(tags);
                         }
                     }
-                    else if (unescapedformula.ToUpperInvariant().StartsWith("INSERT OR REPLACE INTO Groups".ToUpperInvariant()))
+                    else if (unescapedLine.ToUpperInvariant().StartsWith("INSERT OR REPLACE INTO Groups".ToUpperInvariant()))
                     {
-                        var sqlGroup = Transformer.MethodToSQLGroups(unescapedformula);
+                        var sqlGroup = Transformer.MethodToSQLGroups(unescapedLine);
                         if (sqlGroup != null)
                         {
                             lstSqlGroups.Add(sqlGroup);
                         }
                     }
-                    else if (unescapedformula.ToUpperInvariant().StartsWith("INSERT OR REPLACE INTO GroupData".ToUpperInvariant()))
+                    else if (unescapedLine.ToUpperInvariant().StartsWith("INSERT OR REPLACE INTO GroupData".ToUpperInvariant()))
                     {
-                        var sqlGroupData = Transformer.MethodToGroupData(unescapedformula);
+                        var sqlGroupData = Transformer.MethodToGroupData(unescapedLine);
                         if (sqlGroupData != null)
                         {
                             lstSqlGroupData.Add(sqlGroupData);
@@ -840,81 +838,81 @@ namespace CalraLio.Client.Core.Domain.Importer
 
                     if (measurement.BlobDictionary.ContainsKey(GlobalSettings.IDataVector))
                     {
-                        var strData1 = measurement.BlobDictionary[GlobalSettings.IDataVector] as string;
-                        if (!string.IsNullOrEmpty(strData1))
+                        var dataVectorText = measurement.BlobDictionary[GlobalSettings.IDataVector] as string;
+                        if (!string.IsNullOrEmpty(dataVectorText))
                         {
                             // The pathlength is identified by a label inside the serialised data
                             // vector. The "mm" forms and the "d" forms map to the same keys, and
                             // only the first match for each key is kept.
-                            if (strData1.Contains(",5:1 mm,"))
+                            if (dataVectorText.Contains(",5:1 mm,"))
                             {
                                 if (!combinedDiagnosticsPvSQLMeasurement.BlobDictionary.ContainsKey("PcMeasureDiagnosticsPV.MeasurePV.1000d"))
                                 {
-                                    combinedDiagnosticsPvSQLMeasurement.BlobDictionary.Add("PcMeasureDiagnosticsPV.MeasurePV.1000d", strData1);
+                                    combinedDiagnosticsPvSQLMeasurement.BlobDictionary.Add("PcMeasureDiagnosticsPV.MeasurePV.1000d", dataVectorText);
                                 }
                             }
-                            else if (strData1.Contains(",5:.2 mm,"))
+                            else if (dataVectorText.Contains(",5:.2 mm,"))
                             {
                                 if (!combinedDiagnosticsPvSQLMeasurement.BlobDictionary.ContainsKey("PcMeasureDiagnosticsPV.MeasurePV.200d"))
                                 {
-                                    combinedDiagnosticsPvSQLMeasurement.BlobDictionary.Add("PcMeasureDiagnosticsPV.MeasurePV.200d", strData1);
+                                    combinedDiagnosticsPvSQLMeasurement.BlobDictionary.Add("PcMeasureDiagnosticsPV.MeasurePV.200d", dataVectorText);
                                 }
                             }
-                            else if (strData1.Contains(",5:.1 mm,"))
+                            else if (dataVectorText.Contains(",5:.1 mm,"))
                             {
                                 if (!combinedDiagnosticsPvSQLMeasurement.BlobDictionary.ContainsKey("PcMeasureDiagnosticsPV.MeasurePV.100d"))
                                 {
-                                    combinedDiagnosticsPvSQLMeasurement.BlobDictionary.Add("PcMeasureDiagnosticsPV.MeasurePV.100d", strData1);
+                                    combinedDiagnosticsPvSQLMeasurement.BlobDictionary.Add("PcMeasureDiagnosticsPV.MeasurePV.100d", dataVectorText);
                                 }
                             }
-                            else if (strData1.Contains(",5:.05 mm,"))
+                            else if (dataVectorText.Contains(",5:.05 mm,"))
                             {
                                 if (!combinedDiagnosticsPvSQLMeasurement.BlobDictionary.ContainsKey("PcMeasureDiagnosticsPV.MeasurePV.50d"))
                                 {
-                                    combinedDiagnosticsPvSQLMeasurement.BlobDictionary.Add("PcMeasureDiagnosticsPV.MeasurePV.50d", strData1);
+                                    combinedDiagnosticsPvSQLMeasurement.BlobDictionary.Add("PcMeasureDiagnosticsPV.MeasurePV.50d", dataVectorText);
                                 }
                             }
-                            else if (strData1.Contains(",5:.03 mm,"))
+                            else if (dataVectorText.Contains(",5:.03 mm,"))
                             {
                                 if (!combinedDiagnosticsPvSQLMeasurement.BlobDictionary.ContainsKey("PcMeasureDiagnosticsPV.MeasurePV.30d"))
                                 {
-                                    combinedDiagnosticsPvSQLMeasurement.BlobDictionary.Add("PcMeasureDiagnosticsPV.MeasurePV.30d", strData1);
+                                    combinedDiagnosticsPvSQLMeasurement.BlobDictionary.Add("PcMeasureDiagnosticsPV.MeasurePV.30d", dataVectorText);
                                 }
                             }
 
-                            else if (strData1.Contains(",5:1000d,6"))
+                            else if (dataVectorText.Contains(",5:1000d,6"))
                             {
                                 if (!combinedDiagnosticsPvSQLMeasurement.BlobDictionary.ContainsKey("PcMeasureDiagnosticsPV.MeasurePV.1000d"))
                                 {
-                                    combinedDiagnosticsPvSQLMeasurement.BlobDictionary.Add("PcMeasureDiagnosticsPV.MeasurePV.1000d", strData1);
+                                    combinedDiagnosticsPvSQLMeasurement.BlobDictionary.Add("PcMeasureDiagnosticsPV.MeasurePV.1000d", dataVectorText);
                                 }
                             }
-                            else if (strData1.Contains(",5:200d,6"))
+                            else if (dataVectorText.Contains(",5:200d,6"))
                             {
                                 if (!combinedDiagnosticsPvSQLMeasurement.BlobDictionary.ContainsKey("PcMeasureDiagnosticsPV.MeasurePV.200d"))
                                 {
-                                    combinedDiagnosticsPvSQLMeasurement.BlobDictionary.Add("PcMeasureDiagnosticsPV.MeasurePV.200d", strData1);
+                                    combinedDiagnosticsPvSQLMeasurement.BlobDictionary.Add("PcMeasureDiagnosticsPV.MeasurePV.200d", dataVectorText);
                                 }
                             }
-                            else if (strData1.Contains(",5:100d,6"))
+                            else if (dataVectorText.Contains(",5:100d,6"))
                             {
                                 if (!combinedDiagnosticsPvSQLMeasurement.BlobDictionary.ContainsKey("PcMeasureDiagnosticsPV.MeasurePV.100d"))
                                 {
-                                    combinedDiagnosticsPvSQLMeasurement.BlobDictionary.Add("PcMeasureDiagnosticsPV.MeasurePV.100d", strData1);
+                                    combinedDiagnosticsPvSQLMeasurement.BlobDictionary.Add("PcMeasureDiagnosticsPV.MeasurePV.100d", dataVectorText);
                                 }
                             }
-                            else if (strData1.Contains(",5:50d,6"))
+                            else if (dataVectorText.Contains(",5:50d,6"))
                             {
                                 if (!combinedDiagnosticsPvSQLMeasurement.BlobDictionary.ContainsKey("PcMeasureDiagnosticsPV.MeasurePV.50d"))
                                 {
-                                    combinedDiagnosticsPvSQLMeasurement.BlobDictionary.Add("PcMeasureDiagnosticsPV.MeasurePV.50d", strData1);
+                                    combinedDiagnosticsPvSQLMeasurement.BlobDictionary.Add("PcMeasureDiagnosticsPV.MeasurePV.50d", dataVectorText);
                                 }
                             }
-                            else if (strData1.Contains(",5:30d,6"))
+                            else if (dataVectorText.Contains(",5:30d,6"))
                             {
                                 if (!combinedDiagnosticsPvSQLMeasurement.BlobDictionary.ContainsKey("PcMeasureDiagnosticsPV.MeasurePV.30d"))
                                 {
-                                    combinedDiagnosticsPvSQLMeasurement.BlobDictionary.Add("PcMeasureDiagnosticsPV.MeasurePV.30d", strData1);
+                                    combinedDiagnosticsPvSQLMeasurement.BlobDictionary.Add("PcMeasureDiagnosticsPV.MeasurePV.30d", dataVectorText);
                                 }
                             }
                         }                        
@@ -1169,32 +1167,32 @@ namespace CalraLio.Client.Core.Domain.Importer
 
                     if (measurement.BlobDictionary.ContainsKey(GlobalSettings.IDataVector))
                     {
-                        var strData1 = measurement.BlobDictionary[GlobalSettings.IDataVector] as string;
-                        if (!string.IsNullOrEmpty(strData1))
+                        var dataVectorText = measurement.BlobDictionary[GlobalSettings.IDataVector] as string;
+                        if (!string.IsNullOrEmpty(dataVectorText))
                         {
                             // The return value is unused. The call only fails early on an
                             // unreadable vector.
-                            strData1.DeserializeDVFromString();
+                            dataVectorText.DeserializeDVFromString();
                             {
-                                if (strData1.Contains(",5:UV,"))
+                                if (dataVectorText.Contains(",5:UV,"))
                                 {
                                     if (!combiDiagnosticsIntensitySqlMeasurement.BlobDictionary.ContainsKey("PcMeasureDiagnosticsIntensityCheck.MeasureIntensity.SampleUV"))
                                     {
-                                        combiDiagnosticsIntensitySqlMeasurement.BlobDictionary.Add("PcMeasureDiagnosticsIntensityCheck.MeasureIntensity.SampleUV", strData1);
+                                        combiDiagnosticsIntensitySqlMeasurement.BlobDictionary.Add("PcMeasureDiagnosticsIntensityCheck.MeasureIntensity.SampleUV", dataVectorText);
                                     }
                                 }
-                                else if (strData1.Contains(",5:Vis,"))
+                                else if (dataVectorText.Contains(",5:Vis,"))
                                 {
                                     if (!combiDiagnosticsIntensitySqlMeasurement.BlobDictionary.ContainsKey("PcMeasureDiagnosticsIntensityCheck.MeasureIntensity.SampleVis"))
                                     {
-                                        combiDiagnosticsIntensitySqlMeasurement.BlobDictionary.Add("PcMeasureDiagnosticsIntensityCheck.MeasureIntensity.SampleVis", strData1);
+                                        combiDiagnosticsIntensitySqlMeasurement.BlobDictionary.Add("PcMeasureDiagnosticsIntensityCheck.MeasureIntensity.SampleVis", dataVectorText);
                                     }
                                 }
-                                else if (strData1.Contains(",5:Bias,"))
+                                else if (dataVectorText.Contains(",5:Bias,"))
                                 {
                                     if (!combiDiagnosticsIntensitySqlMeasurement.BlobDictionary.ContainsKey("PcMeasureDiagnosticsIntensityCheck.MeasureIntensity.SampleBias"))
                                     {
-                                        combiDiagnosticsIntensitySqlMeasurement.BlobDictionary.Add("PcMeasureDiagnosticsIntensityCheck.MeasureIntensity.SampleBias", strData1);
+                                        combiDiagnosticsIntensitySqlMeasurement.BlobDictionary.Add("PcMeasureDiagnosticsIntensityCheck.MeasureIntensity.SampleBias", dataVectorText);
                                     }
                                 }
                             }
@@ -1271,15 +1269,15 @@ namespace CalraLio.Client.Core.Domain.Importer
                     // string that starts with PARAM is ignored.
                     if (!string.IsNullOrEmpty(quant) && quant.IndexOf("PARAM")>0)
                     {
-                        var quantblobdic = SpectralDataHelper.GetQuantResultDictionary(quant.DeSerializeSpectrumResults());
+                        var quantResultDic = SpectralDataHelper.GetQuantResultDictionary(quant.DeSerializeSpectrumResults());
                         if (quantBlobDic == null)
                         {
                             // quantBlobDic is shared across all measurements. The first quant or
                             // group blob seeds it and later ones only add missing keys, so the
                             // earliest value of each key wins.
-                            quantBlobDic = new Dictionary<string, object>(quantblobdic);
+                            quantBlobDic = new Dictionary<string, object>(quantResultDic);
                         }
-                        foreach (var keyvalue in quantblobdic.Where(a => !quantBlobDic.ContainsKey(a.Key)))
+                        foreach (var keyvalue in quantResultDic.Where(a => !quantBlobDic.ContainsKey(a.Key)))
                         {
                             quantBlobDic.Add(keyvalue.Key, keyvalue.Value);
                         }
@@ -1486,12 +1484,12 @@ namespace CalraLio.Client.Core.Domain.Importer
                     var quant = measurement.BlobDictionary["quant"] as string;
                     if (!string.IsNullOrEmpty(quant) && quant.IndexOf("PARAM") > 0)
                     {
-                        var quantblobdic = SpectralDataHelper.GetQuantResultDictionary(quant.DeSerializeSpectrumResults());
+                        var quantResultDic = SpectralDataHelper.GetQuantResultDictionary(quant.DeSerializeSpectrumResults());
                         if (quantBlobDic == null)
                         {
-                            quantBlobDic = new Dictionary<string, object>(quantblobdic);
+                            quantBlobDic = new Dictionary<string, object>(quantResultDic);
                         }
-                        foreach (var keyvalue in quantblobdic.Where(a => !quantBlobDic.ContainsKey(a.Key)))
+                        foreach (var keyvalue in quantResultDic.Where(a => !quantBlobDic.ContainsKey(a.Key)))
                         {
                             quantBlobDic.Add(keyvalue.Key, keyvalue.Value);
                         }
@@ -1729,7 +1727,6 @@ namespace CalraLio.Client.Core.Domain.Importer
                     }
                 }
 
-                // #### 1
                 if (measurement.BlobDictionary.ContainsKey(WibAnalysisResult.WibAnalysisResults_Purity_260_230))
                 {
                     AnalysisAlertMetaData alertMD = null;
@@ -1762,8 +1759,8 @@ namespace CalraLio.Client.Core.Domain.Importer
                             ComponentName = legacy.ComponentName,
                             HelpStatus = legacy.HelpStatus,
                             HelpLevels = legacy.HelpLevels,
-                            Spectra = (Dictionary<string, object>)legacy.WibSpectra,
-                            Results = (Dictionary<string, object>)legacy.WibResults
+                            Spectra = legacy.WibSpectra,
+                            Results = legacy.WibResults
                         };
                         alertMD = new AnalysisAlertMetaData
                         {
@@ -1776,14 +1773,13 @@ namespace CalraLio.Client.Core.Domain.Importer
                                 HelpStatus = legacy.HelpStatus
                             },
                             MetaDataType = AnalysisMetaDataType.WibTypes,
-                            AdditionalResults = (Dictionary<string, object>)legacy.WibResults,
+                            AdditionalResults = legacy.WibResults,
                             DeconvolutionResults = new List<DeconvolutionResult>() { deconResult }
                         };
                     }
                     alerts.Add(alertMD);
                 }
 
-                // #### 2
                 if (measurement.BlobDictionary.ContainsKey(WibAnalysisResult.WibAnalysisResults_Purity_260_280))
                 {
                     AnalysisAlertMetaData alertMD = null;
@@ -1814,8 +1810,8 @@ namespace CalraLio.Client.Core.Domain.Importer
                             ComponentName = legacy.ComponentName,
                             HelpStatus = legacy.HelpStatus,
                             HelpLevels = legacy.HelpLevels,
-                            Spectra = (Dictionary<string, object>)legacy.WibSpectra,
-                            Results = (Dictionary<string, object>)legacy.WibResults
+                            Spectra = legacy.WibSpectra,
+                            Results = legacy.WibResults
                         };
                         alertMD = new AnalysisAlertMetaData
                         {
@@ -1828,14 +1824,13 @@ namespace CalraLio.Client.Core.Domain.Importer
                                 HelpStatus = legacy.HelpStatus
                             },
                             MetaDataType = AnalysisMetaDataType.WibTypes,
-                            AdditionalResults = (Dictionary<string, object>)legacy.WibResults,
+                            AdditionalResults = legacy.WibResults,
                             DeconvolutionResults = new List<DeconvolutionResult>() { deconResult }
                         };
                     }
                     alerts.Add(alertMD);
                 }
 
-                //#### 3
                 if (measurement.BlobDictionary.ContainsKey(WibAnalysisResult.WibAnalysisResults_Bubbles))
                 {
                     AnalysisAlertMetaData alertMD = null;
@@ -1866,8 +1861,8 @@ namespace CalraLio.Client.Core.Domain.Importer
                             ComponentName = legacy.ComponentName,
                             HelpStatus = legacy.HelpStatus,
                             HelpLevels = legacy.HelpLevels,
-                            Spectra = (Dictionary<string, object>)legacy.WibSpectra,
-                            Results = (Dictionary<string, object>)legacy.WibResults
+                            Spectra = legacy.WibSpectra,
+                            Results = legacy.WibResults
                         };
                         alertMD = new AnalysisAlertMetaData
                         {
@@ -1880,14 +1875,13 @@ namespace CalraLio.Client.Core.Domain.Importer
                                 HelpStatus = legacy.HelpStatus
                             },
                             MetaDataType = AnalysisMetaDataType.WibTypes,
-                            AdditionalResults = (Dictionary<string, object>)legacy.WibResults,
+                            AdditionalResults = legacy.WibResults,
                             DeconvolutionResults = new List<DeconvolutionResult>() { deconResult }
                         };
                     }
                     alerts.Add(alertMD);
                 }
 
-                // #### 4
                 if (measurement.BlobDictionary.ContainsKey("WibAnalysisResults_BadBlank"))
                 {
                     AnalysisAlertMetaData alertMD = null;
@@ -1927,8 +1921,8 @@ namespace CalraLio.Client.Core.Domain.Importer
                             ComponentName = legacy.ComponentName,
                             HelpStatus = legacy.HelpStatus,
                             HelpLevels = legacy.HelpLevels,
-                            Spectra = (Dictionary<string, object>)legacy.WibSpectra,
-                            Results = (Dictionary<string, object>)legacy.WibResults
+                            Spectra = legacy.WibSpectra,
+                            Results = legacy.WibResults
                         };
                         alertMD = new AnalysisAlertMetaData
                         {
@@ -1941,14 +1935,13 @@ namespace CalraLio.Client.Core.Domain.Importer
                                 HelpStatus = legacy.HelpStatus
                             },
                             MetaDataType = AnalysisMetaDataType.WibTypes,
-                            AdditionalResults = (Dictionary<string, object>)legacy.WibResults,
+                            AdditionalResults = legacy.WibResults,
                             DeconvolutionResults = new List<DeconvolutionResult>() { deconResult }
                         };
                     }
                     alerts.Add(alertMD);
                 }
 
-                // #### 5
                 if (measurement.BlobDictionary.ContainsKey("WibAnalysisResults_Deconvolution"))
                 {
                     AnalysisAlertMetaData alertMD = null;
@@ -1991,8 +1984,8 @@ namespace CalraLio.Client.Core.Domain.Importer
                             ComponentName = legacy.ComponentName,
                             HelpStatus = legacy.HelpStatus,
                             HelpLevels = legacy.HelpLevels,
-                            Spectra = (Dictionary<string, object>)legacy.WibSpectra,
-                            Results = (Dictionary<string, object>)legacy.WibResults
+                            Spectra = legacy.WibSpectra,
+                            Results = legacy.WibResults
                         };
                         alertMD = new AnalysisAlertMetaData
                         {
@@ -2005,7 +1998,7 @@ namespace CalraLio.Client.Core.Domain.Importer
                                 HelpStatus = legacy.HelpStatus
                             },
                             MetaDataType = AnalysisMetaDataType.WorkflowTypes,
-                            AdditionalResults = (Dictionary<string, object>)legacy.WibResults,
+                            AdditionalResults = legacy.WibResults,
                             DeconvolutionResults = new List<DeconvolutionResult>() { deconResult }
                         };
                     }
