@@ -53,9 +53,7 @@ namespace CalraLio.Client.Core.Domain.Importer
             }
 
             // Generate a salted hash of user data for integrity check. 
-            string userHashCode = GenHashFromString(userHashData);
-
-            return userHashCode;
+            return GenHashFromString(userHashData);
         }
 
         public static string GetFileDataHash(string[] data)
@@ -84,11 +82,11 @@ namespace CalraLio.Client.Core.Domain.Importer
         // Generate a salted sha256 hash from a string
         private static string GenHashFromString(string strData)
         {
-            string strSalt = "<DATA_EXPORT_SALT>" + strData;
+            string saltedData = "<DATA_EXPORT_SALT>" + strData;
             using (var cryptoTransformSHA256 = new SHA256CryptoServiceProvider())
             {
                 byte[] bytesHash = cryptoTransformSHA256.ComputeHash(
-                                Encoding.UTF8.GetBytes(strSalt));
+                                Encoding.UTF8.GetBytes(saltedData));
 
                 return System.Text.Encoding.UTF8.GetString(bytesHash).Replace("\r", "_cr_").Replace("\n", "_nl_"); 
             }
@@ -101,18 +99,18 @@ namespace CalraLio.Client.Core.Domain.Importer
             var sqls = File.ReadAllText(fileName, Encoding.UTF8);
             using (StringReader reader = new StringReader(sqls))
             {
-                string strCheckXml = reader.ReadLine();
+                string line = reader.ReadLine();
                 int savedChecksum = 0;
-                while (strCheckXml != null)  // Look for the checksum info.
+                while (line != null)  // Look for the checksum info.
                 {
-                    if (strCheckXml.StartsWith("#") && strCheckXml.StartsWith("#Checksum"))
+                    if (line.StartsWith("#") && line.StartsWith("#Checksum"))
                     {
-                        savedChecksum = int.Parse(strCheckXml.Split(':')[1]);
-                        sqls = sqls.Replace(strCheckXml + "\r\n", "");
+                        savedChecksum = int.Parse(line.Split(':')[1]);
+                        sqls = sqls.Replace(line + "\r\n", "");
                         break;
                     }
 
-                    strCheckXml = reader.ReadLine();
+                    line = reader.ReadLine();
                 }
 
                 int computedSum = sqls.Length;
@@ -171,7 +169,7 @@ namespace CalraLio.Client.Core.Domain.Importer
                 {
                     if (valueStr.IndexOf("PARAM") > 0)
                     {
-                        SpectrumResults result = valueStr.DeSerializeSpectrumResults();
+                        valueStr.DeSerializeSpectrumResults();
                     }
                 }
             }
@@ -188,7 +186,7 @@ namespace CalraLio.Client.Core.Domain.Importer
 
             if (blobDictionary.ContainsKey("Diagnostics_Pv"))
             {
-                Dictionary<string, string> valueDictionary = TypeSerializer.DeserializeFromString<Dictionary<string, string>>(blobDictionary["Diagnostics_Pv"] as string);
+                TypeSerializer.DeserializeFromString<Dictionary<string, string>>(blobDictionary["Diagnostics_Pv"] as string);
             }
 
             return true;
@@ -201,7 +199,7 @@ namespace CalraLio.Client.Core.Domain.Importer
                 case "DiagnosticsPV":
                     foreach (var m in exp.Measurements)
                     {
-                        var blob = (Dictionary<string, object>)m.BlobDictionary;
+                        var blob = m.BlobDictionary;
                         if (blob.ContainsKey("PcMeasureDiagnosticsPV.start.MeasurementType"))
                         {
                             return true;
@@ -212,7 +210,7 @@ namespace CalraLio.Client.Core.Domain.Importer
                 case "DiagnosticsCamera":
                     foreach (var m in exp.Measurements)
                     {
-                        var blob = (Dictionary<string, object>)m.BlobDictionary;
+                        var blob = m.BlobDictionary;
                         if (blob.ContainsKey("PcModeDiagnosticsImageCheck.ImageCapture.ImageCaptureResult"))
                         {
                             return true;
@@ -223,7 +221,7 @@ namespace CalraLio.Client.Core.Domain.Importer
                 case "DiagnosticsIntensityCheck":
                     foreach (var m in exp.Measurements)
                     {
-                        var blob = (Dictionary<string, object>)m.BlobDictionary;
+                        var blob = m.BlobDictionary;
                         if (blob.ContainsKey("PcMeasureDiagnosticsIntensityCheck.start.MeasurementType"))
                         {
                             return true;
@@ -236,7 +234,7 @@ namespace CalraLio.Client.Core.Domain.Importer
                 case "CustomMethodWithAdvancedStdCurve":
                     foreach (var m in exp.Measurements)
                     {
-                        var blob = (Dictionary<string, object>)m.BlobDictionary;
+                        var blob = m.BlobDictionary;
                         if (blob.ContainsKey("quant"))
                         {
                             string valueStr = blob["quant"] as string;
@@ -304,7 +302,7 @@ namespace CalraLio.Client.Core.Domain.Importer
                 case "CustomNucleic":
                     foreach (var m in exp.Measurements)
                     {
-                        var blob = (Dictionary<string, object>)m.BlobDictionary;
+                        var blob = m.BlobDictionary;
                         if (blob.ContainsKey("WibAnalysisResults_Purity_260_230"))
                         {
                             if (blob.ContainsKey("AlertMetaDataList") == false)
@@ -323,7 +321,7 @@ namespace CalraLio.Client.Core.Domain.Importer
                 case "OtherProteinEmw":
                     foreach (var m in exp.Measurements)
                     {
-                        var blob = (Dictionary<string, object>)m.BlobDictionary;
+                        var blob = m.BlobDictionary;
                         if (blob.ContainsKey("WibAnalysisResults_Purity_260_230")
                             || blob.ContainsKey("WibAnalysisResults_Deconvolution")
                             || blob.ContainsKey("WibAnalysisResults_Bubbles")
@@ -353,7 +351,7 @@ namespace CalraLio.Client.Core.Domain.Importer
             Dictionary<string, object> blob = null;
 
             const string DIAGNOSTICS_PV_START = "PcMeasureDiagnosticsPV.MeasurePV.PcMeasureDiagnosticsPV.";
-            const string IMAGECAPTURE_RESULT_KEY = "PcModeDiagnosticsImageCheck.MeasureDiagCamera.PcModeDiagnosticsImageCheck.";
+            const string DIAGNOSTICS_CAMERA_START = "PcModeDiagnosticsImageCheck.MeasureDiagCamera.PcModeDiagnosticsImageCheck.";
 
             switch (measurements[0].AppTypeSearchable)
             {
@@ -380,7 +378,7 @@ namespace CalraLio.Client.Core.Domain.Importer
                         {
                             return true;
                         }
-                        else if (blob.ContainsKey(IMAGECAPTURE_RESULT_KEY + "heatertarget") == true)
+                        else if (blob.ContainsKey(DIAGNOSTICS_CAMERA_START + "heatertarget") == true)
                         {
                             return true;
                         }
@@ -388,7 +386,7 @@ namespace CalraLio.Client.Core.Domain.Importer
                     return false;
 
                 case "DiagnosticsIntensityCheck":
-                    const string DIAGNOSTICS_PV_START_PCMODEDIAGNOSTICSINTENSITY = "PcMeasureDiagnosticsIntensityCheck.MeasurePV.PcMeasureDiagnosticsPV.";
+                    const string DIAGNOSTICS_INTENSITY_CHECK_START = "PcMeasureDiagnosticsIntensityCheck.MeasurePV.PcMeasureDiagnosticsPV.";
                     foreach (MeasurementTO mto in measurements)
                     {
                         blob = SerializationExtension.DeserializeDictionaryFromBytes(mto.Blob);
@@ -396,11 +394,11 @@ namespace CalraLio.Client.Core.Domain.Importer
                         {
                             return true;
                         }
-                        else if (blob.ContainsKey(DIAGNOSTICS_PV_START_PCMODEDIAGNOSTICSINTENSITY + "heatertemp"))
+                        else if (blob.ContainsKey(DIAGNOSTICS_INTENSITY_CHECK_START + "heatertemp"))
                         {
                             return true;
                         }
-                        else if (blob.ContainsKey(DIAGNOSTICS_PV_START_PCMODEDIAGNOSTICSINTENSITY + "heatertarget"))
+                        else if (blob.ContainsKey(DIAGNOSTICS_INTENSITY_CHECK_START + "heatertarget"))
                         {
                             return true;
                         }
@@ -482,7 +480,7 @@ namespace CalraLio.Client.Core.Domain.Importer
                 case "ssDNA":
                 case "RNA":
                 case "CustomNucleic":
-                    bool isComplected = true;
+                    bool isNucleicConverted = true;
                     foreach (MeasurementTO mto in measurements)
                     {
                         blob = SerializationExtension.DeserializeDictionaryFromBytes(mto.Blob);
@@ -493,27 +491,27 @@ namespace CalraLio.Client.Core.Domain.Importer
                         }
                         if (blob.ContainsKey("WibAnalysisResults_Purity_260_230") && blob.ContainsKey("AlertMetaDataList") == false)
                         {
-                            isComplected = false;
+                            isNucleicConverted = false;
                         }
                         if (blob.ContainsKey("WibAnalysisResults_Bubbles") && blob.ContainsKey("AlertMetaDataList") == false)
                         {
-                            isComplected = false;
+                            isNucleicConverted = false;
                         }
                         if (blob.ContainsKey("WibAnalysisResults_Purity_260_280") && blob.ContainsKey("AlertMetaDataList") == false)
                         {
-                            isComplected = false;
+                            isNucleicConverted = false;
                         }
                         if (blob.ContainsKey("WibAnalysisResults_BadBlank") && blob.ContainsKey("AlertMetaDataList") == false)
                         {
-                            isComplected = false;
+                            isNucleicConverted = false;
                         }
                         if (blob.ContainsKey("WibAnalysisResults_Deconvolution") && blob.ContainsKey("AlertMetaDataList") == false)
                         {
-                            isComplected = false;
+                            isNucleicConverted = false;
                         }
                     }
 
-                    if(isComplected==false)
+                    if(isNucleicConverted==false)
                     {
                         return false;
                     }
@@ -526,7 +524,7 @@ namespace CalraLio.Client.Core.Domain.Importer
                 case "Lysozyme":
                 case "OtherProteinE1":
                 case "OtherProteinEmw":
-                    bool isComplected2 = true;
+                    bool isProteinConverted = true;
                     foreach (MeasurementTO mto in measurements)
                     {
                         blob = SerializationExtension.DeserializeDictionaryFromBytes(mto.Blob);
@@ -537,31 +535,26 @@ namespace CalraLio.Client.Core.Domain.Importer
                         }
                         if (blob.ContainsKey("WibAnalysisResults_Purity_260_230") && blob.ContainsKey("AlertMetaDataList") == false)
                         {
-                            isComplected2 = false;
+                            isProteinConverted = false;
                         }
                         if (blob.ContainsKey("WibAnalysisResults_Bubbles") && blob.ContainsKey("AlertMetaDataList") == false)
                         {
-                            isComplected2 = false;
+                            isProteinConverted = false;
                         }
                         if (blob.ContainsKey("WibAnalysisResults_Purity_260_280") && blob.ContainsKey("AlertMetaDataList") == false)
                         {
-                            isComplected2 = false;
+                            isProteinConverted = false;
                         }
                         if (blob.ContainsKey("WibAnalysisResults_BadBlank") && blob.ContainsKey("AlertMetaDataList") == false)
                         {
-                            isComplected2 = false;
+                            isProteinConverted = false;
                         }
                         if (blob.ContainsKey("WibAnalysisResults_Deconvolution") && blob.ContainsKey("AlertMetaDataList") == false)
                         {
-                            isComplected2 = false;
-                        }
-
-                        if (blob.ContainsKey("WibAnalysisResults_Bubbles") && blob.ContainsKey("AlertMetaDataList") == false)
-                        {
-                            isComplected2 = false;
+                            isProteinConverted = false;
                         }
                     }
-                    if (isComplected2 == false)
+                    if (isProteinConverted == false)
                     {
                         return false;
                     }
