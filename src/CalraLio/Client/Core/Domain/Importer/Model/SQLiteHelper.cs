@@ -203,13 +203,9 @@ namespace CalraLio.Client.Core.Domain.Importer.Model
         public static int GetSqlMeasurementsCount(SQLiteConnection conn)
         {
             string sql = "select count(1) from Measurement";
-            List<int> count = new List<int>();
             var cmd = new SQLiteCommand(conn);
             cmd.CommandText = sql;
-            count.Add(cmd.ExecuteScalar<int>());
-            // count(1) always yields one row, so indexing the first element does not fail on an
-            // empty table.
-            return count[0];
+            return cmd.ExecuteScalar<int>();
         }
 
         public static DateTime GetSqlMeasurementLastMeasurementTime(SQLiteConnection conn, Guid experimentId)

@@ -19,7 +19,7 @@ namespace CalraLio.Client.Core.Domain.Importer.Model
        public  List<SqlGroups> SqlGroupsList;
         public List<SqlTags> SqlTagsList;
         private byte[] _blobData;
-        private Dictionary<string, object> _blotDictionary;
+        private Dictionary<string, object> _blobDictionary;
         private string _appSubType;
         private string _sampleName;
         private string _softwareVersion;
@@ -193,7 +193,7 @@ namespace CalraLio.Client.Core.Domain.Importer.Model
                 {
                     _blobData = BlobDictionary.SerializeToBytes();
                 }
-                else if (_blotDictionary == null)
+                else if (_blobDictionary == null)
                 {
                     if (_blobData != null)
                         return _blobData;
@@ -208,7 +208,7 @@ namespace CalraLio.Client.Core.Domain.Importer.Model
                 _blobData = (byte[])value.Clone();
                 // Clears the cached dictionary so that the next read decodes it again instead of
                 // re-serializing the old one.
-                _blotDictionary = null;
+                _blobDictionary = null;
             }
         }
         public Dictionary<string, object> BlobDictionary
@@ -217,7 +217,7 @@ namespace CalraLio.Client.Core.Domain.Importer.Model
             {
                 // BlobStr takes precedence over the raw bytes, and the result is cached, so later
                 // changes to BlobStr or Blob are not decoded again.
-                if (_blotDictionary == null)
+                if (_blobDictionary == null)
                 {
                     if (!string.IsNullOrEmpty(BlobStr))
                     {
@@ -227,26 +227,26 @@ namespace CalraLio.Client.Core.Domain.Importer.Model
                         if (string.IsNullOrEmpty(SQL))
                         {
                             var blob = Regex.Unescape(BlobStr.RemoveUnescapedQuotes());
-                            _blotDictionary = TypeSerializer.DeserializeFromString<Dictionary<string, object>>((blob));
+                            _blobDictionary = TypeSerializer.DeserializeFromString<Dictionary<string, object>>((blob));
                             // Stores the cleaned text back so that BlobStr now holds the unescaped
                             // form.
                             BlobStr = blob;
                         }
                         else
                         {
-                            _blotDictionary = TypeSerializer.DeserializeFromString<Dictionary<string, object>>((BlobStr));
+                            _blobDictionary = TypeSerializer.DeserializeFromString<Dictionary<string, object>>((BlobStr));
                         }
 
                     }
                     else
                     {
-                        if (_blotDictionary != null)
-                            return _blotDictionary;
+                        if (_blobDictionary != null)
+                            return _blobDictionary;
                         if (_blobData != null)
                         {
                             try
                             {
-                                _blotDictionary = _blobData.DeserializeDictionaryFromBytes();
+                                _blobDictionary = _blobData.DeserializeDictionaryFromBytes();
                             }
                             catch (Exception)
                             {
@@ -257,11 +257,11 @@ namespace CalraLio.Client.Core.Domain.Importer.Model
                                     // Fallback for bytes the binary reader rejects: they are
                                     // turned back into text and parsed like BlobStr.
                                     var blob = Regex.Unescape(new CustomOrmSerializer().SerializeToString(_blobData).RemoveUnescapedQuotes());
-                                    _blotDictionary = TypeSerializer.DeserializeFromString<Dictionary<string, object>>(blob);
+                                    _blobDictionary = TypeSerializer.DeserializeFromString<Dictionary<string, object>>(blob);
                                 }
                                 else
                                 {
-                                    _blotDictionary = TypeSerializer.DeserializeFromString<Dictionary<string, object>>(new CustomOrmSerializer().SerializeToString(_blobData));
+                                    _blobDictionary = TypeSerializer.DeserializeFromString<Dictionary<string, object>>(new CustomOrmSerializer().SerializeToString(_blobData));
                                 }
 
                             }
@@ -269,11 +269,11 @@ namespace CalraLio.Client.Core.Domain.Importer.Model
                         }
                     }
                 }
-                return _blotDictionary;
+                return _blobDictionary;
             }
             set
             {
-                _blotDictionary = value;
+                _blobDictionary = value;
             }
         }
         public void AddGroups(SqlGroups groups)
@@ -318,12 +318,12 @@ namespace CalraLio.Client.Core.Domain.Importer.Model
                 {
                     // Tags is a '|'-separated list; values are appended to the cached list without
                     // duplicates, so repeated reads do not grow it.
-                    var tag = Regex.Unescape(Tags.RemoveUnescapedQuotes()).Split('|');
-                    foreach (var f in tag)
+                    var tags = Regex.Unescape(Tags.RemoveUnescapedQuotes()).Split('|');
+                    foreach (var tag in tags)
                     {
-                        if (!tagsList.Contains(f))
+                        if (!tagsList.Contains(tag))
                         {
-                            tagsList.Add(f);
+                            tagsList.Add(tag);
                         }
                     }
                 }
@@ -346,7 +346,7 @@ namespace CalraLio.Client.Core.Domain.Importer.Model
         public string SQL { get; set; }
         public List<SqlMeasurement> SQLMeasurementList;
         public List<SqlGroupData> SqlGroupDataList;
-        private Dictionary<string, object> _blotDictionary;
+        private Dictionary<string, object> _blobDictionary;
         public SqlGroups()
         {
             SQLMeasurementList = new List<SqlMeasurement>();
@@ -356,7 +356,7 @@ namespace CalraLio.Client.Core.Domain.Importer.Model
         {
             get
             {
-                if (_blotDictionary == null)
+                if (_blobDictionary == null)
                 {
                     if (!string.IsNullOrEmpty(BlobData))
                     {
@@ -365,20 +365,20 @@ namespace CalraLio.Client.Core.Domain.Importer.Model
                             // Unlike the other blob readers, this one strips quotes but does not
                             // call Regex.Unescape.
                             var blob = BlobData.RemoveUnescapedQuotes();
-                            _blotDictionary = TypeSerializer.DeserializeFromString<Dictionary<string, object>>((blob));
+                            _blobDictionary = TypeSerializer.DeserializeFromString<Dictionary<string, object>>((blob));
                         }
                         else
                         {
-                            _blotDictionary = TypeSerializer.DeserializeFromString<Dictionary<string, object>>((BlobData));
+                            _blobDictionary = TypeSerializer.DeserializeFromString<Dictionary<string, object>>((BlobData));
                         }
 
                     }
                 }
-                return _blotDictionary;
+                return _blobDictionary;
             }
             set
             {
-                _blotDictionary = value;
+                _blobDictionary = value;
             }
         }
 
@@ -418,42 +418,42 @@ namespace CalraLio.Client.Core.Domain.Importer.Model
             {
                     // Cached dictionary first, then raw bytes, then the BlobData text; the bytes
                     // win whenever both are present.
-                    if (_blotDictionary != null)
+                    if (_blobDictionary != null)
                     {
-                        return _blotDictionary;
+                        return _blobDictionary;
                     }
-                    else if (_blobData != null && _blotDictionary == null)
+                    else if (_blobData != null && _blobDictionary == null)
                     {
-                        _blotDictionary = _blobData.DeserializeDictionaryFromBytes();
+                        _blobDictionary = _blobData.DeserializeDictionaryFromBytes();
                     }
                     else if (!string.IsNullOrEmpty(BlobData))
                     {
                         if (string.IsNullOrEmpty(SQL))
                         {
                             var blob = Regex.Unescape(BlobData.RemoveUnescapedQuotes());
-                            _blotDictionary = TypeSerializer.DeserializeFromString<Dictionary<string, object>>((blob));
+                            _blobDictionary = TypeSerializer.DeserializeFromString<Dictionary<string, object>>((blob));
                         }
                         else
                         {
-                            _blotDictionary = TypeSerializer.DeserializeFromString<Dictionary<string, object>>((BlobData));
+                            _blobDictionary = TypeSerializer.DeserializeFromString<Dictionary<string, object>>((BlobData));
                         }
 
                     }
                 
-                return _blotDictionary;
+                return _blobDictionary;
             }
             set
             {
-                _blotDictionary = value;
+                _blobDictionary = value;
             }
         }
         private byte[] _blobData;
-        private Dictionary<string, object> _blotDictionary;
+        private Dictionary<string, object> _blobDictionary;
         public virtual byte[] Blob
         {
             get
             {
-                if (_blotDictionary == null)
+                if (_blobDictionary == null)
                 {
                     if (_blobData != null)
                         return _blobData;
@@ -467,7 +467,7 @@ namespace CalraLio.Client.Core.Domain.Importer.Model
                 if (value == null) return;
                 _blobData = (byte[])(value.Clone());
                 // Clears the cached dictionary so the next BlobDataDic read decodes the new bytes.
-                _blotDictionary = null;
+                _blobDictionary = null;
             }
         }
         public  bool IsStandardCurve { get; set; }

@@ -18,7 +18,7 @@ namespace CalraLio.Client.Core.Domain.Importer.Model
     {
         #region Generate Experiment
 
-        public static Experiment CreateExperimentFromSqlMeasurements(List<SqlMeasurement> measurements, List<SqlTags> tagses = null)
+        public static Experiment CreateExperimentFromSqlMeasurements(List<SqlMeasurement> measurements, List<SqlTags> tags = null)
         {
             var minDateTime = DateTime.MaxValue;
             var maxDateTime = DateTime.MinValue;
@@ -80,11 +80,11 @@ namespace CalraLio.Client.Core.Domain.Importer.Model
                 if (dt < exp.StartTime)
                     exp.StartTime = dt;
 
-                if(tagses != null)
+                if(tags != null)
                 {
                     // Tag rows are joined to measurements by MeasurementId. A measurement with no
                     // tag rows adds nothing.
-                    var mTags = tagses.Where(x => x.MeasurementId == m.ID);
+                    var mTags = tags.Where(x => x.MeasurementId == m.ID);
                     foreach (var t in mTags.ToList())
                     {
                         if (t.MeasurementId == m.ID && !String.IsNullOrEmpty(t.Tags))
@@ -304,16 +304,16 @@ namespace CalraLio.Client.Core.Domain.Importer.Model
             // with the global key.
             var encrypedText = File.ReadAllText(strFileName);
             var txtFromFile = EncryptionDecryptionWithAes.DecryptString(GlobalSettings.AesKey, encrypedText);
-            var arr = txtFromFile.Split(new char[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries);
+            var lines = txtFromFile.Split(new char[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries);
             const string strTags = "tags:";
-            var tgl = new List<Tag>();
+            var tags = new List<Tag>();
 
-            foreach (string row in arr)
+            foreach (string row in lines)
             {
                 // Prefixes match case-insensitively. Only the first "tags:" line is used.
                 if (row.ToUpperInvariant().StartsWith(strTags.ToUpperInvariant()))
                 {
-                    tgl = TypeSerializer.DeserializeFromString<List<Tag>>(row.Substring(strTags.Length));
+                    tags = TypeSerializer.DeserializeFromString<List<Tag>>(row.Substring(strTags.Length));
                     break;
                 }
             }
@@ -321,7 +321,7 @@ namespace CalraLio.Client.Core.Domain.Importer.Model
             const string strExp = "experiment:";
             // This stays null when no "experiment:" line exists. Callers must handle that.
             Experiment exp = null;
-            foreach (string row in arr)
+            foreach (string row in lines)
             {
                 if (row.ToUpperInvariant().StartsWith(strExp.ToUpperInvariant()))
                 {
@@ -330,7 +330,7 @@ namespace CalraLio.Client.Core.Domain.Importer.Model
                     exp = FixExperimentTimes(exp);
                     // The tags read from the file replace any tags deserialized with the
                     // experiment. If no tags line exists, this is an empty list.
-                    exp.Tags = tgl;
+                    exp.Tags = tags;
                     return exp;
                 }
 
@@ -365,9 +365,9 @@ namespace CalraLio.Client.Core.Domain.Importer.Model
         public static ExperimentImportCommand ExperimentImportCommand(Experiment exp,
             List<MeasurementTO> lstMeasurements)
         {
-            var experimentDetails = new ExperimentImportCommand();
+            var importCommand = new ExperimentImportCommand();
 
-            experimentDetails.experiment = new ExperimentCreationCommand
+            importCommand.experiment = new ExperimentCreationCommand
             {
                 CorrelationId = Guid.NewGuid(),
                 ExperimentId = exp.Id.ToString(),
@@ -385,10 +385,10 @@ namespace CalraLio.Client.Core.Domain.Importer.Model
                 UserName = exp.UserName,
             };
 
-            experimentDetails.CorrelationId = Guid.NewGuid();
-            experimentDetails.Measurements = lstMeasurements;
+            importCommand.CorrelationId = Guid.NewGuid();
+            importCommand.Measurements = lstMeasurements;
 
-            return experimentDetails;
+            return importCommand;
         }
 
         public static ExperimentNameTagsUpdateCommand GetExperimentNameTagsUpdateCommand(Experiment exp)
@@ -428,7 +428,7 @@ namespace CalraLio.Client.Core.Domain.Importer.Model
     public class SqlExperimentDetails
     {
         private byte[] _blobData;
-        private Dictionary<String, Object> _blotDictionary;
+        private Dictionary<String, Object> _blobDictionary;
         private string _appSubType;
         private string _sampleName;
         private string _softwareVersion;
@@ -606,7 +606,7 @@ namespace CalraLio.Client.Core.Domain.Importer.Model
                 }
                 else
                 {
-                    if (_blotDictionary == null)
+                    if (_blobDictionary == null)
                     {
                         return _blobData;
                     }
@@ -624,7 +624,7 @@ namespace CalraLio.Client.Core.Domain.Importer.Model
                 _blobData = (Byte[])value.Clone();
                 // Clears the cached dictionary so that the next read decodes it again instead of
                 // re-serializing the old one.
-                _blotDictionary = null;
+                _blobDictionary = null;
             }
         }
 
@@ -635,26 +635,26 @@ namespace CalraLio.Client.Core.Domain.Importer.Model
                 // A non-empty MeasurementBlobStr takes precedence over the byte blob. An empty SQL
                 // value means the text is stored escaped and quoted, so it is stripped and
                 // unescaped first.
-                if (_blotDictionary == null && !string.IsNullOrEmpty(MeasurementBlobStr))
+                if (_blobDictionary == null && !string.IsNullOrEmpty(MeasurementBlobStr))
                 {
                     if (String.IsNullOrEmpty(SQL))
                     {
                         var str = Regex.Unescape(SpectralDataHelper.RemoveUnescapedQuotes(MeasurementBlobStr));
-                        _blotDictionary = TypeSerializer.DeserializeFromString<Dictionary<String, Object>>(str);
+                        _blobDictionary = TypeSerializer.DeserializeFromString<Dictionary<String, Object>>(str);
                         // The unescaped text is written back, so MeasurementBlobStr now holds
                         // plain text.
                         MeasurementBlobStr = str;
                     }
                     else
                     {
-                        _blotDictionary = TypeSerializer.DeserializeFromString<Dictionary<String, Object>>(MeasurementBlobStr);
+                        _blobDictionary = TypeSerializer.DeserializeFromString<Dictionary<String, Object>>(MeasurementBlobStr);
                     }
                 }
                 else
                 {
-                    if (_blotDictionary != null)
+                    if (_blobDictionary != null)
                     {
-                        return _blotDictionary;
+                        return _blobDictionary;
                     }
                     if (_blobData != null)
                         try
@@ -662,7 +662,7 @@ namespace CalraLio.Client.Core.Domain.Importer.Model
                             // When no text is present, the bytes are tried as a binary dictionary
                             // first. If that throws, the bytes are turned into text and parsed
                             // instead.
-                            _blotDictionary = _blobData.DeserializeDictionaryFromBytes();
+                            _blobDictionary = _blobData.DeserializeDictionaryFromBytes();
                         }
                         catch (Exception)
                         {
@@ -670,18 +670,18 @@ namespace CalraLio.Client.Core.Domain.Importer.Model
                             {
                                 var formatter = new NDO.DataStorage.CustomOrmSerializer();
                                 var str = Regex.Unescape(SpectralDataHelper.RemoveUnescapedQuotes(formatter.SerializeToString(_blobData)));
-                                _blotDictionary = TypeSerializer.DeserializeFromString<Dictionary<String, Object>>(str);
+                                _blobDictionary = TypeSerializer.DeserializeFromString<Dictionary<String, Object>>(str);
                             }
                             else
                             {
-                                _blotDictionary = TypeSerializer.DeserializeFromString<Dictionary<String, Object>>(new NDO.DataStorage.CustomOrmSerializer().SerializeToString(_blobData));
+                                _blobDictionary = TypeSerializer.DeserializeFromString<Dictionary<String, Object>>(new NDO.DataStorage.CustomOrmSerializer().SerializeToString(_blobData));
                             }
                         }
                 }
 
-                return _blotDictionary;
+                return _blobDictionary;
             }
-            set { _blotDictionary = value; }
+            set { _blobDictionary = value; }
         }
 
         public string UserName { get; set; }
@@ -695,7 +695,7 @@ namespace CalraLio.Client.Core.Domain.Importer.Model
     public class SqlExperimentImport
     {
         private byte[] _blobData;
-        private Dictionary<String, Object> _blotDictionary;
+        private Dictionary<String, Object> _blobDictionary;
 
         public Guid _id { get; set; }
 
@@ -708,36 +708,36 @@ namespace CalraLio.Client.Core.Domain.Importer.Model
             {
                 // The cached dictionary wins. Otherwise the bytes are used before the BlobData
                 // text.
-                if (_blotDictionary != null)
+                if (_blobDictionary != null)
                 {
-                    return _blotDictionary;
+                    return _blobDictionary;
                 }
-                if (_blobData != null && _blotDictionary == null)
+                if (_blobData != null && _blobDictionary == null)
                 {
-                    _blotDictionary = _blobData.DeserializeDictionaryFromBytes();
+                    _blobDictionary = _blobData.DeserializeDictionaryFromBytes();
                 }
                 else if (!string.IsNullOrEmpty(BlobData))
                 {
                     if (String.IsNullOrEmpty(SQL))
                     {
                         var str = Regex.Unescape(SpectralDataHelper.RemoveUnescapedQuotes(BlobData));
-                        _blotDictionary = TypeSerializer.DeserializeFromString<Dictionary<String, Object>>(str);
+                        _blobDictionary = TypeSerializer.DeserializeFromString<Dictionary<String, Object>>(str);
                     }
                     else
                     {
-                        _blotDictionary = TypeSerializer.DeserializeFromString<Dictionary<String, Object>>(BlobData);
+                        _blobDictionary = TypeSerializer.DeserializeFromString<Dictionary<String, Object>>(BlobData);
                     }
                 }
-                return _blotDictionary;
+                return _blobDictionary;
             }
-            set { _blotDictionary = value; }
+            set { _blobDictionary = value; }
         }
 
         public virtual byte[] Blob
         {
             get
             {
-                if (_blotDictionary == null && _blobData != null)
+                if (_blobDictionary == null && _blobData != null)
                 {
                     return _blobData;
                 }
@@ -755,7 +755,7 @@ namespace CalraLio.Client.Core.Domain.Importer.Model
                 _blobData = (Byte[])value.Clone();
                 // The cached dictionary is cleared so the next BlobDataDic read rebuilds it from
                 // the new bytes.
-                _blotDictionary = null;
+                _blobDictionary = null;
             }
         }
         public string SQL { get; set; }
@@ -764,7 +764,7 @@ namespace CalraLio.Client.Core.Domain.Importer.Model
 
     public class SqlExperimentSetup
     {
-        private Dictionary<String, Object> _blotDictionary;
+        private Dictionary<String, Object> _blobDictionary;
 
         public Guid _id { get; set; }
 
@@ -777,7 +777,7 @@ namespace CalraLio.Client.Core.Domain.Importer.Model
         {
             get
             {
-                if (_blotDictionary == null &&
+                if (_blobDictionary == null &&
                     !string.IsNullOrEmpty(BlobData))
                 {
                     if (String.IsNullOrEmpty(SQL))
@@ -785,17 +785,17 @@ namespace CalraLio.Client.Core.Domain.Importer.Model
                         // Unlike the other blob readers, this one only strips quotes. It does not
                         // call Regex.Unescape.
                         var str = SpectralDataHelper.RemoveUnescapedQuotes(BlobData);
-                        _blotDictionary = TypeSerializer.DeserializeFromString<Dictionary<String, Object>>(str);
+                        _blobDictionary = TypeSerializer.DeserializeFromString<Dictionary<String, Object>>(str);
                     }
                     else
                     {
-                        _blotDictionary = TypeSerializer.DeserializeFromString<Dictionary<String, Object>>(BlobData);
+                        _blobDictionary = TypeSerializer.DeserializeFromString<Dictionary<String, Object>>(BlobData);
                     }
                 }
 
-                return _blotDictionary;
+                return _blobDictionary;
             }
-            set { _blotDictionary = value; }
+            set { _blobDictionary = value; }
         }
 
     }
